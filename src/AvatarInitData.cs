@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.Events;
+using HutongGames.PlayMaker;
+using TelsaTor;
+
+
+/// <summary>
+/// Runs Initialize on every Avatar under each listed object, including inactive children. Null
+/// entries in the array are skipped.
+/// </summary>
+[ActionCategory("MyAction/Avatar")]
+public class AvatarInitData : FsmStateAction
+{
+    [ArrayEditor(VariableType.GameObject)]
+    public FsmArray avatars;
+
+    public override void OnEnter()
+    {
+        for (var i = 0; i < avatars.Length; i++)
+        {
+            var avatar = avatars.Get(i);
+            if (avatar != null)
+            {
+                // Passing true also reaches Avatars on inactive children, so the ones enabled
+                // later get initialised too.
+                var avatarArr = (avatar as GameObject).GetComponentsInChildren<Avatar>(true);
+                for (var j = 0; j < avatarArr.Length; j++)
+                {
+                    avatarArr[j].Initialize();
+                }
+            }
+        }
+        Finish();
+    }
+}

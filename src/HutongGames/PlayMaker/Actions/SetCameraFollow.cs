@@ -1,0 +1,27 @@
+using UnityEngine;
+namespace HutongGames.PlayMaker.Actions
+{
+    [ActionCategory("MyAction/scene")]
+    public class SetCameraFollow : FsmStateAction
+    {
+        [RequiredField]
+        public FsmGameObject cameraFollow;
+        [RequiredField]
+        public FsmGameObject target;
+       
+        public override void OnEnter()
+        {
+            // Any missing object or a camera without CameraFollow skips the adjustment but still
+            // finishes.
+            if (cameraFollow.Value != null && target.Value != null)
+            {
+                var csm = cameraFollow.Value.GetComponent<CameraFollow>();
+                if (csm != null)
+                {
+                    csm.AdjustCamera(target.Value);
+                }
+            }
+            Finish();
+        }
+    }
+}

@@ -1,0 +1,243 @@
+using DG.Tweening;
+using System;
+using UniRx;
+using UniRx.Triggers;
+using UnityEngine;
+
+public static class ItemCollect {
+    public static void DoDrop(DropInfo info, Vector3 pos)
+    {
+        // An item not yet held is registered with a count of 0 so its prefab and sprite can be
+        // reached.
+        var item = GameManager.Instance.itemManager.GetItemEntity(info.dropId);
+        if (item == null)
+        {
+            item = GameManager.Instance.itemManager.AddItem(info.dropId, 0);
+        }
+
+        Debug.Log($"掉落物品: {info.dropId}  {info.count}");
+
+        //金币类
+        if (info.dropId < 100)
+        {
+            var go = GameObject.Instantiate(item.Item.prefab, SceneDataMgr.GameScene.transform);
+            go.transform.position = pos;
+            DoDropAni(go, pos, () => 
+            {
+                // Disposing com ends both pickup and timeout, so whichever comes first runs and
+                // the other never does.
+                CompositeDisposable com = new CompositeDisposable();
+                go.transform.OnTriggerEnter2DAsObservable().Subscribe(co => 
+                {
+                    if (co.tag == TagMgr.Player)
+                    {
+                        go.transform.SetParent(co.transform);
+                        go.transform.localPosition = Vector3.zero;
+                        DOTween.useSafeMode = true;
+                        var t = go.GetComponentInChildren<TMPro.TextMeshPro>();
+                        t.text = $"+{info.count}";
+                        var shadow = go.transform.Find("shadow");
+                        if (shadow != null)
+                        {
+                            shadow.gameObject.SetActive(false);
+                        }
+                        go.transform.DOLocalMoveY(CustomVars.Instance.COIN_LOCAL_FLY_DIS, CustomVars.Instance.COIN_LOCAL_FLY_TIME).OnComplete(() => 
+                        {
+                            DOTween.useSafeMode = true;
+                            // The text is moved up to the player so it outlives the coin and lasts
+                            // the spin time.
+                            t.transform.SetParent(go.transform.parent);
+                            UnityEngine.Object.Destroy(t.gameObject, CustomVars.Instance.COIN_ROTATE_TIME);
+                            go.transform.DORotate(
+                                new Vector3(0, CustomVars.Instance.COIN_ROTATE_SPEED * CustomVars.Instance.COIN_ROTATE_TIME, 0),
+                                CustomVars.Instance.COIN_ROTATE_TIME, RotateMode.FastBeyond360).OnComplete(() =>
+                            {
+                                OnPickUpAsset(item, info.count, go.transform.position);
+                                UnityEngine.Object.Destroy(go);
+                            });
+                        });
+                        com.Dispose();
+                    }
+                }).AddTo(com).AddTo(go);
+
+                // Coins not touched in time are collected automatically at their spot.
+                Observable.Timer(TimeSpan.FromSeconds(CustomVars.Instance.COIN_STAY_TIME)).Subscribe(l =>
+                {
+                    OnPickUpAsset(item, info.count, go.transform.position);
+                    UnityEngine.Object.Destroy(go);    
+                    com.Dispose();            
+                }).AddTo(com).AddTo(go);
+
+            });
+        }
+        //buff药水类
+        else if (info.dropId < 2000)
+        {
+            // Potions and items spawn one object per count, while coins spawn one object showing
+            // the whole count.
+            for (int i = 0; i < info.count; i++)
+            {
+                var go = GameObject.Instantiate(item.Item.prefab, SceneDataMgr.GameScene.transform);
+                go.transform.position = pos;
+                var sp = go.GetComponent<SpriteRenderer>();
+                if (sp != null)
+                {
+                    sp.sprite = item.Item.sprite;
+                }
+                DoDropAni(go, pos, () =>
+                {
+                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(co =>
+                    {
+                        if (co.tag == TagMgr.Player)
+                        {
+                            // Applied to the BattleObject on the touching collider or its parents.
+                            co.GetComponentInParent<BattleObject>().AddBuff(item.Item.buffId);
+                            UnityEngine.Object.Destroy(go);
+                        }
+                    }).AddTo(go);
+                });
+            }
+        }
+        //道具类
+        else
+        {
+            for (int i = 0; i < info.count; i++)
+            {
+                var go = GameObject.Instantiate(item.Item.prefab, SceneDataMgr.GameScene.transform);
+                go.transform.position = pos;
+                var sp = go.GetComponent<SpriteRenderer>();
+                if (sp != null)
+                {
+                    sp.sprite = item.Item.sprite;
+                }
+                DoDropAni(go, pos, () =>
+                {
+                    CompositeDisposable com = new CompositeDisposable();
+                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(co =>
+                    {
+                        if (co.tag == TagMgr.Player)
+                        {         
+                            //处理装备
+                            var itemdata = GameManager.Instance.config.GetItemData(info.dropId);
+                            // Equipment only opens the show UI with the object; the item is not
+                            // added and the object stays.
+                            if (itemdata is EquipData)
+                            {
+                                UIMgr.LoadUI<EquipShowUI>(UIModuleMgr.GetModule<BattleUIModule>().ui.transform, new UniRx.Tuple<GameObject,EquipData>(go, itemdata as EquipData));
+
+                            }
+                            //处理物品
+                            else
+                            {
+                                GameManager.Instance.itemManager.AddItem(info.dropId, 1);
+                                UnityEngine.Object.Destroy(go);
+                                com.Dispose();
+                            }
+                        }
+                    }).AddTo(com).AddTo(go);
+                    //退出碰撞范围
+                    go.transform.OnTriggerExit2DAsObservable().Subscribe(co =>
+                    {
+                        if (co.tag == TagMgr.Player)
+                        {
+                            //装备
+                            UIMgr.UnloadUI<EquipShowUI>();
+                        }
+                    }).AddTo(go);
+                });
+            }
+        }
+    }
+
+    static void OnPickUpAsset(ItemEntity item, int count, Vector3 pos)
+    {
+        Camera cam = Camera.main;
+        // The position is sent in viewport coordinates (0..1), so the UI can fly it to a counter.
+        var p = cam.WorldToViewportPoint(pos);
+        GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(item, count, p));
+    }
+
+    static void OnPickupBuff(GameObject target, int buffId)
+    {
+    }
+
+    static void OnPickupItem(int dropId, int count)
+    {
+    }
+
+    static void DoDropAni(GameObject go, Vector3 pos, TweenCallback action)
+    {
+        //出生点
+        Vector3 targetPos = pos;
+        targetPos.y += 0.5f;
+        targetPos.z += 0.5f;
+        go.transform.localPosition = targetPos;
+        //目标点
+        Vector3 randomDir = GetPosByPolygon(pos);
+        // z takes the y value so lower drops sort in front.
+        randomDir.z = randomDir.y;
+
+        //抛物线运动
+        CompositeDisposable com = new CompositeDisposable();
+        // The parabola needs a tick each frame; action runs once on landing and then the ticking
+        // stops.
+        var func = MotionHelper.ParabolicMove(go.transform, randomDir, new ParabolaMotionArgs(0.5f, 0.5f));
+        Observable.EveryUpdate().Subscribe(_ =>
+        {
+            if (func(Time.deltaTime))
+            {
+                var shadow = go.transform.Find("shadow");
+                if (shadow != null)
+                {
+                    shadow.gameObject.SetActive(true);
+                }
+
+                action();
+                com.Dispose();
+            }
+        }).AddTo(com).AddTo(go);
+    }
+
+    static Vector3 GetPosByPolygon(Vector3 pos)
+    {
+        Vector3 xy = CustomVars.Instance.COIN_DROP_SCOPE;
+        // Random.Range(xy.y, 0) lands below pos when COIN_DROP_SCOPE.y is negative.
+        Vector3 tp = new Vector3(pos.x + UnityEngine.Random.Range(-xy.x, xy.x), 
+                                 pos.y + UnityEngine.Random.Range(xy.y, 0), 
+                                 pos.z);
+        PolyNav2D npndw = PolyNav2D.current;
+        //判断目标点是否在掉落区域内
+        if (npndw != null && !npndw.PointIsValid(tp))
+        {
+            tp = npndw.GetCloserEdgePoint(pos, tp);
+        }
+        return tp;
+    }
+}
+
+public struct PickupInfo
+{
+    public ItemEntity ie;
+    public int count;
+    public Vector2 position;
+
+    public PickupInfo(ItemEntity a, int c, Vector2 p)
+    {
+        ie = a;
+        count = c;
+        position = p;
+    }
+}
+
+[Serializable]
+public struct DropInfo
+{
+	public int dropId;
+    public int count;
+
+    public DropInfo(int dropId, int count)
+    {
+        this.dropId = dropId;
+        this.count = count;
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using UniRx;
+using UnityEngine;
+
+public class Monster : Role
+{
+    public string monsterName;
+    public string appearEffectAniName;
+    public event Action<Monster> onDead;
+
+    [NonSerialized] public ItemDropper itemDropper;
+    [NonSerialized] public int dropId;
+
+    [NonSerialized] public BuffSignType immueSign;
+    public int exp;
+    private void Awake()
+    {
+        avatar.SetHitBoxLayer(LayersMgr.HitLayer, TagMgr.Monsters);
+    }
+
+    public override void Init(int[] props)
+    {
+        base.Init(props);
+        battleObj.immueSign = immueSign;
+        // Polls CurHp each frame and refreshes the bar only when it changes, using boosted max HP.
+        battleObj.ObserveEveryValueChanged(b => b.CurHp).Subscribe(hp =>
+        {
+            if (hpBar != null)
+            {
+                hpBar.FillAmount((float)hp / battleObj.GetProp(PropType.HP));
+            }
+        }).AddTo(gameObject);
+    }
+
+    private void OnDestroy()
+    {
+        // Death work runs in OnDestroy, so any destruction, scene unload included, grants
+        // experience and a kill.
+        onDead?.Invoke(this);
+        if (GameManager.Instance.propsManager != null)
+        {
+            GameManager.Instance.propsManager.AddPlayerExperience(exp);
+        }
+        var ui = UIModuleMgr.GetModule<BattleUIModule>();
+        if (ui != null)
+        {
+            ui.killCount++;
+            ui.expCount += exp;
+        }
+    }
+}

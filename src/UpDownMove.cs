@@ -1,0 +1,85 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+[ActionCategory("MyAction/Move")]
+public class UpDownMove : FsmStateAction {
+	[RequiredField]
+	public FsmOwnerDefault gameObject;
+	[RequiredField]
+	public FsmGameObject targetObject;
+	public FsmFloat speed;
+	public FsmBool isUpdate;
+	public FsmBool isNav;
+	public FsmBool isPointIsValid;
+	public FsmEvent navEvent;
+	public FsmEvent finishEvent;
+	private GameObject go;
+	private GameObject goTarget;
+	private Vector3 targetPos;
+	public bool isRoleSpeed;
+    private BattleObject battleObject;
+	/// <summary>
+	/// OnEnter
+	/// </summary>
+	public override void OnEnter() {
+		base.OnEnter();
+		go = Fsm.GetOwnerDefaultTarget(gameObject);
+		if(go == null) {
+			Finish();
+			return;
+		}
+		if(isRoleSpeed && battleObject == null) {
+			battleObject = go.GetComponent<BattleObject>();
+		}
+		UpdatePos();
+	}
+	public override void OnUpdate() {
+		DoMoveTowards();
+	}
+
+	void UpdatePos() {
+		targetPos.y = targetObject.Value.transform.position.y;
+		// Goal x is the owner's current x, so the direction is purely vertical.
+		targetPos.x = go.transform.position.x;
+	}
+
+	void DoMoveTowards() {
+		if(isUpdate.Value) {
+			UpdatePos();
+		}
+		Vector3 pos = go.transform.position;
+		Vector3 direction = Vector3.zero;
+		direction.x = targetPos.x - pos.x;
+		direction.y = targetPos.y - pos.y;
+		if(isRoleSpeed&&battleObject!=null) {
+            // MOVE_SPEED is scaled by 0.001 and overwrites the speed variable every frame.
+            speed.Value = battleObject.GetProp(PropType.MOVE_SPEED) * 0.001f;
+		}
+		direction = direction.normalized * speed.Value * Time.deltaTime;
+		var newPos = pos + direction;
+		if(isNav.Value) {
+			var nav2d = PolyNav2D.current;
+			bool pointIsValue = false;
+			if(nav2d != null) {
+				pointIsValue = nav2d.PointIsValid(newPos);
+			}
+			// Blocked steps snap to the navmesh edge only when isPointIsValid is set; navEvent
+			// fires whenever the new point is off the mesh.
+			if(isPointIsValid.Value&&!pointIsValue) {
+                newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
+				go.transform.position = newPos;
+			} else if(pointIsValue) {
+				go.transform.position = newPos;
+			}
+			if(!pointIsValue)
+				Fsm.Event(navEvent);
+		} else {
+			go.transform.position = newPos;
+		}
+		// The 0.1 threshold keeps it from overshooting back and forth forever; finishEvent repeats
+		// while inside it.
+		var magnitude = (go.transform.position - targetPos).magnitude;
+		if(magnitude < 0.1f) {
+			Fsm.Event(finishEvent);
+		}
+	}
+}
