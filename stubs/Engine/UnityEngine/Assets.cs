@@ -1,0 +1,173 @@
+// Plain stand-in of UnityEngine's asset types (UnityEngine): ScriptableObject, Sprite, Texture2D, Material, Shader, Mesh, AudioClip, AnimationClip; art is a blank placeholder with a name.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(string className) { return CreateInstance(AssetLoader.FindType(className, typeof(ScriptableObject))); }
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.Loaded();
+            return so;
+        }
+
+        internal void Loaded()
+        {
+            Messages.Call(this, "Awake");
+            Messages.Call(this, "OnEnable");
+        }
+
+        internal override void DestroyNow()
+        {
+            Messages.Call(this, "OnDisable");
+            Messages.Call(this, "OnDestroy");
+            base.DestroyNow();
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        internal Texture2D() { }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; }
+        public Vector2 pivot { get; internal set; }
+        public float pixelsPerUnit { get; internal set; } = 100f;
+        public Rect textureRect { get { return rect; } }
+        public Bounds bounds
+        {
+            get
+            {
+                var size = rect.size / pixelsPerUnit;
+                var center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+                return new Bounds(center, new Vector3(size.x, size.y, 0f));
+            }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+        }
+    }
+
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+
+        public static Shader Find(string name)
+        {
+            if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
+            return s;
+        }
+        public static int PropertyToID(string name) { return name.GetHashCode(); }
+        internal static void Clear() { s_Shaders.Clear(); }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
+
+        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            renderQueue = source.renderQueue;
+            foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value;
+        }
+        internal Material() { }
+
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+        public bool HasProperty(string name) { return m_Props.ContainsKey(name) || name == "_Color"; }
+        public void SetColor(string name, Color value) { m_Props[name] = value; }
+        public Color GetColor(string name) { return m_Props.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
+        public void SetFloat(string name, float value) { m_Props[name] = value; }
+        public float GetFloat(string name) { return m_Props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
+        public void SetInt(string name, int value) { SetFloat(name, value); }
+        public int GetInt(string name) { return (int)GetFloat(name); }
+        public void SetVector(string name, Vector4 value) { m_Props[name] = value; }
+        public Vector4 GetVector(string name) { return m_Props.TryGetValue(name, out var v) && v is Vector4 f ? f : Vector4.zero; }
+        public void SetTexture(string name, Texture value) { m_Props[name] = value; }
+        public Texture GetTexture(string name) { return m_Props.TryGetValue(name, out var v) ? v as Texture : null; }
+    }
+
+    public sealed class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Vector3[] normals { get; set; } = new Vector3[0];
+        public Bounds bounds { get; set; }
+        public int vertexCount { get { return vertices.Length; } }
+
+        public void Clear()
+        {
+            vertices = new Vector3[0];
+            triangles = new int[0];
+            colors = new Color[0];
+            uv = new Vector2[0];
+            normals = new Vector3[0];
+        }
+
+        public void RecalculateBounds()
+        {
+            if (vertices.Length == 0) { bounds = new Bounds(); return; }
+            var b = new Bounds(vertices[0], Vector3.zero);
+            foreach (var v in vertices) b.Encapsulate(v);
+            bounds = b;
+        }
+
+        public void RecalculateNormals()
+        {
+            var n = new Vector3[vertices.Length];
+            for (int i = 0; i + 2 < triangles.Length; i += 3)
+            {
+                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
+                var f = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]);
+                n[a] += f; n[b] += f; n[c] += f;
+            }
+            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+            normals = n;
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        public float length { get; internal set; }
+        public int frequency { get; internal set; } = 44100;
+        public int samples { get { return (int)(length * frequency); } }
+        public int channels { get; internal set; } = 2;
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public WrapMode wrapMode { get; set; }
+    }
+
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+}
+
+namespace UnityEngine.U2D
+{
+    public class SpriteAtlas : Object { }
+}

@@ -1,0 +1,64 @@
+// Plain stand-in of UnityEngine.Input and KeyCode (UnityEngine): keys and mouse pressed by the host (PressKey and the mouse setters) for one frame.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+
+        // Stand-in member: the key is down (GetKeyDown and GetKey) during the next frame only, and up (GetKeyUp) the frame after.
+        public static void PressKey(KeyCode key) { s_Down.Add(key); s_Held.Add(key); }
+        // Stand-in member: GetAxis/GetAxisRaw give this value until it is set again.
+        public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
+
+        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
+        public static bool GetKey(string name) { return GetKey(Parse(name)); }
+        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
+        public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool GetButton(string name) { return false; }
+        public static bool GetButtonDown(string name) { return false; }
+        public static bool GetButtonUp(string name) { return false; }
+        public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out var v) ? v : 0f; }
+        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+        public static Vector3 mousePosition { get; set; }
+        public static bool anyKey { get { return s_Held.Count > 0; } }
+        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
+        public static int touchCount { get { return 0; } }
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        static KeyCode Parse(string name)
+        {
+            return System.Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
+        }
+
+        internal static void EndFrame()
+        {
+            s_Up.Clear();
+            foreach (var k in s_Held) if (s_Down.Contains(k)) s_Up.Add(k);
+            s_Held.ExceptWith(s_Down);
+            s_Down.Clear();
+        }
+
+        internal static void Clear() { s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); s_Axes.Clear(); mousePosition = Vector3.zero; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9, KeypadEnter = 271,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Menu = 319,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+    }
+}

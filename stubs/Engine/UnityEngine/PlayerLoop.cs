@@ -1,0 +1,106 @@
+// Plain stand-in of Unity's player loop (UnityEngine): one RunFrame is one frame of 1/60 s; the other stand-ins hook its events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class PlayerLoop
+    {
+        static readonly List<Component> s_Live = new List<Component>();
+        static readonly List<(Object obj, float time)> s_ToDestroy = new List<(Object, float)>();
+        internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+        internal static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
+
+        public static event Action FixedStep;
+        public static event Action Update;
+        public static event Action LateUpdate;
+        public static event Action EndOfFrame;
+        public static event Action OnReset;
+
+        public static int frameCount { get { return Time.frameCount; } }
+
+        internal static void Register(Component c) { s_Live.Add(c); }
+        internal static void Unregister(Component c) { s_Live.Remove(c); }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            s_ToDestroy.Add((obj, delay > 0f ? Time.time + delay : float.NegativeInfinity));
+        }
+
+        public static void RunFrame()
+        {
+            Time.Advance();
+            foreach (var op in s_Operations.ToArray()) if (op.m_StartFrame < Time.frameCount) op.Complete();
+            RunStarts();
+            if (Time.timeScale > 0f)
+            {
+                Time.fixedTime += Time.fixedDeltaTime;
+                Send("FixedUpdate");
+                FixedStep?.Invoke();
+            }
+            Send("Update");
+            Update?.Invoke();
+            RunCoroutines(false);
+            Send("LateUpdate");
+            LateUpdate?.Invoke();
+            RunCoroutines(true);
+            EndOfFrame?.Invoke();
+            DestroyPending();
+            Input.EndFrame();
+        }
+
+        static void RunStarts()
+        {
+            for (int pass = 0; pass < 100; pass++)
+            {
+                var pending = s_Live.Where(c => !c.m_Started && !c.m_Destroyed && c.m_EnableSent).ToArray();
+                if (pending.Length == 0) return;
+                foreach (var c in pending)
+                {
+                    if (c.m_Started || c.m_Destroyed || !c.m_EnableSent) continue;
+                    c.m_Started = true;
+                    Messages.Call(c, "Start");
+                }
+            }
+        }
+
+        static void Send(string message)
+        {
+            foreach (var c in s_Live.ToArray())
+                if (c.m_Started && c.m_EnableSent && !c.m_Destroyed) Messages.Call(c, message);
+        }
+
+        static void RunCoroutines(bool endOfFrame)
+        {
+            foreach (var co in s_Coroutines.ToArray())
+                if (co.WaitsForEndOfFrame == endOfFrame && co.Ready) co.Advance();
+            s_Coroutines.RemoveAll(c => c.m_Done);
+        }
+
+        static void DestroyPending()
+        {
+            var due = s_ToDestroy.Where(d => d.time <= Time.time).ToArray();
+            s_ToDestroy.RemoveAll(d => d.time <= Time.time);
+            foreach (var d in due) if (d.obj) d.obj.DestroyNow();
+        }
+
+        public static void Reset()
+        {
+            foreach (var go in GameObject.s_Roots.ToArray()) go.DestroyNow();
+            s_Live.Clear();
+            s_ToDestroy.Clear();
+            s_Coroutines.Clear();
+            s_Operations.Clear();
+            GameObject.s_Roots.Clear();
+            Time.Clear();
+            Input.Clear();
+            Shader.Clear();
+            AssetLoader.Clear();
+            Resources.Clear();
+            PlayerPrefs.Clear();
+            Application.quitRequested = false;
+            OnReset?.Invoke();
+        }
+    }
+}

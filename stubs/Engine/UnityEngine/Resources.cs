@@ -1,0 +1,35 @@
+// Plain stand-in of UnityEngine.Resources (UnityEngine): <AppContext.BaseDirectory>/Resources/<name>.json read once by the AssetLoader.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (!s_Loaded.TryGetValue(path, out var asset) || !asset)
+            {
+                var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+                if (!File.Exists(file)) return null;
+                s_Loaded[path] = asset = AssetLoader.Load(JToken.Parse(File.ReadAllText(file)), Path.GetFileName(path), systemTypeInstance,
+                    new AssetLoader.Context(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), null));
+            }
+            if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
+            return asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance) ? go.GetComponent(systemTypeInstance) : null;
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest(() => Load(path, typeof(T))); }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        internal static void Clear() { s_Loaded.Clear(); }
+    }
+}
