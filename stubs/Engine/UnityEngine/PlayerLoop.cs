@@ -85,6 +85,16 @@ namespace UnityEngine
             foreach (var d in due) if (d.obj) d.obj.DestroyNow();
         }
 
+        // Stand-in member: the root GameObjects of the scene, in order.
+        public static GameObject[] Roots() { return GameObject.s_Roots.ToArray(); }
+
+        // Stand-in member: what the player does on quitting: OnApplicationQuit to every live component, then PlayerPrefs.Save().
+        public static void ApplicationQuit()
+        {
+            foreach (var c in s_Live.ToArray()) if (!c.m_Destroyed) Messages.Call(c, "OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
         public static void Reset()
         {
             foreach (var go in GameObject.s_Roots.ToArray()) go.DestroyNow();
