@@ -28,7 +28,7 @@ namespace UnityEngine
             }
         }
 
-        public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
+        public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName); }
         public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? "" : ""; }
         public static int GetMask(params string[] layerNames)
         {

@@ -24,10 +24,11 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(ValueType); t = t.BaseType)
             {
                 bool engine = t.Assembly == Engine && (t.IsValueType || typeof(Object).IsAssignableFrom(t));
+                int at = 0;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly && !engine || !IsDataType(f.FieldType)) continue;
-                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) list.Insert(0, f);
+                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) list.Insert(at++, f);
                 }
             }
             return s_Fields[type] = list.ToArray();
