@@ -100,7 +100,7 @@ namespace UnityEngine
     public class AssetBundleManifest : Object
     {
         [Serializable]
-        public class Entry
+        internal class Entry
         {
             public string name;
             public string hash;

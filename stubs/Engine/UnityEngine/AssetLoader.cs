@@ -38,6 +38,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         static readonly Dictionary<string, AssetBundle> s_Hidden = new Dictionary<string, AssetBundle>();
+        static bool s_TriedGame;
 
         // Reads one asset (prefab, typed asset or placeholder); "@bundle/asset" references are looked for in bundleDirectory
         // (default: <streamingAssetsPath>/AssetBundles).
@@ -251,7 +252,14 @@ namespace UnityEngine
             var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } });
             var matches = all.Where(t => (t.FullName == name || t.Name == name) && baseType.IsAssignableFrom(t)).ToList();
             found = matches.FirstOrDefault(t => t.FullName == name) ?? matches.FirstOrDefault(t => t.Assembly.GetName().Name == "Assembly-CSharp") ?? matches.FirstOrDefault();
-            return s_Types[key] = found;
+            if (found == null && !s_TriedGame)
+            {
+                s_TriedGame = true;
+                try { Assembly.Load("Assembly-CSharp"); } catch (Exception) { return null; }
+                return FindType(name, baseType);
+            }
+            if (found != null) s_Types[key] = found;
+            return found;
         }
 
         internal static void Clear() { s_Hidden.Clear(); }

@@ -1,4 +1,4 @@
-// Plain stand-in of UnityEngine.Input and KeyCode (UnityEngine): keys and mouse pressed by the host (PressKey and the mouse setters) for one frame.
+// Plain stand-in of UnityEngine.Input and KeyCode (UnityEngine): keys and mouse buttons pressed by the host or tests (PressKey) for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,37 +6,19 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         // Stand-in member: the key is down (GetKeyDown and GetKey) during the next frame only, and up (GetKeyUp) the frame after.
         public static void PressKey(KeyCode key) { s_Down.Add(key); s_Held.Add(key); }
-        // Stand-in member: GetAxis/GetAxisRaw give this value until it is set again.
-        public static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(Parse(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-        public static bool GetButton(string name) { return false; }
-        public static bool GetButtonDown(string name) { return false; }
-        public static bool GetButtonUp(string name) { return false; }
-        public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
+        // The setter is a stand-in member: tests place the mouse, then PressKey(KeyCode.Mouse0).
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return s_Held.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
         public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; } = true;
-
-        static KeyCode Parse(string name)
-        {
-            return System.Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
-        }
 
         internal static void EndFrame()
         {
@@ -46,7 +28,7 @@ namespace UnityEngine
             s_Down.Clear();
         }
 
-        internal static void Clear() { s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); s_Axes.Clear(); mousePosition = Vector3.zero; }
+        internal static void Clear() { s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); mousePosition = Vector3.zero; }
     }
 
     public enum KeyCode

@@ -43,7 +43,7 @@ namespace UnityEngine
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
-                return Serialization.Fields(objectType).Cast<MemberInfo>().ToList();
+                return Serialization.Fields(objectType).Where(f => !f.FieldType.IsInterface).Cast<MemberInfo>().ToList();
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

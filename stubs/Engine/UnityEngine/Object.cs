@@ -24,8 +24,8 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return IsAlive(o); }
         public static bool operator ==(Object a, Object b)
         {
-            bool aa = IsAlive(a), ba = IsAlive(b);
-            if (!aa || !ba) return aa == ba && (!aa || ReferenceEquals(a, b));
+            bool an = ReferenceEquals(a, null), bn = ReferenceEquals(b, null);
+            if (an || bn) return an && bn || an && b.m_Destroyed || bn && a.m_Destroyed;
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }

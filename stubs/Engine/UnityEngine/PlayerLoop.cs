@@ -37,17 +37,26 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Send("FixedUpdate");
-                FixedStep?.Invoke();
+                Raise(FixedStep);
             }
             Send("Update");
-            Update?.Invoke();
+            Raise(Update);
             RunCoroutines(false);
             Send("LateUpdate");
-            LateUpdate?.Invoke();
+            Raise(LateUpdate);
             RunCoroutines(true);
-            EndOfFrame?.Invoke();
+            Raise(EndOfFrame);
             DestroyPending();
             Input.EndFrame();
+        }
+
+        static void Raise(Action e)
+        {
+            if (e == null) return;
+            foreach (Action h in e.GetInvocationList())
+            {
+                try { h(); } catch (Exception ex) { Debug.LogException(ex); }
+            }
         }
 
         static void RunStarts()
@@ -109,7 +118,9 @@ namespace UnityEngine
             AssetLoader.Clear();
             Resources.Clear();
             PlayerPrefs.Clear();
+            AssetBundle.s_Open.Clear();
             Application.quitRequested = false;
+            Application.targetFrameRate = -1;
             OnReset?.Invoke();
         }
     }

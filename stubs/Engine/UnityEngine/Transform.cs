@@ -33,7 +33,11 @@ namespace UnityEngine
             Quaternion rot = rotation;
             if (m_Parent != null) m_Parent.m_Children.Remove(this); else GameObject.s_Roots.Remove(go);
             m_Parent = p;
-            if (p != null) { p.m_Children.Add(this); go.m_IsAsset = p.m_GameObject.m_IsAsset; }
+            if (p != null)
+            {
+                p.m_Children.Add(this);
+                foreach (var g in Subtree()) g.m_IsAsset = p.m_GameObject.m_IsAsset;
+            }
             else if (!go.m_IsAsset) GameObject.s_Roots.Add(go);
             if (worldPositionStays)
             {
