@@ -31,7 +31,7 @@ namespace UniRx
     public class ReactiveProperty<T> : IObservable<T>
     {
         [SerializeField]
-        protected T value;
+        T value;
 
         [NonSerialized]
         RxSubjects.Subject<T> m_Changed;

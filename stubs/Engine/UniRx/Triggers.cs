@@ -7,7 +7,7 @@ namespace UniRx.Triggers
 {
     public abstract class ObservableTriggerBase : MonoBehaviour
     {
-        protected void OnDestroy() { RaiseOnCompletedOnDestroy(); }
+        void OnDestroy() { RaiseOnCompletedOnDestroy(); }
 
         protected abstract void RaiseOnCompletedOnDestroy();
 
@@ -28,7 +28,7 @@ namespace UniRx.Triggers
         Subject<Unit> m_OnDestroy;
         CompositeDisposable m_DisposablesOnDestroy;
 
-        protected void OnDestroy()
+        void OnDestroy()
         {
             if (m_CalledDestroy) return;
             m_CalledDestroy = true;
