@@ -42,7 +42,16 @@ namespace DG.Tweening
         {
             foreach (var t in s_Tweens.ToArray())
             {
-                if (t.active) t.Update(t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                if (!t.active) continue;
+                try
+                {
+                    t.Update(t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                }
+                catch (Exception e)
+                {
+                    t.active = false;
+                    Debug.LogError(e);
+                }
             }
             s_Tweens.RemoveAll(t => !t.active);
         }
