@@ -166,18 +166,31 @@ namespace UnityEngine
                 if (p.Count >= 3 && Mathf.Abs(SignedArea(p)) > eps * eps) polys.Add(ToCcw(p.ToArray()));
             }
 
+            var lo = new Vector2[polys.Count];
+            var hi = new Vector2[polys.Count];
+            for (int i = 0; i < polys.Count; i++)
+            {
+                lo[i] = new Vector2(float.MaxValue, float.MaxValue);
+                hi[i] = -lo[i];
+                GetExtents(Piece2D.Polygon(polys[i]), ref lo[i], ref hi[i]);
+                lo[i] -= new Vector2(eps, eps);
+                hi[i] += new Vector2(eps, eps);
+            }
             var segs = new List<(Vector2 a, Vector2 b)>();
+            var near = new List<int>();
             for (int i = 0; i < polys.Count; i++)
             {
                 var P = polys[i];
+                near.Clear();
+                for (int j = 0; j < polys.Count; j++)
+                    if (j != i && lo[j].x <= hi[i].x && lo[i].x <= hi[j].x && lo[j].y <= hi[i].y && lo[i].y <= hi[j].y) near.Add(j);
                 for (int e = 0; e < P.Length; e++)
                 {
                     Vector2 a = P[e], b = P[(e + 1) % P.Length], ab = b - a;
                     float len = ab.magnitude;
                     var ts = new List<float> { 0, 1 };
-                    for (int j = 0; j < polys.Count; j++)
+                    foreach (int j in near)
                     {
-                        if (j == i) continue;
                         var Q = polys[j];
                         for (int f = 0; f < Q.Length; f++)
                         {
@@ -191,7 +204,7 @@ namespace UnityEngine
                     {
                         if ((ts[k + 1] - ts[k]) * len < eps) continue;
                         Vector2 p = a + ab * ts[k], q = a + ab * ts[k + 1];
-                        if (KeepPiece(polys, i, p, q, eps)) segs.Add((p, q));
+                        if (KeepPiece(polys, near, i, p, q, eps)) segs.Add((p, q));
                     }
                 }
             }
@@ -232,12 +245,11 @@ namespace UnityEngine
             return v;
         }
 
-        static bool KeepPiece(List<Vector2[]> polys, int i, Vector2 p, Vector2 q, float eps)
+        static bool KeepPiece(List<Vector2[]> polys, List<int> near, int i, Vector2 p, Vector2 q, float eps)
         {
             Vector2 m = (p + q) * 0.5f, dir = q - p;
-            for (int j = 0; j < polys.Count; j++)
+            foreach (int j in near)
             {
-                if (j == i) continue;
                 var Q = polys[j];
                 bool onEdge = false;
                 for (int f = 0; f < Q.Length; f++)

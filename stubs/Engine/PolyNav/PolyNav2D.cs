@@ -13,10 +13,13 @@ public class PolyNav2D : MonoBehaviour
     // How far inside the area an edge point is put.
     const float k_EdgeGap = 0.01f;
 
-    Vector2[] m_Master;
-    List<Vector2[]> m_Obstacles = new List<Vector2[]>();
+    // World outlines, counter-clockwise: the map box first when there is one, then the obstacles.
+    List<Vector2[]> m_Polys = new List<Vector2[]>();
+    List<Vector2> m_Min = new List<Vector2>(), m_Max = new List<Vector2>();
+    bool m_HasMaster;
     List<Vector2> m_Nodes = new List<Vector2>();
-    bool[,] m_Visible;
+    // Node-to-node sight, worked out when first needed: 0 unknown, 1 clear, 2 blocked.
+    byte[,] m_Visible = new byte[0, 0];
     bool m_Dirty = true;
 
     static PolyNav2D() { PlayerLoop.OnReset += () => current = null; }
@@ -45,37 +48,49 @@ public class PolyNav2D : MonoBehaviour
         return Closer(from, to);
     }
 
-    // Straight when the way is clear, else the shortest way through the obstacles' inflated corners;
-    // both ends are first moved onto the area. The path starts at `start`; it is empty when `end`
-    // cannot be reached. The value is given at once, on subscription.
+    // Straight when the way is clear, else the shortest way through the obstacles' inflated corners.
+    // Both ends are first moved onto the area (the end as GetCloserEdgePoint(start, end) does). The
+    // path starts at `start`; it is empty when `end` cannot be reached. The value is given at once,
+    // on subscription.
     public IObservable<Vector2[]> FindPath(Vector2 start, Vector2 end)
     {
         Refresh();
         if (!IsValid(start)) start = Closer(start, start);
-        if (!IsValid(end)) end = Closer(end, end);
+        if (!IsValid(end)) end = Closer(start, end);
         return System.Reactive.Linq.Observable.Return(Path(start, end));
     }
 
+    // The map follows its box and obstacles as they are now; it is made again only when one has changed.
     void Refresh()
     {
+        var polys = new List<Vector2[]>();
         var box = GetComponent<BoxCollider2D>();
-        var master = box != null ? Geometry2D.ToCcw(box.ToWorld(box.LocalCorners())) : null;
-        var obstacles = new List<Vector2[]>();
+        if (box != null) polys.Add(Geometry2D.ToCcw(box.ToWorld(box.LocalCorners())));
         foreach (var o in PolyNavObstacle.s_Enabled)
         {
             var p = o.WorldPoints();
-            if (p != null) obstacles.Add(Geometry2D.ToCcw(p));
+            if (p != null) polys.Add(Geometry2D.ToCcw(p));
         }
-        bool same = !m_Dirty && Same(master, m_Master) && obstacles.Count == m_Obstacles.Count;
-        for (int i = 0; same && i < obstacles.Count; i++) same = Same(obstacles[i], m_Obstacles[i]);
+        bool same = !m_Dirty && m_HasMaster == (box != null) && polys.Count == m_Polys.Count;
+        for (int i = 0; same && i < polys.Count; i++) same = Same(polys[i], m_Polys[i]);
         if (same) return;
         m_Dirty = false;
-        m_Master = master;
-        m_Obstacles = obstacles;
-        m_Visible = null;
+        m_HasMaster = box != null;
+        m_Polys = polys;
+        m_Min.Clear();
+        m_Max.Clear();
+        foreach (var p in polys)
+        {
+            Vector2 lo = new Vector2(float.MaxValue, float.MaxValue), hi = -lo;
+            Geometry2D.GetExtents(Piece2D.Polygon(p), ref lo, ref hi);
+            m_Min.Add(lo);
+            m_Max.Add(hi);
+        }
         m_Nodes.Clear();
         float r = Mathf.Max(inflateRadius, k_EdgeGap);
-        foreach (var p in obstacles)
+        for (int k = m_HasMaster ? 1 : 0; k < polys.Count; k++)
+        {
+            var p = polys[k];
             for (int i = 0; i < p.Length; i++)
             {
                 Vector2 a = p[(i + p.Length - 1) % p.Length], b = p[i], c = p[(i + 1) % p.Length];
@@ -83,11 +98,12 @@ public class PolyNav2D : MonoBehaviour
                 var node = b + Corner(a, b, c, false) * r;
                 if (IsValid(node)) m_Nodes.Add(node);
             }
+        }
+        m_Visible = new byte[m_Nodes.Count, m_Nodes.Count];
     }
 
     static bool Same(Vector2[] a, Vector2[] b)
     {
-        if (a == null || b == null) return a == b;
         if (a.Length != b.Length) return false;
         for (int i = 0; i < a.Length; i++)
             if (a[i].x != b[i].x || a[i].y != b[i].y) return false;
@@ -108,34 +124,43 @@ public class PolyNav2D : MonoBehaviour
         return m / Mathf.Max(0.5f, Geometry2D.Dot(m, n1));
     }
 
-    bool IsValid(Vector2 p)
+    bool InBox(int i, Vector2 lo, Vector2 hi)
     {
-        if (m_Master != null && !Geometry2D.Inside(m_Master, p)) return false;
-        foreach (var o in m_Obstacles) if (Geometry2D.Inside(o, p)) return false;
-        return true;
+        return m_Min[i].x <= hi.x && lo.x <= m_Max[i].x && m_Min[i].y <= hi.y && lo.y <= m_Max[i].y;
     }
 
-    IEnumerable<Vector2[]> Polygons()
+    bool IsValid(Vector2 p)
     {
-        if (m_Master != null) yield return m_Master;
-        foreach (var o in m_Obstacles) yield return o;
+        for (int i = 0; i < m_Polys.Count; i++)
+        {
+            bool inside = InBox(i, p, p) && Geometry2D.Inside(m_Polys[i], p);
+            if (inside == (i == 0 && m_HasMaster)) continue;
+            return false;
+        }
+        return true;
     }
 
     bool LineOfSight(Vector2 a, Vector2 b)
     {
         if ((a - b).sqrMagnitude < 1e-12f) return true;
-        foreach (var p in Polygons())
+        Vector2 lo = Vector2.Min(a, b), hi = Vector2.Max(a, b);
+        for (int k = 0; k < m_Polys.Count; k++)
+        {
+            if (!InBox(k, lo, hi)) continue;
+            var p = m_Polys[k];
             for (int i = 0; i < p.Length; i++)
                 if (Geometry2D.SegmentsCross(a, b, p[i], p[(i + 1) % p.Length])) return false;
+        }
         return IsValid((a + b) / 2);
     }
 
     Vector2 Closer(Vector2 from, Vector2 to)
     {
         var candidates = new List<Vector2>();
-        foreach (var p in Polygons())
+        for (int k = 0; k < m_Polys.Count; k++)
         {
-            bool inward = p == m_Master;
+            var p = m_Polys[k];
+            bool inward = k == 0 && m_HasMaster;
             for (int i = 0; i < p.Length; i++)
             {
                 Vector2 a = p[(i + p.Length - 1) % p.Length], b = p[i], c = p[(i + 1) % p.Length];
@@ -143,35 +168,31 @@ public class PolyNav2D : MonoBehaviour
                 candidates.Add(b + Corner(a, b, c, inward) * k_EdgeGap);
             }
         }
+        candidates.Sort((x, y) => (x - to).sqrMagnitude.CompareTo((y - to).sqrMagnitude));
         bool sight = from != to && IsValid(from);
-        Vector2 best = to, bestSeen = to;
-        float dist = float.MaxValue, distSeen = float.MaxValue;
+        Vector2? nearest = null;
         foreach (var c in candidates)
         {
             if (!IsValid(c)) continue;
-            float d = (c - to).sqrMagnitude;
-            if (d < dist) { dist = d; best = c; }
-            if (sight && d < distSeen && LineOfSight(from, c)) { distSeen = d; bestSeen = c; }
+            if (!sight) return c;
+            if (nearest == null) nearest = c;
+            if (LineOfSight(from, c)) return c;
         }
-        return distSeen < float.MaxValue ? bestSeen : best;
+        return nearest ?? to;
+    }
+
+    bool NodesSee(int i, int j)
+    {
+        if (m_Visible[i, j] == 0) m_Visible[i, j] = m_Visible[j, i] = LineOfSight(m_Nodes[i], m_Nodes[j]) ? (byte)1 : (byte)2;
+        return m_Visible[i, j] == 1;
     }
 
     // A* over the visibility graph of the corner nodes plus both ends.
     Vector2[] Path(Vector2 start, Vector2 end)
     {
         if (LineOfSight(start, end)) return new[] { start, end };
-        int n = m_Nodes.Count;
-        if (m_Visible == null)
-        {
-            m_Visible = new bool[n, n];
-            for (int i = 0; i < n; i++)
-                for (int j = i + 1; j < n; j++)
-                    m_Visible[i, j] = m_Visible[j, i] = LineOfSight(m_Nodes[i], m_Nodes[j]);
-        }
+        int n = m_Nodes.Count, s = n, e = n + 1;
         var points = new List<Vector2>(m_Nodes) { start, end };
-        int s = n, e = n + 1;
-        var toEnd = new bool[n];
-        for (int i = 0; i < n; i++) toEnd[i] = LineOfSight(m_Nodes[i], end);
         var g = new float[n + 2];
         var prev = new int[n + 2];
         var closed = new bool[n + 2];
@@ -193,10 +214,10 @@ public class PolyNav2D : MonoBehaviour
             for (int j = 0; j < g.Length; j++)
             {
                 if (closed[j] || j == s) continue;
-                bool seen = cur == s ? (j == e || LineOfSight(start, m_Nodes[j])) : j == e ? toEnd[cur] : m_Visible[cur, j];
-                if (!seen) continue;
                 float d = g[cur] + (points[cur] - points[j]).magnitude;
-                if (d < g[j]) { g[j] = d; prev[j] = cur; }
+                if (d >= g[j]) continue;
+                bool seen = cur == s ? j != e && LineOfSight(start, m_Nodes[j]) : j == e ? LineOfSight(m_Nodes[cur], end) : NodesSee(cur, j);
+                if (seen) { g[j] = d; prev[j] = cur; }
             }
         }
         var path = new List<Vector2>();
