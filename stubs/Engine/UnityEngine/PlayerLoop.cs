@@ -37,17 +37,26 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Send("FixedUpdate");
-                FixedStep?.Invoke();
+                Raise(FixedStep);
             }
             Send("Update");
-            Update?.Invoke();
+            Raise(Update);
             RunCoroutines(false);
             Send("LateUpdate");
-            LateUpdate?.Invoke();
+            Raise(LateUpdate);
             RunCoroutines(true);
-            EndOfFrame?.Invoke();
+            Raise(EndOfFrame);
             DestroyPending();
             Input.EndFrame();
+        }
+
+        static void Raise(Action e)
+        {
+            if (e == null) return;
+            foreach (Action h in e.GetInvocationList())
+            {
+                try { h(); } catch (Exception ex) { Debug.LogException(ex); }
+            }
         }
 
         static void RunStarts()
@@ -85,6 +94,16 @@ namespace UnityEngine
             foreach (var d in due) if (d.obj) d.obj.DestroyNow();
         }
 
+        // Stand-in member: the root GameObjects of the scene, in order.
+        public static GameObject[] Roots() { return GameObject.s_Roots.ToArray(); }
+
+        // Stand-in member: what the player does on quitting: OnApplicationQuit to every live component, then PlayerPrefs.Save().
+        public static void ApplicationQuit()
+        {
+            foreach (var c in s_Live.ToArray()) if (!c.m_Destroyed) Messages.Call(c, "OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+
         public static void Reset()
         {
             foreach (var go in GameObject.s_Roots.ToArray()) go.DestroyNow();
@@ -99,7 +118,9 @@ namespace UnityEngine
             AssetLoader.Clear();
             Resources.Clear();
             PlayerPrefs.Clear();
+            AssetBundle.s_Open.Clear();
             Application.quitRequested = false;
+            Application.targetFrameRate = -1;
             OnReset?.Invoke();
         }
     }
