@@ -28,8 +28,6 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         public static bool AxisExists(string name) { return s_Axes.ContainsKey(name); }
 
-        public static bool ButtonExists(string name) { return s_Buttons.ContainsKey(name); }
-
         public static void RegisterVirtualAxis(VirtualAxis axis)
         {
             if (s_Axes.ContainsKey(axis.name))
@@ -38,27 +36,10 @@ namespace UnityStandardAssets.CrossPlatformInput
                 s_Axes.Add(axis.name, axis);
         }
 
-        public static void RegisterVirtualButton(VirtualButton button)
-        {
-            if (s_Buttons.ContainsKey(button.name))
-                Debug.LogError("There is already a virtual button named " + button.name + " registered.");
-            else
-                s_Buttons.Add(button.name, button);
-        }
-
         public static void UnRegisterVirtualAxis(string name)
         {
             if (name == null) throw new ArgumentNullException("name");
             s_Axes.Remove(name);
-        }
-
-        public static void UnRegisterVirtualButton(string name) { s_Buttons.Remove(name); }
-
-        public static VirtualAxis VirtualAxisReference(string name)
-        {
-            VirtualAxis axis;
-            s_Axes.TryGetValue(name, out axis);
-            return axis;
         }
 
         static VirtualAxis Axis(string name)
@@ -69,14 +50,12 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         static VirtualButton Button(string name)
         {
-            if (!s_Buttons.ContainsKey(name)) RegisterVirtualButton(new VirtualButton(name));
+            if (!s_Buttons.ContainsKey(name)) s_Buttons.Add(name, new VirtualButton());
             return s_Buttons[name];
         }
 
         public static float GetAxis(string name) { return Axis(name).GetValue; }
-        public static float GetAxisRaw(string name) { return Axis(name).GetValueRaw; }
         public static void SetAxis(string name, float value) { Axis(name).Update(value); }
-        public static void SetAxisZero(string name) { Axis(name).Update(0); }
         public static bool GetButton(string name) { return Button(name).GetButton; }
         public static bool GetButtonDown(string name) { return Button(name).GetButtonDown; }
         public static bool GetButtonUp(string name) { return Button(name).GetButtonUp; }
@@ -88,38 +67,19 @@ namespace UnityStandardAssets.CrossPlatformInput
             float m_Value;
 
             public string name { get; private set; }
-            public bool matchWithInputManager { get; private set; }
 
-            public VirtualAxis(string name) : this(name, true) { }
-
-            public VirtualAxis(string name, bool matchToInputSettings)
-            {
-                this.name = name;
-                matchWithInputManager = matchToInputSettings;
-            }
+            public VirtualAxis(string name) { this.name = name; }
 
             public void Remove() { UnRegisterVirtualAxis(name); }
             public void Update(float value) { m_Value = value; }
             public float GetValue { get { return m_Value; } }
-            public float GetValueRaw { get { return m_Value; } }
         }
 
-        public class VirtualButton
+        class VirtualButton
         {
             int m_LastPressedFrame = -5;
             int m_ReleasedFrame = -5;
             bool m_Pressed;
-
-            public string name { get; private set; }
-            public bool matchWithInputManager { get; private set; }
-
-            public VirtualButton(string name) : this(name, true) { }
-
-            public VirtualButton(string name, bool matchToInputSettings)
-            {
-                this.name = name;
-                matchWithInputManager = matchToInputSettings;
-            }
 
             public void Pressed()
             {
@@ -134,7 +94,6 @@ namespace UnityStandardAssets.CrossPlatformInput
                 m_ReleasedFrame = s_Frame;
             }
 
-            public void Remove() { UnRegisterVirtualButton(name); }
             public bool GetButton { get { return m_Pressed; } }
             public bool GetButtonDown { get { return m_LastPressedFrame == s_Frame; } }
             public bool GetButtonUp { get { return m_ReleasedFrame == s_Frame; } }

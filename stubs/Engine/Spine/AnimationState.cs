@@ -16,8 +16,6 @@ namespace Spine
             Time = time;
             Data = data;
         }
-
-        public override string ToString() { return Data.Name; }
     }
 
     public interface Timeline
@@ -32,8 +30,6 @@ namespace Spine
         readonly float[] curves;
 
         protected CurveTimeline(int frameCount) { curves = new float[(frameCount - 1) * 5]; }
-
-        public int FrameCount { get { return curves.Length / 5 + 1; } }
 
         public void SetStepped(int frameIndex) { curves[frameIndex * 5] = STEPPED; }
 
@@ -128,8 +124,6 @@ namespace Spine
             AttachmentNames = new string[frameCount];
         }
 
-        public int FrameCount { get { return Frames.Length; } }
-
         public void SetFrame(int frameIndex, float time, string attachmentName)
         {
             Frames[frameIndex] = time;
@@ -162,8 +156,6 @@ namespace Spine
             Frames = new float[frameCount];
             Events = new Event[frameCount];
         }
-
-        public int FrameCount { get { return Frames.Length; } }
 
         public void SetFrame(int frameIndex, Event e)
         {
@@ -220,8 +212,6 @@ namespace Spine
                 current = (int)((uint)(low + high) >> 1);
             }
         }
-
-        public override string ToString() { return Name; }
     }
 
     public class AnimationStateData
@@ -237,9 +227,7 @@ namespace Spine
         public Animation Animation;
         public TrackEntry Next;
         public bool Loop;
-        public float Delay, Time, LastTime = -1, EndTime, TimeScale = 1, Mix = 1;
-
-        public override string ToString() { return Animation == null ? "<none>" : Animation.Name; }
+        public float Delay, Time, LastTime = -1, EndTime, TimeScale = 1;
     }
 
     public class AnimationState

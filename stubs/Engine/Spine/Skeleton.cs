@@ -35,7 +35,7 @@ namespace Spine
         public int Index;
         public string Name;
         public BoneData Parent;
-        public float Length, X, Y, Rotation, ScaleX = 1, ScaleY = 1;
+        public float X, Y, Rotation, ScaleX = 1, ScaleY = 1;
 
         public BoneData(int index, string name, BoneData parent)
         {
@@ -75,14 +75,10 @@ namespace Spine
         public string Name { get; private set; }
 
         protected Attachment(string name) { Name = name; }
-
-        public override string ToString() { return Name; }
     }
 
     public class RegionAttachment : Attachment
     {
-        public string Path;
-
         public RegionAttachment(string name) : base(name) { }
     }
 
@@ -112,18 +108,6 @@ namespace Spine
             return a;
         }
 
-        public void FindNamesForSlot(int slotIndex, List<string> names)
-        {
-            foreach (var key in Attachments.Keys)
-                if (key.Item1 == slotIndex) names.Add(key.Item2);
-        }
-
-        public void FindAttachmentsForSlot(int slotIndex, List<Attachment> attachments)
-        {
-            foreach (var pair in Attachments)
-                if (pair.Key.Item1 == slotIndex) attachments.Add(pair.Value);
-        }
-
         internal void AttachAll(Skeleton skeleton, Skin oldSkin)
         {
             foreach (var pair in oldSkin.Attachments)
@@ -134,8 +118,6 @@ namespace Spine
                 if (attachment != null) slot.Attachment = attachment;
             }
         }
-
-        public override string ToString() { return Name; }
     }
 
     /// <summary>
@@ -144,7 +126,7 @@ namespace Spine
     /// </summary>
     public class SkeletonData
     {
-        public string Name, Version, Hash;
+        public string Name;
         public float Width, Height;
         public readonly bool IsPlaceholder;
         public ExposedList<BoneData> Bones = new ExposedList<BoneData>();
@@ -236,8 +218,6 @@ namespace Spine
         }
 
         public float WorldRotationX { get { return (float)(Math.Atan2(C, A) * 180 / Math.PI); } }
-        public float WorldScaleX { get { return (float)Math.Sqrt(A * A + C * C); } }
-        public float WorldScaleY { get { return (float)Math.Sqrt(B * B + D * D); } }
 
         public void SetToSetupPose()
         {
@@ -271,17 +251,13 @@ namespace Spine
             C = p.C * la + p.D * lc;
             D = p.C * lb + p.D * ld;
         }
-
-        public override string ToString() { return Data.Name; }
     }
 
     public class Slot
     {
         public readonly SlotData Data;
         public readonly Bone Bone;
-        public float R = 1, G = 1, B = 1, A = 1;
-        Attachment attachment;
-        float attachmentTime;
+        public Attachment Attachment;
 
         public Slot(SlotData data, Bone bone)
         {
@@ -289,32 +265,10 @@ namespace Spine
             Bone = bone;
         }
 
-        public Skeleton Skeleton { get { return Bone.Skeleton; } }
-
-        public Attachment Attachment
-        {
-            get { return attachment; }
-            set
-            {
-                if (attachment == value) return;
-                attachment = value;
-                attachmentTime = Bone.Skeleton.Time;
-            }
-        }
-
-        public float AttachmentTime
-        {
-            get { return Bone.Skeleton.Time - attachmentTime; }
-            set { attachmentTime = Bone.Skeleton.Time - value; }
-        }
-
         public void SetToSetupPose()
         {
-            R = G = B = A = 1;
             Attachment = Data.AttachmentName == null ? null : Bone.Skeleton.GetAttachment(Data.Index, Data.AttachmentName);
         }
-
-        public override string ToString() { return Data.Name; }
     }
 
     public class Skeleton
@@ -322,7 +276,6 @@ namespace Spine
         public readonly SkeletonData Data;
         public readonly ExposedList<Bone> Bones = new ExposedList<Bone>();
         public readonly ExposedList<Slot> Slots = new ExposedList<Slot>();
-        public ExposedList<Slot> DrawOrder { get { return Slots; } }
         public Skin Skin;
         public float R = 1, G = 1, B = 1, A = 1;
         public float Time, X, Y;
@@ -367,17 +320,7 @@ namespace Spine
 
         public void SetToSetupPose()
         {
-            SetBonesToSetupPose();
-            SetSlotsToSetupPose();
-        }
-
-        public void SetBonesToSetupPose()
-        {
             for (int i = 0; i < Bones.Count; i++) Bones.Items[i].SetToSetupPose();
-        }
-
-        public void SetSlotsToSetupPose()
-        {
             for (int i = 0; i < Slots.Count; i++) Slots.Items[i].SetToSetupPose();
         }
 

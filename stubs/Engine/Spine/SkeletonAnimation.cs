@@ -7,23 +7,12 @@ namespace Spine.Unity
 {
     public delegate void UpdateBonesDelegate(ISkeletonAnimation animatedSkeletonComponent);
 
-    public interface ISkeletonComponent
-    {
-        SkeletonDataAsset SkeletonDataAsset { get; }
-        Skeleton Skeleton { get; }
-    }
-
     public interface ISkeletonAnimation
     {
         event UpdateBonesDelegate UpdateLocal;
         event UpdateBonesDelegate UpdateWorld;
         event UpdateBonesDelegate UpdateComplete;
         Skeleton Skeleton { get; }
-    }
-
-    public interface IAnimationStateComponent
-    {
-        Spine.AnimationState AnimationState { get; }
     }
 
     /// <summary>
@@ -70,15 +59,13 @@ namespace Spine.Unity
     }
 
     [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
-    public class SkeletonRenderer : MonoBehaviour, ISkeletonComponent
+    public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName;
         [NonSerialized] public bool valid;
         [NonSerialized] public Skeleton skeleton;
         [NonSerialized] internal AnimationStateData stateData;
-
-        public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
 
         public Skeleton Skeleton
         {
@@ -101,7 +88,7 @@ namespace Spine.Unity
         }
     }
 
-    public class SkeletonAnimation : SkeletonRenderer, ISkeletonAnimation, IAnimationStateComponent
+    public class SkeletonAnimation : SkeletonRenderer, ISkeletonAnimation
     {
         [NonSerialized] public Spine.AnimationState state;
         public event UpdateBonesDelegate UpdateLocal, UpdateWorld, UpdateComplete;
@@ -185,54 +172,42 @@ namespace Spine.Unity
     {
         public string dataField = "";
         public string startsWith = "";
+
+        protected SpineAttributeBase(string startsWith, string dataField)
+        {
+            this.startsWith = startsWith;
+            this.dataField = dataField;
+        }
     }
 
     public class SpineSlot : SpineAttributeBase
     {
         public bool containsBoundingBoxes;
 
-        public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBoxes = false)
+        public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBoxes = false) : base(startsWith, dataField)
         {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
             this.containsBoundingBoxes = containsBoundingBoxes;
         }
     }
 
     public class SpineSkin : SpineAttributeBase
     {
-        public SpineSkin(string startsWith = "", string dataField = "")
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-        }
+        public SpineSkin(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
     }
 
     public class SpineAnimation : SpineAttributeBase
     {
-        public SpineAnimation(string startsWith = "", string dataField = "")
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-        }
+        public SpineAnimation(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
     }
 
     public class SpineBone : SpineAttributeBase
     {
-        public SpineBone(string startsWith = "", string dataField = "")
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-        }
+        public SpineBone(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
     }
 
     public class SpineEvent : SpineAttributeBase
     {
-        public SpineEvent(string startsWith = "", string dataField = "")
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-        }
+        public SpineEvent(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
     }
 }
 

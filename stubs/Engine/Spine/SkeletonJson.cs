@@ -16,8 +16,6 @@ namespace Spine
             var skeletonMap = root["skeleton"] as JObject;
             if (skeletonMap != null)
             {
-                data.Hash = (string)skeletonMap["hash"];
-                data.Version = (string)skeletonMap["spine"];
                 data.Width = Float(skeletonMap, "width", 0);
                 data.Height = Float(skeletonMap, "height", 0);
             }
@@ -32,7 +30,6 @@ namespace Spine
                     if (parent == null) throw new Exception("Parent bone not found: " + parentName);
                 }
                 var bone = new BoneData(data.Bones.Count, (string)boneMap["name"], parent);
-                bone.Length = Float(boneMap, "length", 0) * Scale;
                 bone.X = Float(boneMap, "x", 0) * Scale;
                 bone.Y = Float(boneMap, "y", 0) * Scale;
                 bone.Rotation = Float(boneMap, "rotation", 0);
@@ -90,7 +87,7 @@ namespace Spine
                 for (int i = 0; i < vertices.Count; i++) box.Vertices[i] = (float)vertices[i] * Scale;
                 return box;
             }
-            return new RegionAttachment(name) { Path = (string)map["path"] ?? name };
+            return new RegionAttachment(name);
         }
 
         Animation ReadAnimation(string name, JObject map, SkeletonData data)
