@@ -84,6 +84,10 @@ namespace Spine.Unity
             stateData = SkeletonDataAsset.StateDataOf(skeletonDataAsset);
             skeleton = new Skeleton(stateData.SkeletonData);
             if (!string.IsNullOrEmpty(initialSkinName) && initialSkinName != "default") skeleton.SetSkin(initialSkinName);
+            // Spine gives the renderer its atlas material; here a blank one stands in for it.
+            var meshRenderer = GetComponent<MeshRenderer>();
+            if (meshRenderer != null && meshRenderer.sharedMaterial == null)
+                meshRenderer.sharedMaterial = new Material(Shader.Find("Spine/Skeleton")) { name = stateData.SkeletonData.Name + "_Material" };
             valid = true;
         }
     }
