@@ -18,9 +18,6 @@ namespace UnityEngine
     public struct jvalue
     {
         [FieldOffset(0)] public bool z;
-        [FieldOffset(0)] public sbyte b;
-        [FieldOffset(0)] public char c;
-        [FieldOffset(0)] public short s;
         [FieldOffset(0)] public int i;
         [FieldOffset(0)] public long j;
         [FieldOffset(0)] public float f;

@@ -225,9 +225,8 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation;
-        public TrackEntry Next;
         public bool Loop;
-        public float Delay, Time, LastTime = -1, EndTime, TimeScale = 1;
+        public float Time, LastTime = -1, EndTime, TimeScale = 1;
     }
 
     public class AnimationState
@@ -266,15 +265,7 @@ namespace Spine
                     int count = endTime > 0 ? (int)(time / endTime) : 1;
                     if (Complete != null) Complete(this, i, count);
                 }
-                if (tracks.Items[i] != current) continue;
-                TrackEntry next = current.Next;
-                if (next != null)
-                {
-                    next.Time = current.LastTime - next.Delay;
-                    if (next.Time >= 0) SetCurrent(i, next);
-                }
-                else if (!current.Loop && current.LastTime >= current.EndTime)
-                    ClearTrack(i);
+                if (tracks.Items[i] == current && !current.Loop && current.LastTime >= current.EndTime) ClearTrack(i);
             }
         }
 
@@ -294,12 +285,6 @@ namespace Spine
             }
         }
 
-        public void ClearTracks()
-        {
-            for (int i = 0; i < tracks.Count; i++) ClearTrack(i);
-            tracks.Clear();
-        }
-
         public void ClearTrack(int trackIndex)
         {
             if (trackIndex >= tracks.Count || tracks.Items[trackIndex] == null) return;
@@ -307,56 +292,16 @@ namespace Spine
             if (End != null) End(this, trackIndex);
         }
 
-        TrackEntry ExpandToIndex(int index)
-        {
-            while (tracks.Count <= index) tracks.Add(null);
-            return tracks.Items[index];
-        }
-
-        void SetCurrent(int index, TrackEntry entry)
-        {
-            TrackEntry current = ExpandToIndex(index);
-            tracks.Items[index] = entry;
-            if (current != null && End != null) End(this, index);
-            if (Start != null) Start(this, index);
-        }
-
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             Animation animation = Data.SkeletonData.FindAnimation(animationName);
             if (animation == null) throw new ArgumentException("Animation not found: " + animationName, "animationName");
-            return SetAnimation(trackIndex, animation, loop);
-        }
-
-        public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
-        {
-            if (animation == null) throw new ArgumentNullException("animation");
             var entry = new TrackEntry { Animation = animation, Loop = loop, EndTime = animation.Duration };
-            SetCurrent(trackIndex, entry);
-            return entry;
-        }
-
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
-        {
-            Animation animation = Data.SkeletonData.FindAnimation(animationName);
-            if (animation == null) throw new ArgumentException("Animation not found: " + animationName, "animationName");
-            return AddAnimation(trackIndex, animation, loop, delay);
-        }
-
-        public TrackEntry AddAnimation(int trackIndex, Animation animation, bool loop, float delay)
-        {
-            if (animation == null) throw new ArgumentNullException("animation");
-            var entry = new TrackEntry { Animation = animation, Loop = loop, EndTime = animation.Duration };
-            TrackEntry last = ExpandToIndex(trackIndex);
-            if (last != null)
-            {
-                while (last.Next != null) last = last.Next;
-                last.Next = entry;
-            }
-            else
-                tracks.Items[trackIndex] = entry;
-            if (delay <= 0) delay = last != null ? delay + last.EndTime : 0;
-            entry.Delay = delay;
+            while (tracks.Count <= trackIndex) tracks.Add(null);
+            TrackEntry current = tracks.Items[trackIndex];
+            tracks.Items[trackIndex] = entry;
+            if (current != null && End != null) End(this, trackIndex);
+            if (Start != null) Start(this, trackIndex);
             return entry;
         }
 

@@ -157,12 +157,6 @@ namespace Spine
             return Bones.Count - 1;
         }
 
-        public SlotData FindSlot(string name)
-        {
-            int i = FindSlotIndex(name);
-            return i < 0 ? null : Slots.Items[i];
-        }
-
         public int FindSlotIndex(string name)
         {
             for (int i = 0; i < Slots.Count; i++)
@@ -205,7 +199,6 @@ namespace Spine
         public readonly BoneData Data;
         public readonly Skeleton Skeleton;
         public readonly Bone Parent;
-        public readonly ExposedList<Bone> Children = new ExposedList<Bone>();
         public float X, Y, Rotation, ScaleX, ScaleY;
         public float A, B, C, D, WorldX, WorldY;
 
@@ -300,7 +293,6 @@ namespace Spine
                 var bd = Data.Bones.Items[i];
                 var parent = bd.Parent == null ? null : Bones.Items[bd.Parent.Index];
                 var bone = new Bone(bd, this, parent);
-                if (parent != null) parent.Children.Add(bone);
                 Bones.Add(bone);
                 bone.UpdateWorldTransform();
             }
@@ -338,12 +330,6 @@ namespace Spine
             return i;
         }
 
-        public Slot FindSlot(string slotName)
-        {
-            int i = FindSlotIndex(slotName);
-            return i < 0 ? null : Slots.Items[i];
-        }
-
         public int FindSlotIndex(string slotName)
         {
             if (slotName == null) throw new ArgumentNullException("slotName");
@@ -379,11 +365,6 @@ namespace Spine
             Skin = newSkin;
         }
 
-        public Attachment GetAttachment(string slotName, string attachmentName)
-        {
-            return GetAttachment(Data.FindSlotIndex(slotName), attachmentName);
-        }
-
         public Attachment GetAttachment(int slotIndex, string attachmentName)
         {
             if (attachmentName == null) throw new ArgumentNullException("attachmentName");
@@ -393,19 +374,6 @@ namespace Spine
                 if (attachment != null) return attachment;
             }
             return Data.DefaultSkin == null ? null : Data.DefaultSkin.GetAttachment(slotIndex, attachmentName);
-        }
-
-        public void SetAttachment(string slotName, string attachmentName)
-        {
-            var slot = FindSlot(slotName);
-            if (slot == null) throw new Exception("Slot not found: " + slotName);
-            Attachment attachment = null;
-            if (attachmentName != null)
-            {
-                attachment = GetAttachment(slot.Data.Index, attachmentName);
-                if (attachment == null) throw new Exception("Attachment not found: " + attachmentName + ", for slot: " + slotName);
-            }
-            slot.Attachment = attachment;
         }
     }
 }
