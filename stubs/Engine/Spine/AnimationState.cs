@@ -217,7 +217,6 @@ namespace Spine
     public class AnimationStateData
     {
         public SkeletonData SkeletonData { get; private set; }
-        public float DefaultMix;
 
         public AnimationStateData(SkeletonData skeletonData) { SkeletonData = skeletonData; }
     }

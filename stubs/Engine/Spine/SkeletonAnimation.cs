@@ -1,4 +1,4 @@
-// Plain stand-in of spine-unity's skeleton components (Spine): SkeletonDataAsset, SkeletonRenderer/SkeletonAnimation advancing their AnimationState each Update, SkeletonUtility, the inspector attributes and the modules the game names; nothing is drawn.
+// Plain stand-in of spine-unity's skeleton components (Spine): SkeletonDataAsset, SkeletonRenderer/SkeletonAnimation advancing their AnimationState each Update, the inspector attributes and the modules the game names; nothing is drawn.
 using System;
 using System.IO;
 using UnityEngine;
@@ -24,15 +24,8 @@ namespace Spine.Unity
     {
         public string skeletonJSON;
         public float scale = 0.01f;
-        public float defaultMix;
         SkeletonData skeletonData;
         AnimationStateData stateData;
-
-        public void Clear()
-        {
-            skeletonData = null;
-            stateData = null;
-        }
 
         public SkeletonData GetSkeletonData(bool quiet)
         {
@@ -47,7 +40,7 @@ namespace Spine.Unity
 
         public AnimationStateData GetAnimationStateData()
         {
-            if (stateData == null) stateData = new AnimationStateData(GetSkeletonData(false)) { DefaultMix = defaultMix };
+            if (stateData == null) stateData = new AnimationStateData(GetSkeletonData(false));
             return stateData;
         }
 
