@@ -7,20 +7,38 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 
-static class Program
+// Host is also what the tests drive: Start() boots as the start command does, Run(line) runs one command, Screen() is `show`.
+public static class Host
 {
     static readonly Assembly Engine = typeof(GameObject).Assembly;
 
     static int Main()
     {
         Console.OutputEncoding = Encoding.UTF8;
+        if (!Start()) return 0;
+        string line;
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line == "" || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            if (line == "quit") break;
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine("host: " + line + " failed: " + (e.InnerException ?? e).Message); }
+        }
+        PlayerLoop.ApplicationQuit();
+        return 0;
+    }
+
+    public static bool Start()
+    {
         Directory.CreateDirectory(Application.persistentDataPath);
         var game = Assembly.Load("Assembly-CSharp");
         Type launcher = game.GetType("Launcher"), follow = game.GetType("CameraFollow");
         if (launcher == null || follow == null)
         {
             Console.WriteLine("host: the game assembly has no " + (launcher == null ? "Launcher" : "CameraFollow") + " yet; nothing to run.");
-            return 0;
+            return false;
         }
         RunInitializers(game, true);
 
@@ -38,20 +56,8 @@ static class Program
         cam.SetActive(true);
         root.SetActive(true);
         RunInitializers(game, false);
-
         Frames(5);
-        string line;
-        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
-        {
-            line = line.Trim();
-            if (line == "" || line.StartsWith("#")) continue;
-            Console.WriteLine("> " + line);
-            if (line == "quit") break;
-            try { Command(line); }
-            catch (Exception e) { Console.WriteLine("host: " + line + " failed: " + (e.InnerException ?? e).Message); }
-        }
-        PlayerLoop.ApplicationQuit();
-        return 0;
+        return true;
     }
 
     static void RunInitializers(Assembly game, bool beforeSceneLoad)
@@ -67,7 +73,7 @@ static class Program
         for (int i = 0; i < n && !Application.quitRequested; i++) PlayerLoop.RunFrame();
     }
 
-    static void Command(string line)
+    public static void Run(string line)
     {
         var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string cmd = parts[0], arg = parts.Length > 1 ? parts[1] : "";
@@ -94,7 +100,7 @@ static class Program
                 Frames(Mathf.RoundToInt(Number(arg) * 60f));
                 break;
             case "show":
-                foreach (var go in PlayerLoop.Roots()) Show(go, 0);
+                Console.Write(Screen());
                 break;
             case "answer":
                 Call("UnityEngine.AndroidJavaClass", "AnswerDialog", arg == "yes");
@@ -123,7 +129,14 @@ static class Program
         m.Invoke(null, args);
     }
 
-    static void Show(GameObject go, int depth)
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        foreach (var go in PlayerLoop.Roots()) Show(go, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Show(GameObject go, int depth, StringBuilder output)
     {
         if (!go.activeSelf) return;
         var sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
@@ -135,8 +148,8 @@ static class Program
             if (kind == "Image") value = value is UnityEngine.Object o && o ? o.name : "none";
             sb.Append("  [" + kind + ": " + Convert.ToString(value, CultureInfo.InvariantCulture) + "]");
         }
-        Console.WriteLine(sb);
-        foreach (Transform child in go.transform) Show(child.gameObject, depth + 1);
+        output.AppendLine(sb.ToString());
+        foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, output);
     }
 
     static string Kind(Type t)
