@@ -88,13 +88,6 @@ namespace UnityEngine
             s_Open.Remove(m_Path);
             m_Destroyed = true;
         }
-
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (var b in s_Open.Values.ToArray()) b.Unload(unloadAllObjects);
-        }
-
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return s_Open.Values.ToArray(); }
     }
 
     public class AssetBundleManifest : Object
@@ -150,8 +143,6 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {
             add { if (m_Done) value(this); else m_Completed += value; }
@@ -187,14 +178,5 @@ namespace UnityEngine
         internal override void Work() { m_Assets = m_Load(); }
         public Object asset { get { Complete(); return m_Assets.FirstOrDefault(); } }
         public Object[] allAssets { get { Complete(); return m_Assets; } }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        readonly Func<Object> m_Load;
-        Object m_Asset;
-        internal ResourceRequest(Func<Object> load) { m_Load = load; }
-        internal override void Work() { m_Asset = m_Load(); }
-        public Object asset { get { Complete(); return m_Asset; } }
     }
 }

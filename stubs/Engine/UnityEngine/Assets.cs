@@ -47,7 +47,6 @@ namespace UnityEngine
         public Rect rect { get; internal set; }
         public Vector2 pivot { get; internal set; }
         public float pixelsPerUnit { get; internal set; } = 100f;
-        public Rect textureRect { get { return rect; } }
         public Bounds bounds
         {
             get
@@ -56,11 +55,6 @@ namespace UnityEngine
                 var center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
                 return new Bounds(center, new Vector3(size.x, size.y, 0f));
             }
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -73,7 +67,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
         internal static void Clear() { s_Shaders.Clear(); }
     }
 
@@ -86,27 +79,17 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
             foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value;
         }
         internal Material() { }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-        public bool HasProperty(string name) { return m_Props.ContainsKey(name) || name == "_Color"; }
         public void SetColor(string name, Color value) { m_Props[name] = value; }
         public Color GetColor(string name) { return m_Props.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
         public void SetFloat(string name, float value) { m_Props[name] = value; }
         public float GetFloat(string name) { return m_Props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public void SetVector(string name, Vector4 value) { m_Props[name] = value; }
-        public Vector4 GetVector(string name) { return m_Props.TryGetValue(name, out var v) && v is Vector4 f ? f : Vector4.zero; }
-        public void SetTexture(string name, Texture value) { m_Props[name] = value; }
-        public Texture GetTexture(string name) { return m_Props.TryGetValue(name, out var v) ? v as Texture : null; }
     }
 
     public sealed class Mesh : Object
@@ -114,17 +97,14 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return vertices.Length; } }
 
         public void Clear()
         {
             vertices = new Vector3[0];
             triangles = new int[0];
             colors = new Color[0];
-            uv = new Vector2[0];
             normals = new Vector3[0];
         }
 
@@ -153,9 +133,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; internal set; }
-        public int frequency { get; internal set; } = 44100;
-        public int samples { get { return (int)(length * frequency); } }
-        public int channels { get; internal set; } = 2;
     }
 
     public sealed class AnimationClip : Object

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         // The setter is a stand-in member: tests place the mouse, then PressKey(KeyCode.Mouse0).
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount { get { return 0; } }
 
         internal static void EndFrame()
         {

@@ -38,8 +38,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { foreach (var c in m_Coroutines.ToArray()) if (c.m_Root == routine) c.Stop(); }
         public void StopCoroutine(string methodName) { foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) c.Stop(); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     // Finds and calls the messages (Awake, Update, OnTriggerEnter2D...) that a component declares, public or not, inherited or not.

@@ -35,7 +35,6 @@ namespace UnityEngine
             RunStarts();
             if (Time.timeScale > 0f)
             {
-                Time.fixedTime += Time.fixedDeltaTime;
                 Send("FixedUpdate");
                 Raise(FixedStep);
             }

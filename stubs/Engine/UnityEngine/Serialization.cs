@@ -28,7 +28,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly && !engine || !IsDataType(f.FieldType)) continue;
-                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) list.Insert(at++, f);
+                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))) list.Insert(at++, f);
                 }
             }
             return s_Fields[type] = list.ToArray();
