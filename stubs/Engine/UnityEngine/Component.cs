@@ -40,7 +40,7 @@ namespace UnityEngine
         // The owner became active in the hierarchy (or this was added to an active owner).
         internal void OnActivated()
         {
-            if (m_Destroyed) return;
+            if (m_Destroyed || !m_GameObject.activeInHierarchy) return;
             if (!m_Awoken)
             {
                 m_Awoken = true;
@@ -69,7 +69,7 @@ namespace UnityEngine
             Messages.Call(this, "OnDisable");
         }
 
-        internal void DestroyComponent(bool ownerActive)
+        internal void DestroyComponent()
         {
             if (m_Destroyed) return;
             if (m_EnableSent) SendDisable();
@@ -82,7 +82,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (this is Transform) { m_GameObject.DestroyNow(); return; }
-            DestroyComponent(m_GameObject.activeInHierarchy);
+            DestroyComponent();
         }
     }
 

@@ -178,9 +178,8 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
-            bool active = activeInHierarchy;
             foreach (var t in m_Transform.m_Children.ToArray()) t.m_GameObject.DestroyNow();
-            foreach (var c in m_Components.ToArray()) c.DestroyComponent(active);
+            foreach (var c in m_Components.ToArray()) c.DestroyComponent();
             m_Destroyed = true;
             if (m_Transform.m_Parent != null) m_Transform.m_Parent.m_Children.Remove(m_Transform);
             s_Roots.Remove(this);
