@@ -1,4 +1,4 @@
-// Plain stand-in of UnityEngine.LayerMask (UnityEngine): Unity's built-in layers, and the user layers and tags of <AppContext.BaseDirectory>/ProjectSettings/TagManager.json.
+// Plain stand-in of UnityEngine.LayerMask (UnityEngine): Unity's built-in layers plus the user layers of <AppContext.BaseDirectory>/ProjectSettings/TagManager.json.
 using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
