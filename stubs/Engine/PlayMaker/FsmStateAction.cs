@@ -1,8 +1,10 @@
 // Plain stand-in of FsmStateAction (PlayMaker): the base of the actions a state runs, with its lifecycle hooks.
+using System;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
+    [Serializable]
     public abstract class FsmStateAction
     {
         public Fsm Fsm { get; internal set; }
