@@ -1,0 +1,13 @@
+/// <summary>
+/// The messages of GameMessageBroker.
+/// </summary>
+public enum GameEventType
+{
+    LevelComplete,
+    PlayerHpRefreshed,
+    ChangeBattleItemNum,
+    Pickuped,
+    PlayerRelive,
+    BodyEquipChanged,
+    PlayerPropsChanged
+}
