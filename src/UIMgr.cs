@@ -24,9 +24,7 @@ public static class UIMgr
         {
             if (s_Root == null)
             {
-                var go = new GameObject("UIRoot");
-                go.AddComponent<Canvas>();
-                go.AddComponent<CanvasScaler>();
+                var go = new GameObject("UIRoot", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
                 Object.DontDestroyOnLoad(go);
                 s_Root = go.transform;
             }
