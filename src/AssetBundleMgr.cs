@@ -226,7 +226,7 @@ public static class AssetBundleMgr
     /// </summary>
     /// <param name="assetList"></param>
     /// <returns></returns>
-    public static IObservable<GameAssetBundle[]> LoadAssetBundlesAsync(string[] assetList)
+    public static IObservable<GameAssetBundle[]> LoadAssetBundlesAsync(params string[] assetList)
     {
         if (assetList == null || assetList.Length == 0)
         {

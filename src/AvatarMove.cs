@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using HutongGames.PlayMaker;
+using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 using HutongGames.PlayMaker.Actions;
 using TelsaTor;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameConfig;
 
 [RequireComponent(typeof(Role))]
 public class BattleBuff : MonoBehaviour

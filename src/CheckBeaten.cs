@@ -87,7 +87,7 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 							pos.x += 2;
 						}
 						Fsm.GetFsmVector3 ("moveTarget").Value = pos;
-						if (damageArgs.beatenAnimation == BeatenEffectType.Ordinary) {
+						if (damageArgs.beatenAnimation == BeatenAnimation.Ordinary) {
 							Fsm.Event (ordinaryBeatenEvent);	
 						} else {
 							Fsm.Event (strongBeatenEvent);	

@@ -122,7 +122,7 @@ public class PropsManager : GameModule
 
 	public void GetSkillAffectInfo(DynamicAttackSkill dSkill)
 	{
-		DynamicAttackSkill.AffectInfo affectInfo = new DynamicAttackSkill.AffectInfo();
+		AffectInfo affectInfo = new AffectInfo();
 		List<AddBuffInfo> list = new List<AddBuffInfo>();
 		for (int i = 0; i < _elementConfig.elementTalents.Length; i++)
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SceneConfig = GameConfig.SceneData;
 
 namespace UIObject
 {

@@ -1,0 +1,16 @@
+using System;
+
+/// <summary>
+/// What a talent adds to the skill affectSkillId; also the sums a DynamicAttackSkill keeps in
+/// its affectInfo.
+/// </summary>
+[Serializable]
+public struct AffectInfo
+{
+    public int affectSkillId;
+    public int force;
+    public int damageAdd;
+    public float damageRate;
+    public float moveSpeedScale;
+    public AddBuffInfo[] buffs;
+}

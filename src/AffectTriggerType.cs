@@ -1,0 +1,4 @@
+public enum AffectTriggerType
+{
+    ON_ATTACK_ENEMY,
+}

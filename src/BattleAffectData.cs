@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BattleAffectData
+{
+    public int id;
+}

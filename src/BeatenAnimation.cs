@@ -1,0 +1,5 @@
+public enum BeatenAnimation
+{
+    Ordinary,
+    Strong,
+}

@@ -1,0 +1,9 @@
+public enum BeatenStatus
+{
+    None,
+    NoBeaten,
+    Beaten,
+    BeatenMove,
+    KnockDown,
+    BeatenFly,
+}

@@ -1,0 +1,5 @@
+public enum BeatenTpye
+{
+    Skill,
+    Buff,
+}

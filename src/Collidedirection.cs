@@ -1,0 +1,6 @@
+public enum Collidedirection
+{
+    Note,
+    L,
+    R,
+}

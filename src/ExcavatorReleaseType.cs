@@ -1,0 +1,6 @@
+public enum ExcavatorReleaseType
+{
+    Single,
+    Line,
+    Sphere,
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Authored with an AttackSkill; nothing in the code reads it yet.
+/// </summary>
+[Serializable]
+public class HpArgs
+{
+}

@@ -1,0 +1,5 @@
+public interface IDataFile
+{
+    byte[] readData();
+    void writeData(byte[] data);
+}

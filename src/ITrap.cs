@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a room trap.
+/// </summary>
+public interface ITrap
+{
+}

@@ -1,0 +1,5 @@
+public enum JumpType
+{
+    Up,
+    Down,
+}

@@ -1,0 +1,5 @@
+public enum LineMoveType
+{
+    X,
+    Y,
+}

@@ -1,0 +1,5 @@
+public enum StoneMoveType
+{
+    Horizontal,
+    Vertical,
+}

@@ -1,0 +1,5 @@
+public enum TrapTriggerType
+{
+    Triger,
+    Destroy,
+}

@@ -1,0 +1,5 @@
+public enum TrapType
+{
+    Once,
+    Loop,
+}
