@@ -13,7 +13,6 @@ namespace UnityEngine
         string m_Name = "";
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return m_InstanceID; }
         public override int GetHashCode() { return m_InstanceID; }
@@ -24,8 +23,8 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return IsAlive(o); }
         public static bool operator ==(Object a, Object b)
         {
-            bool aa = IsAlive(a), ba = IsAlive(b);
-            if (!aa || !ba) return aa == ba && (!aa || ReferenceEquals(a, b));
+            bool an = ReferenceEquals(a, null), bn = ReferenceEquals(b, null);
+            if (an || bn) return an && bn || an && b.m_Destroyed || bn && a.m_Destroyed;
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
@@ -74,7 +73,4 @@ namespace UnityEngine
             return list.ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }
