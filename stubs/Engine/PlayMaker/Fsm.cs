@@ -10,9 +10,8 @@
 //         "HandleTriggerEnter2D": false, "HandleTriggerStay2D": false, "HandleTriggerExit2D": false}
 //     Variable lists: Float, Int, Bool, String, Vector2, Vector3, Color, GameObject, Object, Enum and Array + "Variables".
 //   ACTION: {"$type": "PosMove", "speed": {"Value": 3}, "posList": {"Name": "posList"}, "finishEvent": {"Name": "FINISHED"}, ...}
-//     An Fsm* field holds a value ({"Value": ...}; FsmFloat/Int/Bool/String also take the bare value: "speed": 3) or binds by
-//     name ({"Name": "speed"}) to this FSM's variable of that name and type, else to the global one (PlayMakerGlobals);
-//     {"UseVariable": true} or an omitted field is None; omitted arrays are empty.
+//     An Fsm* field holds a value ({"Value": ...}) or binds by name ({"Name": "speed"}) to this FSM's variable of that name and
+//     type, else to the global one (PlayMakerGlobals); {"UseVariable": true} or an omitted field is None; omitted arrays are empty.
 //     FsmOwnerDefault: omitted or {} = the owner; {"OwnerOption": "SpecifyGameObject", "GameObject": {"Value": "#Path"}}.
 //     FsmEnum: {"EnumName": "FaceDirection", "IntValue": 1} (EnumName defaults to the field's [ObjectType]).
 //     FsmArray: {"ObjectValues": ["#A", "#B"]} or StringValues, FloatValues, IntValues, Vector2Values, Vector3Values.
