@@ -44,7 +44,12 @@ namespace UnityEngine
             return IsMarked(t) || t.IsInterface || t.IsAbstract && !typeof(IEnumerable).IsAssignableFrom(t);
         }
 
-        internal static bool IsMarked(Type t) { return t.IsDefined(typeof(SerializableAttribute), false); }
+        // Marked on the type or a base (PlayMaker's own serializer keeps every FsmStateAction subclass).
+        internal static bool IsMarked(Type t)
+        {
+            for (; t != null; t = t.BaseType) if (t.IsDefined(typeof(SerializableAttribute), false)) return true;
+            return false;
+        }
 
         static bool IsElementType(Type t) { return !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && IsDataType(t); }
 
