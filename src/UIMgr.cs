@@ -18,7 +18,7 @@ public static class UIMgr
     /// <summary>
     /// The default parent: a canvas made on first use and kept across screens.
     /// </summary>
-    public static Transform Root
+    private static Transform Root
     {
         get
         {

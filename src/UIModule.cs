@@ -8,19 +8,19 @@ public abstract class UIModule<T> : UIModuleBase where T : UI
 {
     public T ui { get; private set; }
 
-    public override bool IsAlive
+    internal override bool IsAlive
     {
         get { return ui != null; }
     }
 
-    public override void Open(GameObject view)
+    internal override void Open(GameObject view)
     {
         ui = view.GetComponent<T>();
         ui.OnInitView(null);
         OnInit();
     }
 
-    public override void Close()
+    internal override void Close()
     {
         OnDeinit();
         if (ui != null)

@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public abstract class UIModuleBase
 {
-    public abstract bool IsAlive { get; }
+    internal abstract bool IsAlive { get; }
 
-    public abstract void Open(GameObject view);
+    internal abstract void Open(GameObject view);
 
-    public abstract void Close();
+    internal abstract void Close();
 }
