@@ -1,0 +1,170 @@
+using System.Linq;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.SceneKit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Issue 13: traps, room items, story scenes, and the movement and flow actions, as a room or an FSM runs them.
+    /// </summary>
+    public class SceneTests
+    {
+        const string ABC = "'Transitions': [{'EventName': 'a', 'ToState': 'A'}, {'EventName': 'b', 'ToState': 'B'}, {'EventName': 'c', 'ToState': 'C'}]}, " +
+            "{'Name': 'A'}, {'Name': 'B'}, {'Name': 'C'}";
+
+        [Fact]
+        public void PriorityEvent_takes_the_highest_true_branch()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'PriorityEvent', 'prioritys': [1, 5, 3], " +
+                    "'isRuns': [{'Value': true}, {'Name': 'b'}, {'Name': 'c'}]}], " + ABC, "'BoolVariables': [{'Name': 'b'}, {'Name': 'c'}]");
+                Frames(1);
+                Assert.Equal("A", fsm.State());
+                fsm.Fsm.GetFsmBool("c").Value = true;
+                fsm.SendEvent("again");
+                Assert.Equal("C", fsm.State());
+                fsm.Fsm.GetFsmBool("b").Value = true;
+                fsm.SendEvent("again");
+                Assert.Equal("B", fsm.State());
+            });
+        }
+
+        [Fact]
+        public void PriorityEvent_with_isUpdate_waits_for_a_flag()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'PriorityEvent', 'prioritys': [2, 1], 'isUpdate': true, " +
+                    "'isRuns': [{'Name': 'a'}, {'Name': 'b'}]}], " + ABC, "'BoolVariables': [{'Name': 'a'}, {'Name': 'b'}]");
+                Frames(3);
+                Assert.Equal("start", fsm.State());
+                fsm.Fsm.GetFsmBool("b").Value = true;
+                Frames(1);
+                Assert.Equal("B", fsm.State());
+            });
+        }
+
+        [Fact]
+        public void RandomProbabilityEvent_follows_its_weights()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RandomProbabilityEvent', 'probabilitys': [20, 0, 80], 'delay': {'Value': 0}, " +
+                    "'noRepeat': {'Value': false}}], " + ABC);
+                Frames(1);
+                int a = 0, c = 0;
+                for (int i = 0; i < 2000; i++)
+                {
+                    fsm.SendEvent("again");
+                    if (fsm.State() == "A") a++;
+                    else if (fsm.State() == "C") c++;
+                }
+                Assert.Equal(2000, a + c);
+                Assert.InRange(a, 300, 500);
+            });
+        }
+
+        [Fact]
+        public void RandomProbabilityEvent_waits_its_delay_and_never_repeats_with_noRepeat()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RandomProbabilityEvent', 'probabilitys': [50, 50], 'delay': {'Value': 0.5}, " +
+                    "'noRepeat': {'Value': true}}], " + ABC);
+                Seconds(0.4f);
+                Assert.Equal("start", fsm.State());
+                Seconds(0.2f);
+                var last = fsm.State();
+                Assert.Contains(last, new[] { "A", "B" });
+                for (int i = 0; i < 20; i++)
+                {
+                    fsm.SendEvent("again");
+                    Seconds(0.55f);
+                    Assert.NotEqual(last, fsm.State());
+                    last = fsm.State();
+                }
+            });
+        }
+
+        const string Done = "'Transitions': [{'EventName': 'done', 'ToState': 'end'}, {'EventName': 'nav', 'ToState': 'edge'}]}, {'Name': 'end'}, {'Name': 'edge'}";
+
+        [Fact]
+        public void A_jump_rises_or_falls_its_height_and_its_drift_stays_on_the_nav_area()
+        {
+            World.Run(() =>
+            {
+                Nav(2, 10);
+                var up = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RoleJump', 'jumpType': 'Up', 'jumpHigh': {'Value': 0.5}, 'jumpSpeed': {'Value': 6}, " +
+                    "'jumpMoveValue': {'Value': [1, 0]}, 'jumpMoveSpeed': {'Value': 30}, 'moveScale': {'Value': [1, 1]}, 'finishEvent': {'Name': 'done'}}], " + Done);
+                var down = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RoleJump', 'jumpType': 'Down', 'jumpHigh': {'Value': 2}, 'jumpSpeed': {'Value': 6}, " +
+                    "'finishEvent': {'Name': 'done'}}], " + Done);
+                Frames(60);
+                Assert.Equal("end", up.State());
+                Assert.Equal(0.5f, up.transform.position.y, 4);
+                Assert.InRange(up.transform.position.x, 0.95f, 1f);
+                Assert.Equal("end", down.State());
+                Assert.Equal(-2f, down.transform.position.y, 4);
+                Assert.Equal(0f, down.transform.position.x);
+            });
+        }
+
+        [Fact]
+        public void A_line_move_runs_speed_times_holdTime_and_stops_at_the_nav_edge()
+        {
+            World.Run(() =>
+            {
+                var free = Fsm("{'Name': 'start', 'Actions': [{'$type': 'LineMove', 'direction': {'EnumName': 'FaceDirection', 'IntValue': 1}, " +
+                    "'speed': {'Value': 2}, 'holdTime': {'Value': 1.5}, 'finishEvent': {'Name': 'done'}}], " + Done);
+                Frames(95);
+                Assert.Equal("end", free.State());
+                Assert.Equal(-3f, free.transform.position.x, 1);
+                Assert.Equal(0f, free.transform.position.y);
+
+                Nav(2, 2);
+                var walled = Fsm("{'Name': 'start', 'Actions': [{'$type': 'LineMove', 'direction': {'EnumName': 'FaceDirection', 'IntValue': 2}, " +
+                    "'speed': {'Value': 2}, 'holdTime': {'Value': 1.5}, 'isNav': {'Value': true}, 'NavEvent': {'Name': 'nav'}}], " + Done);
+                Frames(95);
+                Assert.Equal("edge", walled.State());
+                Assert.InRange(walled.transform.position.x, 0.95f, 1f);
+            });
+        }
+
+        [Fact]
+        public void A_path_move_walks_round_a_nav_trap_and_a_nav_correction_pushes_back_onto_the_area()
+        {
+            World.Run(() =>
+            {
+                Nav(10, 6);
+                Make("{'name': 'rock', 'components': [{'type': 'BoxCollider2D', 'size': [1, 4]}, " +
+                    "{'type': 'TrapActivity', 'trapActivityType': 'Nav', 'navCollider2D': '#'}]}");
+                var target = new GameObject("target");
+                target.transform.position = new Vector3(3, 0);
+                var walker = Fsm("{'Name': 'start', 'Actions': [{'$type': 'NavPath', 'targetObject': {'Name': 'target'}, 'posList': {'Name': 'posList'}, " +
+                    "'finishEvent': {'Name': 'go'}}], 'Transitions': [{'EventName': 'go', 'ToState': 'walk'}]}, " +
+                    "{'Name': 'walk', 'Actions': [{'$type': 'PosMove', 'speed': {'Value': 3}, 'posList': {'Name': 'posList'}, 'isNav': {'Value': true}, " +
+                    "'finishEvent': {'Name': 'done'}}], " + Done, "'GameObjectVariables': [{'Name': 'target'}], 'ArrayVariables': [{'Name': 'posList'}]");
+                walker.transform.position = new Vector3(-3, 0);
+                walker.Fsm.GetFsmGameObject("target").Value = target;
+                Frames(1);
+                var path = walker.Fsm.GetFsmArray("posList").Values.Cast<Vector2>().ToArray();
+                Assert.True(path.Length > 2 && path.All(p => PolyNav2D.current.PointIsValid(p)));
+                for (int i = 0; i < 300 && walker.State() == "walk"; i++)
+                {
+                    Frames(1);
+                    Assert.True(PolyNav2D.current.PointIsValid(walker.transform.position));
+                }
+                Assert.Equal("end", walker.State());
+                Assert.True(Vector2.Distance(walker.transform.position, target.transform.position) <= 0.1f);
+                Assert.Null(walker.Fsm.GetFsmArray("posList").Values);
+
+                var lost = Fsm("{'Name': 'start', 'Actions': [{'$type': 'NavCorrection'}]}");
+                lost.transform.position = new Vector3(2, 5);
+                Frames(2);
+                Assert.Equal(new Vector2(2, 3), (Vector2)lost.transform.position, new Near(0.02f));
+            });
+        }
+    }
+}
