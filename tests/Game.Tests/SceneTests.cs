@@ -166,5 +166,89 @@ namespace Game.Tests
                 Assert.Equal(new Vector2(2, 3), (Vector2)lost.transform.position, new Near(0.02f));
             });
         }
+
+        // The player's touch: a trigger box tagged Player on a Role of the player's camp.
+        const string Player = "{'name': 'player', 'tag': 'Player', 'components': [{'type': 'BoxCollider2D', 'size': [0.4, 0.4], 'isTrigger': true}, " +
+            "{'type': 'Role', 'roleCamp': 'PLAYER'}]}";
+
+        static GameObject Stone(string fields)
+        {
+            return Make("{'name': 'stone', 'components': [{'type': 'TrapRollingStone', " + fields + "}], " +
+                "'children': [{'name': 'SpriteRenderer', 'components': [{'type': 'SpriteRenderer'}]}]}");
+        }
+
+        [Fact]
+        public void A_rolling_stone_rolls_its_distance_after_its_delay_and_is_removed_or_rolls_again()
+        {
+            World.Run(() =>
+            {
+                var once = Stone("'faceDirection': 'LEFT', 'moveSpeed': 3, 'holdTime': 1, 'delay': 0.5");
+                var loop = Stone("'faceDirection': 'RIGHT', 'MoveType': 'Vertical', 'moveSpeed': 2, 'holdTime': 1, 'TrapType': 'Loop'");
+                Seconds(0.4f);
+                Assert.Equal(0f, once.transform.position.x);
+                Assert.Equal(0.8f, loop.transform.position.y, 0.1f);
+                Assert.Equal(loop.transform.position.y, loop.transform.position.z, 0.05f);
+                Seconds(0.8f);
+                Assert.Equal(-2.1f, once.transform.position.x, 0.1f);
+                Assert.Equal(0.4f, loop.transform.position.y, 0.1f);
+                Seconds(0.4f);
+                Assert.True(once == null);
+                Assert.Equal(1.2f, loop.transform.position.y, 0.1f);
+            });
+        }
+
+        [Fact]
+        public void A_trap_group_destroys_its_traps_and_a_rolling_one_at_the_end_of_its_roll()
+        {
+            World.Run(() =>
+            {
+                var traps = Make("{'name': 'traps', 'children': [{'name': 'a', 'components': [{'type': 'TrapBase'}]}, " +
+                    "{'name': 'b', 'components': [{'type': 'TrapQuagmire'}]}]}");
+                var stone = Stone("'moveSpeed': 2, 'holdTime': 1, 'TrapType': 'Loop'");
+                var group = Make("{'name': 'group', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, {'type': 'TrapGroupTrigger', 'trapTriggerType': 'Destroy'}]}");
+                group.GetComponent<TrapGroupTrigger>().traps = new[] { traps, stone };
+                group.transform.position = new Vector3(10, 10);
+                var player = Make(Player);
+                Seconds(0.5f);
+                player.transform.position = group.transform.position;
+                Frames(2);
+                Assert.Equal(0, traps.transform.childCount);
+                Assert.True(stone != null);
+                Seconds(0.5f);
+                Assert.True(stone == null);
+            });
+        }
+
+        [Fact]
+        public void TrapActivity_goes_on_the_player_touch_within_its_depth_and_is_hittable()
+        {
+            World.Run(() =>
+            {
+                const string trap = "{'name': 'pickup', 'components': [{'type': 'BoxCollider2D', 'size': [1, 4], 'isTrigger': true}, " +
+                    "{'type': 'TrapActivity', 'trapActivityType': 'Hit, TriggerDamage', 'upDepth': 0.5, 'downDepth': 0.5";
+                var gone = Make(trap + "}]}");
+                var hidden = Make(trap + ", 'keepOnTrigger': true}]}");
+                var far = Make(trap + "}]}");
+                hidden.transform.position = new Vector3(5, 0);
+                far.transform.position = new Vector3(10, 0);
+                var player = Make(Player);
+                player.transform.position = new Vector3(0, 1.5f);
+                Frames(2);
+                Assert.True(gone != null);
+                player.transform.position = new Vector3(0, 5);
+                Frames(1);
+                player.transform.position = new Vector3(0, 0.3f);
+                Frames(2);
+                Assert.True(gone == null);
+                player.transform.position = new Vector3(5, -0.3f);
+                Frames(2);
+                Assert.False(hidden.activeSelf);
+                Assert.NotNull(far.GetComponent<BattleObject>());
+                var other = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                other.transform.position = new Vector3(10, 0);
+                Frames(2);
+                Assert.True(far.activeSelf);
+            });
+        }
     }
 }
