@@ -250,5 +250,116 @@ namespace Game.Tests
                 Assert.True(far.activeSelf);
             });
         }
+
+        [Fact]
+        public void A_scene_trigger_activates_deactivates_and_destroys_its_targets_once()
+        {
+            World.Run(() =>
+            {
+                var room = Make("{'name': 'room', 'children': [{'name': 'gate', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, " +
+                    "{'type': 'SceneTrigger', 'triggers': [{'action': 'Activate', 'target': '#a'}, {'action': 'Deactivate', 'target': '#b'}, " +
+                    "{'action': 'Destroy', 'target': '#c'}, {'action': 'Create'}]}]}, {'name': 'a', 'active': false}, {'name': 'b'}, {'name': 'c'}]}");
+                var player = Make(Player);
+                player.transform.position = new Vector3(5, 0);
+                var monster = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                Frames(2);
+                Assert.False(room.transform.Find("a").gameObject.activeSelf);
+                player.transform.position = Vector3.zero;
+                Frames(2);
+                Assert.True(room.transform.Find("a").gameObject.activeSelf);
+                Assert.False(room.transform.Find("b").gameObject.activeSelf);
+                Assert.Null(room.transform.Find("c"));
+                Assert.Null(room.transform.Find("gate").GetComponent<Collider2D>());
+                room.transform.Find("b").gameObject.SetActive(true);
+                player.transform.position = new Vector3(5, 0);
+                Frames(2);
+                player.transform.position = Vector3.zero;
+                Frames(2);
+                Assert.True(room.transform.Find("b").gameObject.activeSelf);
+            });
+        }
+
+        [Fact]
+        public void SpriteChanger_tints_while_the_player_stands_in_it_and_restores_after()
+        {
+            World.Run(() =>
+            {
+                var shade = Make("{'name': 'shade', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, {'type': 'SpriteRenderer', 'color': [1, 0.8, 0.6]}, " +
+                    "{'type': 'SpriteChanger', 'ren': '#', 'color': [0.5, 0.5, 0.5, 0.7]}]}").GetComponent<SpriteRenderer>();
+                var monster = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                Frames(2);
+                Assert.Equal(new Color(1, 0.8f, 0.6f), shade.color);
+                var player = Make(Player);
+                Frames(2);
+                Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.7f), shade.color);
+                monster.transform.position = new Vector3(5, 0);
+                Frames(2);
+                Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.7f), shade.color);
+                player.transform.position = new Vector3(5, 0);
+                Frames(2);
+                Assert.Equal(new Color(1, 0.8f, 0.6f), shade.color);
+            });
+        }
+
+        // A story of three steps: a line, a picture, a line; each step's state goes back to the story player when it finishes.
+        static PlayMakerFSM Story(string name)
+        {
+            return Fsm("{'Name': 'start', 'Actions': [{'$type': 'StoryPlayer', 'finishedBtn': '#skip', 'name': '" + name + "', " +
+                "'types': ['CONTENT', 'IMAGECHANGE', 'CONTENT'], 'strVals': ['第一行', '', '第二行'], 'intVals': [0, 1, 0], 'floatVals': [0.5, 0.5, 0.5], " +
+                "'index': {'Name': 'index'}, 'intVal': {'Name': 'int'}, 'strVal': {'Name': 'str'}, 'floatVal': {'Name': 'float'}, " +
+                "'cmdEvents': [{'Name': 'CONTENT'}, {'Name': 'ANI'}, {'Name': 'IMAGE'}]}], 'Transitions': [{'EventName': 'CONTENT', 'ToState': 'line'}, " +
+                "{'EventName': 'IMAGE', 'ToState': 'picture'}, {'EventName': 'FINISHED', 'ToState': 'end'}]}, " +
+                "{'Name': 'line', 'Actions': [{'$type': 'PlayContent', 'go': '#lines', 'content': {'Name': 'str'}, 'duration': {'Name': 'float'}}], " +
+                "'Transitions': [{'EventName': 'FINISHED', 'ToState': 'start'}]}, " +
+                "{'Name': 'picture', 'Actions': [{'$type': 'ImageChanger', 'go': '#picture', 'index': {'Name': 'int'}, 'duration': {'Name': 'float'}}], " +
+                "'Transitions': [{'EventName': 'FINISHED', 'ToState': 'start'}]}, {'Name': 'end'}",
+                "'IntVariables': [{'Name': 'index'}, {'Name': 'int'}], 'StringVariables': [{'Name': 'str'}], 'FloatVariables': [{'Name': 'float'}]", "",
+                "{'name': 'skip', 'components': [{'type': 'Image'}, {'type': 'Button'}]}, {'name': 'temp', 'active': false, 'components': [{'type': 'Text'}]}, " +
+                "{'name': 'lines', 'components': [{'type': 'Button'}, {'type': 'ContentPlayer', 'temp': '#temp', 'textSpeed': 10, " +
+                "'infos': [{'pos': [0, 40, 0], 'color': [1, 1, 1], 'scale': 1}, {'pos': [0, 80, 0], 'color': [1, 1, 1, 0.5], 'scale': 0.8}]}]}, " +
+                "{'name': 'picture', 'components': [{'type': 'Image'}, {'type': 'AlterableImage', 'sprites': [{'type': 'Sprite', 'name': 'p0'}, {'type': 'Sprite', 'name': 'p1'}]}]}");
+        }
+
+        static string[] Lines(PlayMakerFSM story)
+        {
+            return story.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
+        }
+
+        [Fact]
+        public void A_story_types_its_lines_in_order_switches_its_picture_finishes_and_is_skipped_when_seen()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                var story = Story("intro");
+                Seconds(0.2f);
+                Assert.Equal("line", story.State());
+                Assert.NotEqual("第一行", Lines(story)[0]);
+                Seconds(0.3f);
+                Assert.Equal(new[] { "第一行" }, Lines(story));
+                Seconds(0.5f);
+                Assert.Equal("picture", story.State());
+                Assert.Equal("p1", story.transform.Find("picture").GetComponent<UnityEngine.UI.Image>().sprite.name);
+                Seconds(0.65f);
+                Assert.Equal(new[] { "第一行", "第二行" }, Lines(story));
+                var lines = story.transform.Find("lines");
+                Assert.Equal(new[] { 80f, 40f }, new[] { lines.GetChild(0).localPosition.y, lines.GetChild(1).localPosition.y });
+                Seconds(0.65f);
+                Assert.Equal("end", story.State());
+                Assert.True(DataManager.GetKey("Story-intro", false));
+
+                var again = Story("intro");
+                Frames(1);
+                Assert.Equal("end", again.State());
+                Assert.Empty(Lines(again));
+
+                var skipped = Story("other");
+                Frames(1);
+                UnityEngine.EventSystems.EventSystem.SimulateClick(skipped.transform.Find("skip").gameObject);
+                Seconds(1);
+                Assert.Equal("end", skipped.State());
+                Assert.Null(skipped.transform.Find("picture").GetComponent<UnityEngine.UI.Image>().sprite);
+            });
+        }
     }
 }
