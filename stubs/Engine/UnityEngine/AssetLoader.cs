@@ -123,7 +123,7 @@ namespace UnityEngine
             var fields = Serialization.Fields(type);
             foreach (var p in j.Properties())
             {
-                if (p.Name == "type" || p.Name == "$type" || p.Name == "name" && target is Object) continue;
+                if (p.Name == "$type" || (p.Name == "type" || p.Name == "name") && target is Object) continue;
                 var f = fields.FirstOrDefault(x => x.Name == p.Name) ?? fields.FirstOrDefault(x => x.Name == "<" + p.Name + ">k__BackingField");
                 if (f != null) { f.SetValue(target, Read(p.Value, f.FieldType, ctx)); continue; }
                 var prop = type.Assembly == Serialization.Engine ? type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
