@@ -11,7 +11,8 @@
 //                      "localEulerAngles": [x,y,z], "localScale": [x,y,z], "sizeDelta": [w,h], "pivot": [x,y], ...} sets it.
 //     a typed asset:   {"type": "GameConfig", <field>: <value>, ...}   (ScriptableObject, AssetBundleManifest, Material...)
 //     a placeholder:   {"type": "Sprite"}, {"type": "AudioClip", "length": 1.5}: blank art named after its asset.
-//   <field> is a data field by Unity's rules (Serialization.cs); on stand-in types also a settable property ("sprite",
+//   <field> is a data field by Unity's rules (Serialization.cs), also "name" where an Object declares that field (ElementTalentWin,
+//   AttackSkill); on stand-in types also a settable property ("sprite",
 //   "color", "enabled", "size", "isTrigger"...). <value> is:
 //     number, string, bool; enum by name ("A, B" for flags) or number;
 //     Vector2/3/4 as [x,y(,z,w)] or {"x":..}; Quaternion as [x,y,z] Euler degrees or [x,y,z,w]; Color as [r,g,b(,a)] or "#RRGGBB(AA)";
@@ -123,7 +124,7 @@ namespace UnityEngine
             var fields = Serialization.Fields(type);
             foreach (var p in j.Properties())
             {
-                if (p.Name == "$type" || (p.Name == "type" || p.Name == "name") && target is Object) continue;
+                if (p.Name == "$type" || (p.Name == "type" || p.Name == "name" && !fields.Any(x => x.Name == "name")) && target is Object) continue;
                 var f = fields.FirstOrDefault(x => x.Name == p.Name) ?? fields.FirstOrDefault(x => x.Name == "<" + p.Name + ">k__BackingField");
                 if (f != null) { f.SetValue(target, Read(p.Value, f.FieldType, ctx)); continue; }
                 var prop = type.Assembly == Serialization.Engine ? type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
