@@ -9,7 +9,8 @@
 //                       "children": [<prefab>, ...]}            (a prefab is known by "components" or "children")
 //                      The Transform is always there; {"type": "Transform"|"RectTransform", "localPosition": [x,y,z],
 //                      "localEulerAngles": [x,y,z], "localScale": [x,y,z], "sizeDelta": [w,h], "pivot": [x,y], ...} sets it.
-//     a typed asset:   {"type": "GameConfig", <field>: <value>, ...}   (ScriptableObject, AssetBundleManifest, Material...)
+//     a typed asset:   {"type": "GameConfig", <field>: <value>, ...}   (ScriptableObject, AssetBundleManifest, Material...);
+//                      {"$type": ...} instead where the asset has a field named "type" of its own
 //     a placeholder:   {"type": "Sprite"}, {"type": "AudioClip", "length": 1.5}: blank art named after its asset.
 //   <field> is a data field by Unity's rules (Serialization.cs), also "name" where an Object declares that field (ElementTalentWin,
 //   AttackSkill); on stand-in types also a settable property ("sprite",
@@ -68,7 +69,7 @@ namespace UnityEngine
             if (!(json is JObject j)) throw new FormatException("An asset must be a JSON object: " + name);
             if (j["components"] != null || j["children"] != null || (string)j["type"] == "GameObject")
                 return BuildPrefab(j, name, ctx);
-            var typeName = (string)j["type"];
+            var typeName = (string)(j["$type"] ?? j["type"]);
             var type = typeName != null ? FindType(typeName, typeof(Object)) : wanted;
             if (type == null || type.IsAbstract) throw new FormatException("Unknown asset type '" + typeName + "' of " + name);
             var obj = (Object)Serialization.New(type);
@@ -124,7 +125,7 @@ namespace UnityEngine
             var fields = Serialization.Fields(type);
             foreach (var p in j.Properties())
             {
-                if (p.Name == "$type" || (p.Name == "type" || p.Name == "name" && !fields.Any(x => x.Name == "name")) && target is Object) continue;
+                if (p.Name == "$type" || (p.Name == "type" && j["$type"] == null || p.Name == "name" && !fields.Any(x => x.Name == "name")) && target is Object) continue;
                 var f = fields.FirstOrDefault(x => x.Name == p.Name) ?? fields.FirstOrDefault(x => x.Name == "<" + p.Name + ">k__BackingField");
                 if (f != null) { f.SetValue(target, Read(p.Value, f.FieldType, ctx)); continue; }
                 var prop = type.Assembly == Serialization.Engine ? type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) : null;
