@@ -37,7 +37,7 @@ public class HexGrid : MonoBehaviour
 
         // Clears last run's per-cell colliders so the composite is rebuilt only from current
         // blocked cells.
-        foreach (var collider in colliderObj.GetComponentsInChildren<PolygonCollider2D>())
+        foreach (var collider in colliderObj.GetComponentsInChildren<PolygonCollider2D>(true))
         {
             GameObject.DestroyImmediate(collider);
         }
