@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlatformTests
+    {
+        // A content folder of its own: a.u3d depends on b.u3d (its view points at b's Thing); c.u3d is there but unlisted.
+        static string Content()
+        {
+            var dir = Path.Combine(World.NewDataFolder(), "AssetBundles");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "AssetBundles"), @"{""assets"": {""AssetBundleManifest"": {""type"": ""AssetBundleManifest"",
+                ""bundles"": [{""name"": ""a.u3d"", ""dependencies"": [""b.u3d""]}, {""name"": ""b.u3d""}]}}}");
+            File.WriteAllText(Path.Combine(dir, "a.u3d"), @"{""assets"": {""View"": {""components"": [{""type"": ""MainScreen"", ""StoryBtn"": ""@b/Thing""}]}}}");
+            File.WriteAllText(Path.Combine(dir, "b.u3d"), @"{""assets"": {""Thing"": {""components"": [{""type"": ""Button""}]}}}");
+            File.WriteAllText(Path.Combine(dir, "c.u3d"), @"{""assets"": {""Thing"": {""components"": []}}}");
+            return Path.GetDirectoryName(dir);
+        }
+
+        [Fact]
+        public void BundlesLoadTheirDependenciesRefuseUnlistedOnesAndUnloadByDestroyType()
+        {
+            World.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Content());
+                try
+                {
+                    var view = AssetBundleMgr.LoadAssetBundle(new UIModuleAttribute("a", "View"));
+                    GameObject thing = AssetBundleMgr.LoadAssetBundle<GameObject>("b", "Thing");
+                    Assert.Same(thing.GetComponent<Button>(), view.GetComponent<MainScreen>().StoryBtn);
+
+                    var refused = Assert.Throws<Exception>(() => AssetBundleMgr.LoadAssetBundle("c"));
+                    Assert.Contains("资源不存在c.u3d", refused.Message);
+                    Exception asyncError = null;
+                    AssetBundleMgr.LoadAssetBundlesAsync("c").Subscribe(_ => { }, e => asyncError = e);
+                    Assert.NotNull(asyncError);
+
+                    // IdleDestroy keeps the bundle; None drops it and leaves what it loaded; CloseUIAllDestroy destroys that too.
+                    AssetBundleMgr.UnLoadAssetBundle(new UIModuleAttribute("b", "Thing", UIModuleDestroyType.IdleDestroy));
+                    Assert.Same(thing, AssetBundleMgr.LoadAssetBundle<GameObject>("b", "Thing"));
+                    AssetBundleMgr.UnLoadAssetBundle(new UIModuleAttribute("b", "Thing", UIModuleDestroyType.None));
+                    GameObject again = AssetBundleMgr.LoadAssetBundle<GameObject>("b", "Thing");
+                    Assert.True(thing != null && again != thing);
+                    AssetBundleMgr.UnLoadAssetBundle(new UIModuleAttribute("b", "Thing", UIModuleDestroyType.CloseUIAllDestroy));
+                    Assert.True(again == null && view != null);
+                }
+                finally { Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null); }
+            });
+        }
+
+        // What the player does before any scene: the game's [RuntimeInitializeOnLoadMethod]s.
+        static void Initialize()
+        {
+            foreach (var type in typeof(Launcher).Assembly.GetTypes())
+                foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) m.Invoke(null, null);
+        }
+
+        [Fact]
+        public void UITestRunnerOpensTheSceneUIWhoseModuleButtonsOpenTheirScreens()
+        {
+            World.Run(() =>
+            {
+                Initialize();
+                var menu = UnityEngine.Object.Instantiate(AssetBundleMgr.LoadAssetBundle<GameObject>("mainscreen", "MainScreen"));
+                new GameObject("runner").AddComponent<UITestRunner>();
+                PlayerLoop.RunFrame();
+                Assert.Same(UIMgr.Root, menu.transform.parent);
+
+                EventSystem.SimulateClick(menu.transform.Find("modules/LevelScreen").gameObject);
+                var map = menu.GetComponentInChildren<LevelScreen>();
+                Assert.Same(menu.transform, map.transform.parent);
+                Assert.Equal("levelOpen", map.transform.Find("chapters/level1").GetComponent<Image>().sprite.name);
+            });
+        }
+
+        [Fact]
+        public void SkinChangeTesterDressesTheNamedSlotsOrTheOthersFromTheSkin()
+        {
+            World.Run(() =>
+            {
+                const string skeleton = @"{""bones"": [{""name"": ""root""}],
+                    ""slots"": [{""name"": ""weapon"", ""bone"": ""root"", ""attachment"": ""sword""}, {""name"": ""body"", ""bone"": ""root"", ""attachment"": ""body""}],
+                    ""skins"": {""default"": {""weapon"": {""sword"": {}}, ""body"": {""body"": {}}}, ""fire"": {""weapon"": {""sword"": {}}, ""body"": {""body"": {}}}}}";
+                foreach (var reverse in new[] { false, true })
+                {
+                    var prefab = (GameObject)AssetLoader.Load(@"{""name"": ""hero"", ""components"": [
+                        {""type"": ""Spine.Unity.SkeletonAnimation"", ""skeletonDataAsset"": {""type"": ""Spine.Unity.SkeletonDataAsset"", ""skeletonJSON"": " + Newtonsoft.Json.JsonConvert.ToString(skeleton) + @"}},
+                        {""type"": ""SkinChangeTester"", ""reverse"": " + (reverse ? "true" : "false") + @", ""slotNames"": [""weapon""], ""targetSkin"": ""fire""}]}");
+                    var sk = UnityEngine.Object.Instantiate(prefab).GetComponent<SkeletonAnimation>().Skeleton;
+                    var fire = sk.Data.FindSkin("fire");
+                    Assert.Equal(!reverse, sk.Slots.Items[0].Attachment == fire.GetAttachment(0, "sword"));
+                    Assert.Equal(reverse, sk.Slots.Items[1].Attachment == fire.GetAttachment(1, "body"));
+                }
+            });
+        }
+    }
+}
