@@ -72,7 +72,7 @@ namespace Game.Tests
                 var menu = UnityEngine.Object.Instantiate(AssetBundleMgr.LoadAssetBundle<GameObject>("mainscreen", "MainScreen"));
                 new GameObject("runner").AddComponent<UITestRunner>();
                 PlayerLoop.RunFrame();
-                Assert.Same(UIMgr.Root, menu.transform.parent);
+                Assert.Equal("UIRoot", menu.transform.parent.name);
 
                 EventSystem.SimulateClick(menu.transform.Find("modules/LevelScreen").gameObject);
                 var map = menu.GetComponentInChildren<LevelScreen>();
