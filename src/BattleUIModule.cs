@@ -91,7 +91,7 @@ public class BattleUIModule : UIModule<BattleUI>
         List<BattleItemEntity> battleItem = GameManager.Instance.itemManager.GetAllBattleItem();
         int[] curItems = GameManager.Instance.itemManager.GetCurUseBattleItem();
         ui.coin.GetComponentInChildren<Text>().text = GameManager.Instance.itemManager.GetAsset(AssetType.COIN).ToString();
-        ui.diamond.GetComponentInChildren<Text>().text = GameManager.Instance.itemManager.GetAsset(AssetType.ENEGY).ToString();
+        ui.diamond.GetComponentInChildren<Text>().text = GameManager.Instance.itemManager.GetAsset(AssetType.DIAMOND).ToString();
 
         GameMessageBroker.Receive<PickupInfo>(GameEventType.Pickuped).Subscribe(pickup =>
         {
