@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Spine.Unity;
 using UnityEngine;
@@ -52,6 +53,51 @@ namespace Game.Tests
                     Assert.True(again == null && view != null);
                 }
                 finally { Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null); }
+            });
+        }
+
+        // A level's flow FSM as level content has it: reports the start, and the end on "win".
+        const string LevelFsm = @"{""name"": ""flow"", ""components"": [{""type"": ""PlayMakerFSM"", ""Fsm"": {""Name"": ""flow"", ""StartState"": ""start"", ""States"": [
+            {""Name"": ""start"", ""Actions"": [{""$type"": ""SendPlatforEvent"", ""eventName"": {""Value"": ""leveluse""}, ""args"": {""StringValues"": [""1-1"", ""begin""]}}],
+             ""Transitions"": [{""EventName"": ""win"", ""ToState"": ""end""}]},
+            {""Name"": ""end"", ""Actions"": [{""$type"": ""SendPlatforEvent"", ""eventName"": {""Value"": ""leveluse""}, ""args"": {""StringValues"": [""1-1"", ""completed""]}}]}]}}]}";
+
+        [Fact]
+        public void LevelStartEndAndAssetChangesReachTheDeviceAndPaymentsAreUnpaid()
+        {
+            World.Run(() =>
+            {
+                var device = new StringWriter();
+                var console = Console.Out;
+                Console.SetOut(device);
+                bool? paid = null;
+                string answer = null;
+                try
+                {
+                    Host.Start();
+                    Host.Run("click UIRoot/Initialscreen(Clone)/bg");
+                    Host.Run("click UIRoot/LevelScreen(Clone)/chapters/level1");
+                    Host.Run("wait 2");
+                    Host.Run("click UIRoot/LevelScreen(Clone)/LevelSelectUI(Clone)/battleBtn");
+                    Host.Run("wait 1");
+                    var flow = (GameObject)UnityEngine.Object.Instantiate(AssetLoader.Load(LevelFsm), SceneDataMgr.GameScene.transform);
+                    Host.Run("wait 0.1");
+                    GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(GameManager.Instance.itemManager.GetItemEntity(1), 12, Vector2.one / 2));
+                    Host.Run("wait 2");
+                    flow.GetComponent<PlayMakerFSM>().SendEvent("win");
+                    Host.Run("wait 0.1");
+                    GameManager.Instance.platformGateway.SendEvent("asset_changed", AssetType.DIAMOND, -5, Stastics.UpgradeTalent, 2);
+                    GameManager.Instance.platformGateway.Pay("alipay", 3, (ok, code) => { paid = ok; answer = code; });
+                }
+                finally { Console.SetOut(console); }
+                Assert.Equal(new[] {
+                    "Pay.javaInit()", "Statistics.onBegin(1-1)", "Statistics.onCompleted(1-1)",
+                    "Statistics.onEvent(CoinAdd, {number=12, status=1-1})", "Statistics.onEvent(DiamondAdd, {number=0, status=1-1})",
+                    "Statistics.onEvent(EnegyAdd, {number=0, status=1-1})", "Statistics.onEvent(DiamondUse, {number=5, status=2})",
+                    "Pay.doPay(alipay, com.zenbevik.natives.NativeCbListener, 3)" },
+                    device.ToString().Split('\n').Where(l => l.StartsWith("[android] ")).Select(l => l.Substring(31).TrimEnd()).ToArray());
+                Assert.False(paid);
+                Assert.Equal("unpaid", answer);
             });
         }
 
