@@ -147,5 +147,40 @@ namespace Game.Tests
                 }
             });
         }
+
+        [Fact]
+        public void SceneTestRunnerStartsTheBattleModuleOnTheRoomPlacedInItsScene()
+        {
+            World.Run(() =>
+            {
+                Initialize();
+                new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+                var room = AssetBundleMgr.LoadAssetBundle("huoyanshan", "room1");
+                new GameObject("runner").AddComponent<SceneTestRunner>();
+                PlayerLoop.RunFrame();
+                Assert.NotNull(UIModuleMgr.GetModule<BattleUIModule>());
+                Assert.Same(room, SceneDataMgr.GameScene.gameObject);
+                Assert.Same(room.transform, SceneDataMgr.Player.transform.parent);
+                Assert.Equal(new Vector3(-6, 0, 0), SceneDataMgr.Player.transform.position);
+            });
+        }
+
+        [Fact]
+        public void DevMenuStoryButtonLoadsTheRoomNamedByTheDropdownAndOpensTheBattle()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                UIModuleMgr.OpenUIModule<MainScreenModule>().ui.levels.value = 1;
+                Host.Run("click UIRoot/MainScreen(Clone)/StoryBtn");
+                Host.Run("wait 0.5");
+                var room = GameManager.Instance.GameSceneManager.current;
+                Assert.Equal("room2(Clone)", room.name);
+                Assert.Equal("GameManager/Root", room.transform.parent.parent.name + "/" + room.transform.parent.name);
+                Assert.NotNull(UIModuleMgr.GetModule<BattleUIModule>());
+                Assert.Null(UIModuleMgr.GetModule<MainScreenModule>());
+                Assert.Null(GameObject.Find("UIRoot/LoadingScreen(Clone)"));
+            });
+        }
     }
 }
