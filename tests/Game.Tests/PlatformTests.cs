@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -56,11 +57,11 @@ namespace Game.Tests
             });
         }
 
-        // A level's flow FSM as level content has it: reports the start, and the end on "win".
-        const string LevelFsm = @"{""name"": ""flow"", ""components"": [{""type"": ""PlayMakerFSM"", ""Fsm"": {""Name"": ""flow"", ""StartState"": ""start"", ""States"": [
-            {""Name"": ""start"", ""Actions"": [{""$type"": ""SendPlatforEvent"", ""eventName"": {""Value"": ""leveluse""}, ""args"": {""StringValues"": [""1-1"", ""begin""]}}],
-             ""Transitions"": [{""EventName"": ""win"", ""ToState"": ""end""}]},
-            {""Name"": ""end"", ""Actions"": [{""$type"": ""SendPlatforEvent"", ""eventName"": {""Value"": ""leveluse""}, ""args"": {""StringValues"": [""1-1"", ""completed""]}}]}]}}]}";
+        // The action a level's FSM reports its start and end with.
+        static JObject Report(string status)
+        {
+            return Levels.Action("SendPlatforEvent", "{eventName: {Value: 'leveluse'}, args: {StringValues: ['1-1', '" + status + "']}}");
+        }
 
         [Fact]
         public void LevelStartEndAndAssetChangesReachTheDeviceAndPaymentsAreUnpaid()
@@ -74,18 +75,19 @@ namespace Game.Tests
                 string answer = null;
                 try
                 {
-                    Host.Start();
-                    Host.Run("click UIRoot/Initialscreen(Clone)/bg");
-                    Host.Run("click UIRoot/LevelScreen(Clone)/chapters/level1");
-                    Host.Run("wait 2");
-                    Host.Run("click UIRoot/LevelScreen(Clone)/LevelSelectUI(Clone)/battleBtn");
-                    Host.Run("wait 1");
-                    var flow = (GameObject)UnityEngine.Object.Instantiate(AssetLoader.Load(LevelFsm), SceneDataMgr.GameScene.transform);
-                    Host.Run("wait 0.1");
-                    GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(GameManager.Instance.itemManager.GetItemEntity(1), 12, Vector2.one / 2));
-                    Host.Run("wait 2");
-                    flow.GetComponent<PlayMakerFSM>().SendEvent("win");
-                    Host.Run("wait 0.1");
+                    using (Levels.Content())
+                    {
+                        // Level 1's room has a flow FSM: it reports the start, and the end on "win".
+                        Levels.Put("huoyanshan", Levels.Room("a", "", Levels.Fsm("flow", "start",
+                            Levels.State("start", new[] { Report("begin") }, "win", "end"), Levels.State("end", new[] { Report("completed") }))));
+                        Host.Start();
+                        Levels.Level(1, 1, "a", "a", "a");
+                        Levels.Enter(1);
+                        GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(GameManager.Instance.itemManager.GetItemEntity(1), 12, Vector2.one / 2));
+                        Host.Run("wait 2");
+                        PlayMakerFSM.FindFsmOnGameObject(SceneDataMgr.GameScene.transform.Find("flow").gameObject, "flow").SendEvent("win");
+                        Host.Run("wait 0.1");
+                    }
                     GameManager.Instance.platformGateway.SendEvent("asset_changed", AssetType.DIAMOND, -5, Stastics.UpgradeTalent, 2);
                     GameManager.Instance.platformGateway.Pay("alipay", 3, (ok, code) => { paid = ok; answer = code; });
                 }
