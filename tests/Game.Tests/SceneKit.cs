@@ -1,23 +1,30 @@
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Builds the small prefabs the scene and action tests need, in the bundle format (AssetLoader), with ' for ".
+    /// Puts small prefabs made in the bundle format (Levels.J's lenient JSON) straight into the scene, for the
+    /// scene and action tests that need a trap, an item or an FSM rather than a whole level.
     /// </summary>
     public static class SceneKit
     {
-        public static string J(string json) { return json.Replace('\'', '"'); }
+        public static GameObject Make(string prefab) { return (GameObject)Object.Instantiate(AssetLoader.Load(Levels.J(prefab).ToString())); }
 
-        public static GameObject Make(string prefab) { return (GameObject)Object.Instantiate(AssetLoader.Load(J(prefab))); }
-
-        // An object with one PlayMakerFSM "main": states as JSON ('Name', 'Actions', 'Transitions'), optional variables.
+        // An object with a PlayMakerFSM "main" whose states are given as JSON (the first is "start"), with a global
+        // transition "again" back to "start"; optional variables, components before it, and children.
         public static PlayMakerFSM Fsm(string states, string variables = "", string components = "", string children = "")
         {
-            return Make("{'name': 'fsm', 'components': [" + components + "{'type': 'PlayMakerFSM', 'Fsm': {'Name': 'main', " +
-                "'States': [" + states + "], 'GlobalTransitions': [{'EventName': 'again', 'ToState': 'start'}], " +
-                "'Variables': {" + variables + "}}}], 'children': [" + children + "]}").GetComponent<PlayMakerFSM>();
+            var go = Levels.Fsm("main", "start", Levels.J("{s: [" + states + "]}")["s"].Cast<JObject>().ToArray());
+            var fsm = (JObject)go["components"][0]["Fsm"];
+            fsm["GlobalTransitions"] = Levels.J("{t: [{EventName: 'again', ToState: 'start'}]}")["t"];
+            ((JObject)fsm["Variables"]).Merge(Levels.J("{" + variables + "}"));
+            go["components"] = Levels.J("{c: [" + components + "]}")["c"];
+            ((JArray)go["components"]).Add(fsm.Parent.Parent);
+            go["children"] = Levels.J("{c: [" + children + "]}")["c"];
+            return Make(go.ToString()).GetComponent<PlayMakerFSM>();
         }
 
         public static string State(this PlayMakerFSM fsm) { return fsm.Fsm.ActiveStateName; }

@@ -361,5 +361,40 @@ namespace Game.Tests
                 Assert.Null(skipped.transform.Find("picture").GetComponent<UnityEngine.UI.Image>().sprite);
             });
         }
+
+        static Newtonsoft.Json.Linq.JObject Box(string name)
+        {
+            var box = Levels.Fsm("beaten", "idle", Levels.State("idle", new Newtonsoft.Json.Linq.JObject[0], "sceneDataEvent", "broken"),
+                Levels.State("broken", new Newtonsoft.Json.Linq.JObject[0]));
+            box["name"] = name;
+            ((Newtonsoft.Json.Linq.JArray)box["components"]).Add(Levels.J("{type: 'SceneBoxController', controllerType: 'Status'}"));
+            return box;
+        }
+
+        [Fact]
+        public void A_room_box_broken_before_is_restored_broken_on_a_revisit()
+        {
+            World.Run(() =>
+            {
+                using (Levels.Content())
+                {
+                    Levels.Put("huoyanshan", Levels.Room("a", "right", Box("box1"), Box("box2")));
+                    Levels.Put("huoyanshan", Levels.Room("b", "left"));
+                    Levels.Put("player", Levels.Player());
+                    Host.Start();
+                    Levels.Level(1, 2, "a", "b", "a", "b");
+                    Levels.Enter(1);
+                    GameObject.Find("a(Clone)/box1").GetComponent<SceneBoxController>().SaveData();
+                    Host.Run("wait 0.1");
+                    Levels.MovePlayer(19.5f, 0);
+                    Levels.MovePlayer(-19.5f, 0);
+                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                    var boxes = new[] { "box1", "box2" }.Select(b => GameObject.Find("a(Clone)/" + b).GetComponent<PlayMakerFSM>()).ToArray();
+                    Assert.Equal(new[] { "broken", "idle" }, boxes.Select(b => b.State()));
+                    Assert.NotNull(boxes[0].GetComponent<SceneBoxController>().Data);
+                    Assert.Null(boxes[1].GetComponent<SceneBoxController>().Data);
+                }
+            });
+        }
     }
 }
