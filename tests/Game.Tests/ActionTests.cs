@@ -18,12 +18,12 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'AIReadyMove', 'restEvent': {'Name': 'rest'}, 'findPathEvent': {'Name': 'path'}, " +
-                    "'aroundForTargetEvent': {'Name': 'around'}, 'aroundForTargetAnotherSideEvent': {'Name': 'side'}, " +
-                    "'probabilitys': [{'Value': 40}, {'Value': 10}, {'Value': 50}, {'Value': 0}]}], " +
-                    "'Transitions': [{'EventName': 'rest', 'ToState': 'rest'}, {'EventName': 'path', 'ToState': 'path'}, " +
-                    "{'EventName': 'around', 'ToState': 'around'}, {'EventName': 'side', 'ToState': 'side'}]}, " +
-                    "{'Name': 'rest'}, {'Name': 'path'}, {'Name': 'around'}, {'Name': 'side'}");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'AIReadyMove', restEvent: {Name: 'rest'}, findPathEvent: {Name: 'path'}, " +
+                    "aroundForTargetEvent: {Name: 'around'}, aroundForTargetAnotherSideEvent: {Name: 'side'}, " +
+                    "probabilitys: [{Value: 40}, {Value: 10}, {Value: 50}, {Value: 0}]}], " +
+                    "Transitions: [{EventName: 'rest', ToState: 'rest'}, {EventName: 'path', ToState: 'path'}, " +
+                    "{EventName: 'around', ToState: 'around'}, {EventName: 'side', ToState: 'side'}]}, " +
+                    "{Name: 'rest'}, {Name: 'path'}, {Name: 'around'}, {Name: 'side'}");
                 Frames(1);
                 var counts = Enumerable.Range(0, 2000).Select(_ => { fsm.SendEvent("again"); return fsm.State(); })
                     .GroupBy(s => s).ToDictionary(g => g.Key, g => g.Count());
@@ -39,19 +39,19 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var ui = Make("{'name': 'ui', 'components': [{'type': 'RectTransform'}, {'type': 'Canvas'}, {'type': 'CanvasScaler'}], " +
-                    "'children': [{'name': 'joystick', 'components': [{'type': 'RectTransform', 'sizeDelta': [400, 400]}, {'type': 'Image'}, " +
-                    "{'type': 'Joystick', 'bg': '#joystick/bg', 'circle': '#joystick/bg/circle'}], 'children': [{'name': 'bg', " +
-                    "'components': [{'type': 'RectTransform', 'sizeDelta': [120, 120]}, {'type': 'Image'}], " +
-                    "'children': [{'name': 'circle', 'components': [{'type': 'RectTransform'}, {'type': 'Image'}]}]}]}]}");
-                const string axes = "'keyNames': [{'Value': 'Horizontal'}, {'Value': 'Vertical'}]";
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'ContinuousInput', 'keyName': {'Value': 'Attack'}, 'dwonSaveValue': {'Name': 'down'}, " +
-                    "'holdSaveValue': {'Name': 'hold'}}, {'$type': 'GetButtonInput', 'keyName': {'Value': 'Jump'}, 'isUpdate': {'Value': true}, " +
-                    "'saveValue': {'Name': 'jumped'}, 'IsTrueEvent': {'Name': 'jump'}}, {'$type': 'GetAxisInput', " + axes + ", 'IsTrueEvent': {'Name': 'move'}}], " +
-                    "'Transitions': [{'EventName': 'move', 'ToState': 'move'}, {'EventName': 'jump', 'ToState': 'jump'}]}, " +
-                    "{'Name': 'move', 'Actions': [{'$type': 'SetAxisInput', " + axes + ", 'saveVector2': {'Name': 'dir'}}, " +
-                    "{'$type': 'GetAxisInput', " + axes + ", 'IsFalseFsmEvent': {'Name': 'stop'}}], 'Transitions': [{'EventName': 'stop', 'ToState': 'start'}]}, " +
-                    "{'Name': 'jump'}", "'BoolVariables': [{'Name': 'down'}, {'Name': 'hold'}, {'Name': 'jumped'}], 'Vector2Variables': [{'Name': 'dir'}]");
+                var ui = Make("{name: 'ui', components: [{type: 'RectTransform'}, {type: 'Canvas'}, {type: 'CanvasScaler'}], " +
+                    "children: [{name: 'joystick', components: [{type: 'RectTransform', sizeDelta: [400, 400]}, {type: 'Image'}, " +
+                    "{type: 'Joystick', bg: '#joystick/bg', circle: '#joystick/bg/circle'}], children: [{name: 'bg', " +
+                    "components: [{type: 'RectTransform', sizeDelta: [120, 120]}, {type: 'Image'}], " +
+                    "children: [{name: 'circle', components: [{type: 'RectTransform'}, {type: 'Image'}]}]}]}]}");
+                const string axes = "keyNames: [{Value: 'Horizontal'}, {Value: 'Vertical'}]";
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'ContinuousInput', keyName: {Value: 'Attack'}, dwonSaveValue: {Name: 'down'}, " +
+                    "holdSaveValue: {Name: 'hold'}}, {'$type': 'GetButtonInput', keyName: {Value: 'Jump'}, isUpdate: {Value: true}, " +
+                    "saveValue: {Name: 'jumped'}, IsTrueEvent: {Name: 'jump'}}, {'$type': 'GetAxisInput', " + axes + ", IsTrueEvent: {Name: 'move'}}], " +
+                    "Transitions: [{EventName: 'move', ToState: 'move'}, {EventName: 'jump', ToState: 'jump'}]}, " +
+                    "{Name: 'move', Actions: [{'$type': 'SetAxisInput', " + axes + ", saveVector2: {Name: 'dir'}}, " +
+                    "{'$type': 'GetAxisInput', " + axes + ", IsFalseFsmEvent: {Name: 'stop'}}], Transitions: [{EventName: 'stop', ToState: 'start'}]}, " +
+                    "{Name: 'jump'}", "BoolVariables: [{Name: 'down'}, {Name: 'hold'}, {Name: 'jumped'}], Vector2Variables: [{Name: 'dir'}]");
                 Frames(2);
                 var stick = ui.transform.Find("joystick").gameObject;
                 EventSystem.SimulateDrag(stick, new Vector2(0, -90));
@@ -82,13 +82,13 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'SetSkeletonAnimationDirection', 'setDirectionValue': {'IntValue': 1}}, " +
-                    "{'$type': 'GetSkeletonAnimationDirection', 'setDirectionValue': {'Name': 'face'}}, " +
-                    "{'$type': 'PlaySkeletonAnimation', 'animName': {'Value': 'open'}, 'timeScale': {'Value': 2}, 'finishEvent': {'Name': 'done'}}], " +
-                    "'Transitions': [{'EventName': 'done', 'ToState': 'turn'}]}, {'Name': 'turn', 'Actions': [{'$type': 'TargetSkeletonAnimationDirection', " +
-                    "'target': {'Name': 'target'}}, {'$type': 'InputSkeletonAnimationDirection', 'isUpdate': {'Value': true}}]}",
-                    "'EnumVariables': [{'Name': 'face', 'EnumName': 'FaceDirection'}], 'GameObjectVariables': [{'Name': 'target'}]",
-                    "{'type': 'SkeletonAnimation'}, {'type': 'Avatar', 'skel': '#'}, ");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'SetSkeletonAnimationDirection', setDirectionValue: {IntValue: 1}}, " +
+                    "{'$type': 'GetSkeletonAnimationDirection', setDirectionValue: {Name: 'face'}}, " +
+                    "{'$type': 'PlaySkeletonAnimation', animName: {Value: 'open'}, timeScale: {Value: 2}, finishEvent: {Name: 'done'}}], " +
+                    "Transitions: [{EventName: 'done', ToState: 'turn'}]}, {Name: 'turn', Actions: [{'$type': 'TargetSkeletonAnimationDirection', " +
+                    "target: {Name: 'target'}}, {'$type': 'InputSkeletonAnimationDirection', isUpdate: {Value: true}}]}",
+                    "EnumVariables: [{Name: 'face', EnumName: 'FaceDirection'}], GameObjectVariables: [{Name: 'target'}]",
+                    "{type: 'SkeletonAnimation'}, {type: 'Avatar', skel: '#'}, ");
                 var target = new GameObject("target");
                 target.transform.position = new Vector3(-2, 0);
                 fsm.Fsm.GetFsmGameObject("target").Value = target;
@@ -114,7 +114,7 @@ namespace Game.Tests
             World.Run(() =>
             {
                 Host.Start();
-                Fsm("{'Name': 'start', 'Actions': [{'$type': 'PlayAudio', 'audioName': {'Value': 'zhujiemianbeijing'}, 'isBGM': true, 'volume': 0.5}]}");
+                Fsm("{Name: 'start', Actions: [{'$type': 'PlayAudio', audioName: {Value: 'zhujiemianbeijing'}, isBGM: true, volume: 0.5}]}");
                 Frames(1);
                 var music = GameManager.Instance.GetComponent<AudioSource>();
                 Assert.Equal("zhujiemianbeijing", music.clip.name);
@@ -128,9 +128,9 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'DOColor', 'spriteRenderer': '#', 'color': {'Value': [1, 0, 0]}, " +
-                    "'durationTime': {'Value': 0.5}, 'holdTime': {'Value': 1}, 'loopNum': {'Value': 1}, 'sendEvent': {'Name': 'done'}}], " +
-                    "'Transitions': [{'EventName': 'done', 'ToState': 'end'}]}, {'Name': 'end'}", "", "{'type': 'SpriteRenderer'}, ");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'DOColor', spriteRenderer: '#', color: {Value: [1, 0, 0]}, " +
+                    "durationTime: {Value: 0.5}, holdTime: {Value: 1}, loopNum: {Value: 1}, sendEvent: {Name: 'done'}}], " +
+                    "Transitions: [{EventName: 'done', ToState: 'end'}]}, {Name: 'end'}", "", "{type: 'SpriteRenderer'}, ");
                 var sprite = fsm.GetComponent<SpriteRenderer>();
                 Seconds(0.25f);
                 Assert.InRange(sprite.color.g, 0.4f, 0.6f);
@@ -147,8 +147,8 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RemoveGlobalEvent', 'GlobalName': [{'Value': 'again'}, {'Value': 'none'}]}], " +
-                    "'Transitions': [{'EventName': 'FINISHED', 'ToState': 'end'}]}, {'Name': 'end'}");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RemoveGlobalEvent', GlobalName: [{Value: 'again'}, {Value: 'none'}]}], " +
+                    "Transitions: [{EventName: 'FINISHED', ToState: 'end'}]}, {Name: 'end'}");
                 Frames(1);
                 Assert.Equal("end", fsm.State());
                 Assert.Empty(fsm.Fsm.GlobalTransitions);
@@ -166,10 +166,10 @@ namespace Game.Tests
                 target.transform.position = new Vector3(4, 2);
                 for (int i = 0; i < 20; i++)
                 {
-                    var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'FindPath', 'target': {'Name': 'target'}, 'posList': {'Name': 'stairs'}}, " +
-                        "{'$type': 'BackPath', 'target': {'Name': 'target'}, 'posList': {'Name': 'back'}, 'minY': {'Value': 0.5}, 'maxY': {'Value': 1}}, " +
-                        "{'$type': 'MoveAroundForTarget', 'target': {'Name': 'target'}}]}",
-                        "'GameObjectVariables': [{'Name': 'target'}], 'ArrayVariables': [{'Name': 'stairs'}, {'Name': 'back'}, {'Name': 'posList'}]");
+                    var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'FindPath', target: {Name: 'target'}, posList: {Name: 'stairs'}}, " +
+                        "{'$type': 'BackPath', target: {Name: 'target'}, posList: {Name: 'back'}, minY: {Value: 0.5}, maxY: {Value: 1}}, " +
+                        "{'$type': 'MoveAroundForTarget', target: {Name: 'target'}}]}",
+                        "GameObjectVariables: [{Name: 'target'}], ArrayVariables: [{Name: 'stairs'}, {Name: 'back'}, {Name: 'posList'}]");
                     fsm.Fsm.GetFsmGameObject("target").Value = target;
                     Frames(1);
                     var stairs = new[] { Vector2.zero }.Concat(fsm.Fsm.GetFsmArray("stairs").Values.Cast<Vector2>()).ToArray();
@@ -182,6 +182,48 @@ namespace Game.Tests
                     var around = (Vector2)fsm.Fsm.GetFsmArray("posList").Values.Single() - new Vector2(4, 2);
                     Assert.InRange(around.magnitude, 1.5f, 3f);
                     Assert.InRange(Mathf.Abs(around.y / around.x), 0, 0.6f);
+                }
+            });
+        }
+
+        [Fact]
+        public void RoleTalk_shows_a_bubble_over_the_role_for_its_duration()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RoleTalk', content: {Value: '站住！'}, duration: {Value: 1}}]}", "", "{type: 'Role'}, ");
+                fsm.transform.position = new Vector3(2, 1);
+                Frames(1);
+                var bubble = fsm.transform.Find("Talk");
+                Assert.Equal("站住！", bubble.GetComponent<TextMesh>().text);
+                Assert.Equal(new Vector3(2, 2), bubble.position);
+                Seconds(1.1f);
+                Assert.Null(fsm.transform.Find("Talk"));
+                Assert.Equal("start", fsm.State());
+            });
+        }
+
+        [Fact]
+        public void SetCameraFollow_turns_the_room_camera_to_a_new_target_inside_the_room()
+        {
+            World.Run(() =>
+            {
+                using (Levels.Content())
+                {
+                    var room = Levels.Room("a", "", Levels.J("{name: 'statue', components: [{type: 'Transform', localPosition: [30, 0, 0]}]}"));
+                    var states = (Newtonsoft.Json.Linq.JArray)room.SelectToken("components[1].Fsm.States");
+                    states[1]["Transitions"] = Levels.J("{t: [{EventName: 'look', ToState: 'look'}]}")["t"];
+                    states.Add(Levels.State("look", new[] { Levels.Action("SetCameraFollow", "{cameraFollow: {Name: 'cameraFollow'}, target: {Value: '#statue'}}") }));
+                    Levels.Put("huoyanshan", room);
+                    Host.Start();
+                    Levels.Level(1, 1, "a", "a", "a");
+                    Levels.Enter(1);
+                    var cam = Camera.main;
+                    float edge = 20 - cam.aspect * cam.orthographicSize;
+                    Assert.Equal(-edge, cam.transform.position.x, 3);
+                    SceneDataMgr.GameScene.GetComponent<PlayMakerFSM>().SendEvent("look");
+                    Frames(2);
+                    Assert.Equal(edge, cam.transform.position.x, 3);
                 }
             });
         }

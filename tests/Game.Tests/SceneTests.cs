@@ -11,16 +11,16 @@ namespace Game.Tests
     /// </summary>
     public class SceneTests
     {
-        const string ABC = "'Transitions': [{'EventName': 'a', 'ToState': 'A'}, {'EventName': 'b', 'ToState': 'B'}, {'EventName': 'c', 'ToState': 'C'}]}, " +
-            "{'Name': 'A'}, {'Name': 'B'}, {'Name': 'C'}";
+        const string ABC = "Transitions: [{EventName: 'a', ToState: 'A'}, {EventName: 'b', ToState: 'B'}, {EventName: 'c', ToState: 'C'}]}, " +
+            "{Name: 'A'}, {Name: 'B'}, {Name: 'C'}";
 
         [Fact]
         public void PriorityEvent_takes_the_highest_true_branch()
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'PriorityEvent', 'prioritys': [1, 5, 3], " +
-                    "'isRuns': [{'Value': true}, {'Name': 'b'}, {'Name': 'c'}]}], " + ABC, "'BoolVariables': [{'Name': 'b'}, {'Name': 'c'}]");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PriorityEvent', prioritys: [1, 5, 3], " +
+                    "isRuns: [{Value: true}, {Name: 'b'}, {Name: 'c'}]}], " + ABC, "BoolVariables: [{Name: 'b'}, {Name: 'c'}]");
                 Frames(1);
                 Assert.Equal("A", fsm.State());
                 fsm.Fsm.GetFsmBool("c").Value = true;
@@ -37,8 +37,8 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'PriorityEvent', 'prioritys': [2, 1], 'isUpdate': true, " +
-                    "'isRuns': [{'Name': 'a'}, {'Name': 'b'}]}], " + ABC, "'BoolVariables': [{'Name': 'a'}, {'Name': 'b'}]");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PriorityEvent', prioritys: [2, 1], isUpdate: true, " +
+                    "isRuns: [{Name: 'a'}, {Name: 'b'}]}], " + ABC, "BoolVariables: [{Name: 'a'}, {Name: 'b'}]");
                 Frames(3);
                 Assert.Equal("start", fsm.State());
                 fsm.Fsm.GetFsmBool("b").Value = true;
@@ -52,8 +52,8 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RandomProbabilityEvent', 'probabilitys': [20, 0, 80], 'delay': {'Value': 0}, " +
-                    "'noRepeat': {'Value': false}}], " + ABC);
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [20, 0, 80], delay: {Value: 0}, " +
+                    "noRepeat: {Value: false}}], " + ABC);
                 Frames(1);
                 int a = 0, c = 0;
                 for (int i = 0; i < 2000; i++)
@@ -72,8 +72,8 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RandomProbabilityEvent', 'probabilitys': [50, 50], 'delay': {'Value': 0.5}, " +
-                    "'noRepeat': {'Value': true}}], " + ABC);
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [50, 50], delay: {Value: 0.5}, " +
+                    "noRepeat: {Value: true}}], " + ABC);
                 Seconds(0.4f);
                 Assert.Equal("start", fsm.State());
                 Seconds(0.2f);
@@ -89,7 +89,7 @@ namespace Game.Tests
             });
         }
 
-        const string Done = "'Transitions': [{'EventName': 'done', 'ToState': 'end'}, {'EventName': 'nav', 'ToState': 'edge'}]}, {'Name': 'end'}, {'Name': 'edge'}";
+        const string Done = "Transitions: [{EventName: 'done', ToState: 'end'}, {EventName: 'nav', ToState: 'edge'}]}, {Name: 'end'}, {Name: 'edge'}";
 
         [Fact]
         public void A_jump_rises_or_falls_its_height_and_its_drift_stays_on_the_nav_area()
@@ -97,10 +97,10 @@ namespace Game.Tests
             World.Run(() =>
             {
                 Nav(2, 10);
-                var up = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RoleJump', 'jumpType': 'Up', 'jumpHigh': {'Value': 0.5}, 'jumpSpeed': {'Value': 6}, " +
-                    "'jumpMoveValue': {'Value': [1, 0]}, 'jumpMoveSpeed': {'Value': 30}, 'moveScale': {'Value': [1, 1]}, 'finishEvent': {'Name': 'done'}}], " + Done);
-                var down = Fsm("{'Name': 'start', 'Actions': [{'$type': 'RoleJump', 'jumpType': 'Down', 'jumpHigh': {'Value': 2}, 'jumpSpeed': {'Value': 6}, " +
-                    "'finishEvent': {'Name': 'done'}}], " + Done);
+                var up = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Up', jumpHigh: {Value: 0.5}, jumpSpeed: {Value: 6}, " +
+                    "jumpMoveValue: {Value: [1, 0]}, jumpMoveSpeed: {Value: 30}, moveScale: {Value: [1, 1]}, finishEvent: {Name: 'done'}}], " + Done);
+                var down = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Down', jumpHigh: {Value: 2}, jumpSpeed: {Value: 6}, " +
+                    "finishEvent: {Name: 'done'}}], " + Done);
                 Frames(60);
                 Assert.Equal("end", up.State());
                 Assert.Equal(0.5f, up.transform.position.y, 4);
@@ -116,16 +116,16 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var free = Fsm("{'Name': 'start', 'Actions': [{'$type': 'LineMove', 'direction': {'EnumName': 'FaceDirection', 'IntValue': 1}, " +
-                    "'speed': {'Value': 2}, 'holdTime': {'Value': 1.5}, 'finishEvent': {'Name': 'done'}}], " + Done);
+                var free = Fsm("{Name: 'start', Actions: [{'$type': 'LineMove', direction: {EnumName: 'FaceDirection', IntValue: 1}, " +
+                    "speed: {Value: 2}, holdTime: {Value: 1.5}, finishEvent: {Name: 'done'}}], " + Done);
                 Frames(95);
                 Assert.Equal("end", free.State());
                 Assert.Equal(-3f, free.transform.position.x, 1);
                 Assert.Equal(0f, free.transform.position.y);
 
                 Nav(2, 2);
-                var walled = Fsm("{'Name': 'start', 'Actions': [{'$type': 'LineMove', 'direction': {'EnumName': 'FaceDirection', 'IntValue': 2}, " +
-                    "'speed': {'Value': 2}, 'holdTime': {'Value': 1.5}, 'isNav': {'Value': true}, 'NavEvent': {'Name': 'nav'}}], " + Done);
+                var walled = Fsm("{Name: 'start', Actions: [{'$type': 'LineMove', direction: {EnumName: 'FaceDirection', IntValue: 2}, " +
+                    "speed: {Value: 2}, holdTime: {Value: 1.5}, isNav: {Value: true}, NavEvent: {Name: 'nav'}}], " + Done);
                 Frames(95);
                 Assert.Equal("edge", walled.State());
                 Assert.InRange(walled.transform.position.x, 0.95f, 1f);
@@ -138,14 +138,14 @@ namespace Game.Tests
             World.Run(() =>
             {
                 Nav(10, 6);
-                Make("{'name': 'rock', 'components': [{'type': 'BoxCollider2D', 'size': [1, 4]}, " +
-                    "{'type': 'TrapActivity', 'trapActivityType': 'Nav', 'navCollider2D': '#'}]}");
+                Make("{name: 'rock', components: [{type: 'BoxCollider2D', size: [1, 4]}, " +
+                    "{type: 'TrapActivity', trapActivityType: 'Nav', navCollider2D: '#'}]}");
                 var target = new GameObject("target");
                 target.transform.position = new Vector3(3, 0);
-                var walker = Fsm("{'Name': 'start', 'Actions': [{'$type': 'NavPath', 'targetObject': {'Name': 'target'}, 'posList': {'Name': 'posList'}, " +
-                    "'finishEvent': {'Name': 'go'}}], 'Transitions': [{'EventName': 'go', 'ToState': 'walk'}]}, " +
-                    "{'Name': 'walk', 'Actions': [{'$type': 'PosMove', 'speed': {'Value': 3}, 'posList': {'Name': 'posList'}, 'isNav': {'Value': true}, " +
-                    "'finishEvent': {'Name': 'done'}}], " + Done, "'GameObjectVariables': [{'Name': 'target'}], 'ArrayVariables': [{'Name': 'posList'}]");
+                var walker = Fsm("{Name: 'start', Actions: [{'$type': 'NavPath', targetObject: {Name: 'target'}, posList: {Name: 'posList'}, " +
+                    "finishEvent: {Name: 'go'}}], Transitions: [{EventName: 'go', ToState: 'walk'}]}, " +
+                    "{Name: 'walk', Actions: [{'$type': 'PosMove', speed: {Value: 3}, posList: {Name: 'posList'}, isNav: {Value: true}, " +
+                    "finishEvent: {Name: 'done'}}], " + Done, "GameObjectVariables: [{Name: 'target'}], ArrayVariables: [{Name: 'posList'}]");
                 walker.transform.position = new Vector3(-3, 0);
                 walker.Fsm.GetFsmGameObject("target").Value = target;
                 Frames(1);
@@ -160,7 +160,7 @@ namespace Game.Tests
                 Assert.True(Vector2.Distance(walker.transform.position, target.transform.position) <= 0.1f);
                 Assert.Null(walker.Fsm.GetFsmArray("posList").Values);
 
-                var lost = Fsm("{'Name': 'start', 'Actions': [{'$type': 'NavCorrection'}]}");
+                var lost = Fsm("{Name: 'start', Actions: [{'$type': 'NavCorrection'}]}");
                 lost.transform.position = new Vector3(2, 5);
                 Frames(2);
                 Assert.Equal(new Vector2(2, 3), (Vector2)lost.transform.position, new Near(0.02f));
@@ -168,13 +168,13 @@ namespace Game.Tests
         }
 
         // The player's touch: a trigger box tagged Player on a Role of the player's camp.
-        const string Player = "{'name': 'player', 'tag': 'Player', 'components': [{'type': 'BoxCollider2D', 'size': [0.4, 0.4], 'isTrigger': true}, " +
-            "{'type': 'Role', 'roleCamp': 'PLAYER'}]}";
+        const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
+            "{type: 'Role', roleCamp: 'PLAYER'}]}";
 
         static GameObject Stone(string fields)
         {
-            return Make("{'name': 'stone', 'components': [{'type': 'TrapRollingStone', " + fields + "}], " +
-                "'children': [{'name': 'SpriteRenderer', 'components': [{'type': 'SpriteRenderer'}]}]}");
+            return Make("{name: 'stone', components: [{type: 'TrapRollingStone', " + fields + "}], " +
+                "children: [{name: 'SpriteRenderer', components: [{type: 'SpriteRenderer'}]}]}");
         }
 
         [Fact]
@@ -182,8 +182,8 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var once = Stone("'faceDirection': 'LEFT', 'moveSpeed': 3, 'holdTime': 1, 'delay': 0.5");
-                var loop = Stone("'faceDirection': 'RIGHT', 'MoveType': 'Vertical', 'moveSpeed': 2, 'holdTime': 1, 'TrapType': 'Loop'");
+                var once = Stone("faceDirection: 'LEFT', moveSpeed: 3, holdTime: 1, delay: 0.5");
+                var loop = Stone("faceDirection: 'RIGHT', MoveType: 'Vertical', moveSpeed: 2, holdTime: 1, TrapType: 'Loop'");
                 Seconds(0.4f);
                 Assert.Equal(0f, once.transform.position.x);
                 Assert.Equal(0.8f, loop.transform.position.y, 0.1f);
@@ -202,10 +202,10 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var traps = Make("{'name': 'traps', 'children': [{'name': 'a', 'components': [{'type': 'TrapBase'}]}, " +
-                    "{'name': 'b', 'components': [{'type': 'TrapQuagmire'}]}]}");
-                var stone = Stone("'moveSpeed': 2, 'holdTime': 1, 'TrapType': 'Loop'");
-                var group = Make("{'name': 'group', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, {'type': 'TrapGroupTrigger', 'trapTriggerType': 'Destroy'}]}");
+                var traps = Make("{name: 'traps', children: [{name: 'a', components: [{type: 'TrapBase'}]}, " +
+                    "{name: 'b', components: [{type: 'TrapQuagmire'}]}]}");
+                var stone = Stone("moveSpeed: 2, holdTime: 1, TrapType: 'Loop'");
+                var group = Make("{name: 'group', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapGroupTrigger', trapTriggerType: 'Destroy'}]}");
                 group.GetComponent<TrapGroupTrigger>().traps = new[] { traps, stone };
                 group.transform.position = new Vector3(10, 10);
                 var player = Make(Player);
@@ -224,10 +224,10 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                const string trap = "{'name': 'pickup', 'components': [{'type': 'BoxCollider2D', 'size': [1, 4], 'isTrigger': true}, " +
-                    "{'type': 'TrapActivity', 'trapActivityType': 'Hit, TriggerDamage', 'upDepth': 0.5, 'downDepth': 0.5";
+                const string trap = "{name: 'pickup', components: [{type: 'BoxCollider2D', size: [1, 4], isTrigger: true}, " +
+                    "{type: 'TrapActivity', trapActivityType: 'Hit, TriggerDamage', upDepth: 0.5, downDepth: 0.5";
                 var gone = Make(trap + "}]}");
-                var hidden = Make(trap + ", 'keepOnTrigger': true}]}");
+                var hidden = Make(trap + ", keepOnTrigger: true}]}");
                 var far = Make(trap + "}]}");
                 hidden.transform.position = new Vector3(5, 0);
                 far.transform.position = new Vector3(10, 0);
@@ -244,7 +244,7 @@ namespace Game.Tests
                 Frames(2);
                 Assert.False(hidden.activeSelf);
                 Assert.NotNull(far.GetComponent<BattleObject>());
-                var other = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                var other = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
                 other.transform.position = new Vector3(10, 0);
                 Frames(2);
                 Assert.True(far.activeSelf);
@@ -256,12 +256,12 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var room = Make("{'name': 'room', 'children': [{'name': 'gate', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, " +
-                    "{'type': 'SceneTrigger', 'triggers': [{'action': 'Activate', 'target': '#a'}, {'action': 'Deactivate', 'target': '#b'}, " +
-                    "{'action': 'Destroy', 'target': '#c'}, {'action': 'Create'}]}]}, {'name': 'a', 'active': false}, {'name': 'b'}, {'name': 'c'}]}");
+                var room = Make("{name: 'room', children: [{name: 'gate', components: [{type: 'BoxCollider2D', isTrigger: true}, " +
+                    "{type: 'SceneTrigger', triggers: [{action: 'Activate', target: '#a'}, {action: 'Deactivate', target: '#b'}, " +
+                    "{action: 'Destroy', target: '#c'}, {action: 'Create'}]}]}, {name: 'a', active: false}, {name: 'b'}, {name: 'c'}]}");
                 var player = Make(Player);
                 player.transform.position = new Vector3(5, 0);
-                var monster = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                var monster = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
                 Frames(2);
                 Assert.False(room.transform.Find("a").gameObject.activeSelf);
                 player.transform.position = Vector3.zero;
@@ -284,9 +284,9 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var shade = Make("{'name': 'shade', 'components': [{'type': 'BoxCollider2D', 'isTrigger': true}, {'type': 'SpriteRenderer', 'color': [1, 0.8, 0.6]}, " +
-                    "{'type': 'SpriteChanger', 'ren': '#', 'color': [0.5, 0.5, 0.5, 0.7]}]}").GetComponent<SpriteRenderer>();
-                var monster = Make(Player.Replace("'tag': 'Player'", "'tag': 'Monsters'"));
+                var shade = Make("{name: 'shade', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'SpriteRenderer', color: [1, 0.8, 0.6]}, " +
+                    "{type: 'SpriteChanger', ren: '#', color: [0.5, 0.5, 0.5, 0.7]}]}").GetComponent<SpriteRenderer>();
+                var monster = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
                 Frames(2);
                 Assert.Equal(new Color(1, 0.8f, 0.6f), shade.color);
                 var player = Make(Player);
@@ -304,20 +304,20 @@ namespace Game.Tests
         // A story of three steps: a line, a picture, a line; each step's state goes back to the story player when it finishes.
         static PlayMakerFSM Story(string name)
         {
-            return Fsm("{'Name': 'start', 'Actions': [{'$type': 'StoryPlayer', 'finishedBtn': '#skip', 'name': '" + name + "', " +
-                "'types': ['CONTENT', 'IMAGECHANGE', 'CONTENT'], 'strVals': ['第一行', '', '第二行'], 'intVals': [0, 1, 0], 'floatVals': [0.5, 0.5, 0.5], " +
-                "'index': {'Name': 'index'}, 'intVal': {'Name': 'int'}, 'strVal': {'Name': 'str'}, 'floatVal': {'Name': 'float'}, " +
-                "'cmdEvents': [{'Name': 'CONTENT'}, {'Name': 'ANI'}, {'Name': 'IMAGE'}]}], 'Transitions': [{'EventName': 'CONTENT', 'ToState': 'line'}, " +
-                "{'EventName': 'IMAGE', 'ToState': 'picture'}, {'EventName': 'FINISHED', 'ToState': 'end'}]}, " +
-                "{'Name': 'line', 'Actions': [{'$type': 'PlayContent', 'go': '#lines', 'content': {'Name': 'str'}, 'duration': {'Name': 'float'}}], " +
-                "'Transitions': [{'EventName': 'FINISHED', 'ToState': 'start'}]}, " +
-                "{'Name': 'picture', 'Actions': [{'$type': 'ImageChanger', 'go': '#picture', 'index': {'Name': 'int'}, 'duration': {'Name': 'float'}}], " +
-                "'Transitions': [{'EventName': 'FINISHED', 'ToState': 'start'}]}, {'Name': 'end'}",
-                "'IntVariables': [{'Name': 'index'}, {'Name': 'int'}], 'StringVariables': [{'Name': 'str'}], 'FloatVariables': [{'Name': 'float'}]", "",
-                "{'name': 'skip', 'components': [{'type': 'Image'}, {'type': 'Button'}]}, {'name': 'temp', 'active': false, 'components': [{'type': 'Text'}]}, " +
-                "{'name': 'lines', 'components': [{'type': 'Button'}, {'type': 'ContentPlayer', 'temp': '#temp', 'textSpeed': 10, " +
-                "'infos': [{'pos': [0, 40, 0], 'color': [1, 1, 1], 'scale': 1}, {'pos': [0, 80, 0], 'color': [1, 1, 1, 0.5], 'scale': 0.8}]}]}, " +
-                "{'name': 'picture', 'components': [{'type': 'Image'}, {'type': 'AlterableImage', 'sprites': [{'type': 'Sprite', 'name': 'p0'}, {'type': 'Sprite', 'name': 'p1'}]}]}");
+            return Fsm("{Name: 'start', Actions: [{'$type': 'StoryPlayer', finishedBtn: '#skip', name: '" + name + "', " +
+                "types: ['CONTENT', 'IMAGECHANGE', 'CONTENT'], strVals: ['第一行', '', '第二行'], intVals: [0, 1, 0], floatVals: [0.5, 0.5, 0.5], " +
+                "index: {Name: 'index'}, intVal: {Name: 'int'}, strVal: {Name: 'str'}, floatVal: {Name: 'float'}, " +
+                "cmdEvents: [{Name: 'CONTENT'}, {Name: 'ANI'}, {Name: 'IMAGE'}]}], Transitions: [{EventName: 'CONTENT', ToState: 'line'}, " +
+                "{EventName: 'IMAGE', ToState: 'picture'}, {EventName: 'FINISHED', ToState: 'end'}]}, " +
+                "{Name: 'line', Actions: [{'$type': 'PlayContent', go: '#lines', content: {Name: 'str'}, duration: {Name: 'float'}}], " +
+                "Transitions: [{EventName: 'FINISHED', ToState: 'start'}]}, " +
+                "{Name: 'picture', Actions: [{'$type': 'ImageChanger', go: '#picture', index: {Name: 'int'}, duration: {Name: 'float'}}], " +
+                "Transitions: [{EventName: 'FINISHED', ToState: 'start'}]}, {Name: 'end'}",
+                "IntVariables: [{Name: 'index'}, {Name: 'int'}], StringVariables: [{Name: 'str'}], FloatVariables: [{Name: 'float'}]", "",
+                "{name: 'skip', components: [{type: 'Image'}, {type: 'Button'}]}, {name: 'temp', active: false, components: [{type: 'Text'}]}, " +
+                "{name: 'lines', components: [{type: 'Button'}, {type: 'ContentPlayer', temp: '#temp', textSpeed: 10, " +
+                "infos: [{pos: [0, 40, 0], color: [1, 1, 1], scale: 1}, {pos: [0, 80, 0], color: [1, 1, 1, 0.5], scale: 0.8}]}]}, " +
+                "{name: 'picture', components: [{type: 'Image'}, {type: 'AlterableImage', sprites: [{type: 'Sprite', name: 'p0'}, {type: 'Sprite', name: 'p1'}]}]}");
         }
 
         static string[] Lines(PlayMakerFSM story)
