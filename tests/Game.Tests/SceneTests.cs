@@ -258,7 +258,8 @@ namespace Game.Tests
             {
                 var room = Make("{name: 'room', children: [{name: 'gate', components: [{type: 'BoxCollider2D', isTrigger: true}, " +
                     "{type: 'SceneTrigger', triggers: [{action: 'Activate', target: '#a'}, {action: 'Deactivate', target: '#b'}, " +
-                    "{action: 'Destroy', target: '#c'}, {action: 'Create'}]}]}, {name: 'a', active: false}, {name: 'b'}, {name: 'c'}]}");
+                    "{action: 'Destroy', target: '#c'}, {action: 'Animate', target: '#d'}, {action: 'Create'}]}]}, {name: 'a', active: false}, {name: 'b'}, {name: 'c'}, " +
+                    "{name: 'd', components: [{type: 'Animation', playAutomatically: false, clip: {type: 'AnimationClip', name: 'open', length: 9}}]}]}");
                 var player = Make(Player);
                 player.transform.position = new Vector3(5, 0);
                 var monster = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
@@ -269,6 +270,7 @@ namespace Game.Tests
                 Assert.True(room.transform.Find("a").gameObject.activeSelf);
                 Assert.False(room.transform.Find("b").gameObject.activeSelf);
                 Assert.Null(room.transform.Find("c"));
+                Assert.True(room.transform.Find("d").GetComponent<Animation>().isPlaying);
                 Assert.Null(room.transform.Find("gate").GetComponent<Collider2D>());
                 room.transform.Find("b").gameObject.SetActive(true);
                 player.transform.position = new Vector3(5, 0);
