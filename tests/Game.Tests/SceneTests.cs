@@ -1,5 +1,4 @@
 using System.Linq;
-using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.SceneKit;
@@ -15,16 +14,16 @@ namespace Game.Tests
             "{Name: 'A'}, {Name: 'B'}, {Name: 'C'}";
 
         [Fact]
-        public void PriorityEvent_takes_the_highest_true_branch()
+        public void PriorityEvent_waits_for_a_true_branch_and_takes_the_highest()
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PriorityEvent', prioritys: [1, 5, 3], " +
-                    "isRuns: [{Value: true}, {Name: 'b'}, {Name: 'c'}]}], " + ABC, "BoolVariables: [{Name: 'b'}, {Name: 'c'}]");
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PriorityEvent', prioritys: [1, 5, 3], isUpdate: true, " +
+                    "isRuns: [{Name: 'a'}, {Name: 'b'}, {Name: 'c'}]}], " + ABC, "BoolVariables: [{Name: 'a'}, {Name: 'b'}, {Name: 'c'}]");
+                Frames(3);
+                Assert.Equal("start", fsm.State());
+                fsm.Fsm.GetFsmBool("a").Value = fsm.Fsm.GetFsmBool("c").Value = true;
                 Frames(1);
-                Assert.Equal("A", fsm.State());
-                fsm.Fsm.GetFsmBool("c").Value = true;
-                fsm.SendEvent("again");
                 Assert.Equal("C", fsm.State());
                 fsm.Fsm.GetFsmBool("b").Value = true;
                 fsm.SendEvent("again");
@@ -33,46 +32,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PriorityEvent_with_isUpdate_waits_for_a_flag()
+        public void RandomProbabilityEvent_follows_its_weights_waits_its_delay_and_never_repeats_with_noRepeat()
         {
             World.Run(() =>
             {
-                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PriorityEvent', prioritys: [2, 1], isUpdate: true, " +
-                    "isRuns: [{Name: 'a'}, {Name: 'b'}]}], " + ABC, "BoolVariables: [{Name: 'a'}, {Name: 'b'}]");
-                Frames(3);
-                Assert.Equal("start", fsm.State());
-                fsm.Fsm.GetFsmBool("b").Value = true;
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [20, 0, 80], delay: {Value: 0}}], " + ABC);
                 Frames(1);
-                Assert.Equal("B", fsm.State());
-            });
-        }
+                var counts = Enumerable.Range(0, 2000).Select(_ => { fsm.SendEvent("again"); return fsm.State(); }).ToLookup(s => s);
+                Assert.Equal(2000, counts["A"].Count() + counts["C"].Count());
+                Assert.InRange(counts["A"].Count(), 300, 500);
 
-        [Fact]
-        public void RandomProbabilityEvent_follows_its_weights()
-        {
-            World.Run(() =>
-            {
-                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [20, 0, 80], delay: {Value: 0}, " +
-                    "noRepeat: {Value: false}}], " + ABC);
-                Frames(1);
-                int a = 0, c = 0;
-                for (int i = 0; i < 2000; i++)
-                {
-                    fsm.SendEvent("again");
-                    if (fsm.State() == "A") a++;
-                    else if (fsm.State() == "C") c++;
-                }
-                Assert.Equal(2000, a + c);
-                Assert.InRange(a, 300, 500);
-            });
-        }
-
-        [Fact]
-        public void RandomProbabilityEvent_waits_its_delay_and_never_repeats_with_noRepeat()
-        {
-            World.Run(() =>
-            {
-                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [50, 50], delay: {Value: 0.5}, " +
+                fsm = Fsm("{Name: 'start', Actions: [{'$type': 'RandomProbabilityEvent', probabilitys: [50, 50], delay: {Value: 0.5}, " +
                     "noRepeat: {Value: true}}], " + ABC);
                 Seconds(0.4f);
                 Assert.Equal("start", fsm.State());
@@ -170,6 +140,7 @@ namespace Game.Tests
         // The player's touch: a trigger box tagged Player on a Role of the player's camp.
         const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
             "{type: 'Role', roleCamp: 'PLAYER'}]}";
+        static readonly string Monster = Player.Replace("tag: 'Player'", "tag: 'Monsters'");
 
         static GameObject Stone(string fields)
         {
@@ -244,7 +215,7 @@ namespace Game.Tests
                 Frames(2);
                 Assert.False(hidden.activeSelf);
                 Assert.NotNull(far.GetComponent<BattleObject>());
-                var other = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
+                var other = Make(Monster);
                 other.transform.position = new Vector3(10, 0);
                 Frames(2);
                 Assert.True(far.activeSelf);
@@ -262,7 +233,7 @@ namespace Game.Tests
                     "{name: 'd', components: [{type: 'Animation', playAutomatically: false, clip: {type: 'AnimationClip', name: 'open', length: 9}}]}]}");
                 var player = Make(Player);
                 player.transform.position = new Vector3(5, 0);
-                var monster = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
+                var monster = Make(Monster);
                 Frames(2);
                 Assert.False(room.transform.Find("a").gameObject.activeSelf);
                 player.transform.position = Vector3.zero;
@@ -288,7 +259,7 @@ namespace Game.Tests
             {
                 var shade = Make("{name: 'shade', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'SpriteRenderer', color: [1, 0.8, 0.6]}, " +
                     "{type: 'SpriteChanger', ren: '#', color: [0.5, 0.5, 0.5, 0.7]}]}").GetComponent<SpriteRenderer>();
-                var monster = Make(Player.Replace("tag: 'Player'", "tag: 'Monsters'"));
+                var monster = Make(Monster);
                 Frames(2);
                 Assert.Equal(new Color(1, 0.8f, 0.6f), shade.color);
                 var player = Make(Player);
