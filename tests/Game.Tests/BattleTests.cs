@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -138,11 +141,11 @@ namespace Game.Tests
                 Assert.Equal("4", Text(item + "/num"));
                 Assert.Null(GameObject.Find("UIRoot/ConfirmBox(Clone)"));
 
-                var data = new UnityEngine.EventSystems.PointerEventData(null);
-                UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy<UnityEngine.EventSystems.IPointerDownHandler>(Go(item), data, (h, d) => h.OnPointerDown(data));
-                Assert.True(UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("UseItem0"));
-                UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy<UnityEngine.EventSystems.IPointerUpHandler>(Go(item), data, (h, d) => h.OnPointerUp(data));
-                Assert.False(UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("UseItem0"));
+                var data = new PointerEventData(null);
+                ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(Go(item), data, (h, d) => h.OnPointerDown(data));
+                Assert.True(CrossPlatformInputManager.GetButton("UseItem0"));
+                ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(Go(item), data, (h, d) => h.OnPointerUp(data));
+                Assert.False(CrossPlatformInputManager.GetButton("UseItem0"));
             });
         }
 
@@ -158,14 +161,18 @@ namespace Game.Tests
                     Levels.Put("huoyanshan", Levels.Room("c", "left"));
                     Levels.Put("player", Levels.Player());
                     Host.Start();
-                    Levels.Level(1, 3, "a", "c", "a", "b", "c");
+                    var level = Levels.Level(1, 3, "a", "c", "a", "b", "c");
+                    // The start cell's room is rolled by the weights: "c" never, "a" always.
+                    level.SceneMap[0].mapNames = new[] { "c", "a" };
+                    level.SceneMap[0].probabilitys = new[] { 0, 100 };
                     Levels.Enter(1);
+                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
                     Assert.Equal("mapBox0", Sprite(Boxes + "/MapBox0_0"));
                     Assert.Equal("mapBoxUnknown", Sprite(Boxes + "/MapBox1_0"));
                     Assert.Equal("mapBoxEnd", Sprite(Boxes + "/MapBox2_0"));
                     AssertMarkerOn("MapBox0_0");
 
-                    UnityEngine.Object.Destroy(Go("a(Clone)/jar"));
+                    Object.Destroy(Go("a(Clone)/jar"));
                     Host.Run("wait 0.1");
                     Levels.MovePlayer(19.5f, 0);
                     Assert.Equal("b(Clone)", SceneDataMgr.GameScene.name);
@@ -191,7 +198,8 @@ namespace Game.Tests
             {
                 using (Levels.Content())
                 {
-                    Levels.Put("huoyanshan", Levels.Room("a", "", Levels.J("{name: 'lockArea', components: [{type: 'Transform', localPosition: [10, 0, 0]}, {type: 'BoxCollider2D', size: [20, 10]}]}")));
+                    Levels.Put("huoyanshan", Levels.Room("a", "", Levels.J("{name: 'lockArea', components: [{type: 'Transform', localPosition: [10, 0, 0]}, {type: 'BoxCollider2D', size: [20, 10]}]}"),
+                        Levels.J("{name: 'focus', components: [{type: 'Transform', localPosition: [18, 0, 0]}]}")));
                     Host.Start();
                     Levels.Level(1, 1, "a", "a", "a");
                     Levels.Enter(1);
@@ -206,6 +214,10 @@ namespace Game.Tests
                     Host.Run("wait 0.1");
                     Assert.Equal(halfWidth, cam.transform.position.x, 3);
                     Assert.False(PolyNav2D.current.PointIsValid(new Vector2(-5, 0)));
+
+                    SceneDataMgr.GameScene.GetComponent<PlayMakerFSM>().SendEvent("focus");
+                    Host.Run("wait 0.1");
+                    Assert.Equal(20 - halfWidth, cam.transform.position.x, 3);
                 }
             });
         }
@@ -243,6 +255,45 @@ namespace Game.Tests
                 Host.Run("click UIRoot/Initialscreen(Clone)/bg");
                 Assert.Equal("levelOpen", Sprite("UIRoot/LevelScreen(Clone)/chapters/level2"));
             }, data);
+        }
+
+        [Fact]
+        public void RechallengeAndRebootStartTheLevelAgain()
+        {
+            World.Run(() =>
+            {
+                using (Levels.Content())
+                {
+                    Levels.Put("huoyanshan", Levels.Room("a", "right", Levels.Goal(5, 0)));
+                    Levels.Put("huoyanshan", Levels.Room("b", "left"));
+                    Levels.Put("player", Levels.Player());
+                    Host.Start();
+                    Levels.Level(1, 2, "a", "b", "a", "b");
+                    Levels.Enter(1);
+                    Levels.MovePlayer(19.5f, 0);
+                    Levels.MovePlayer(-19.5f, 0);
+                    Levels.MovePlayer(5, 0);
+                    Assert.Equal("探索房间: 2", Text(Results + "/foundRoomCount"));
+                    Host.Run("click " + Results + "/rechallengeBtn");
+                    Host.Run("wait 0.5");
+                    Assert.Equal(1f, Time.timeScale);
+                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                    Assert.Equal(new Vector3(-15, 0, 0), SceneDataMgr.Player.transform.localPosition);
+                    AssertMarkerOn("MapBox0_0");
+                    Assert.Single(Object.FindObjectsOfType<BattleUI>());
+                    Assert.Null(GameObject.Find(Results));
+
+                    Levels.MovePlayer(19.5f, 0);
+                    Host.Run("click " + Hud + "/PauseBtn");
+                    Host.Run("click " + Hud + "/pauseLayer/RebootBtn");
+                    Host.Run("wait 0.5");
+                    Assert.Equal(1f, Time.timeScale);
+                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                    Assert.Single(Object.FindObjectsOfType<Player>());
+                    Assert.Single(Object.FindObjectsOfType<BattleUI>());
+                    Assert.Null(GameObject.Find(Hud + "/pauseLayer"));
+                }
+            });
         }
 
         [Fact]

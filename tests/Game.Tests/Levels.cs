@@ -20,8 +20,9 @@ namespace Game.Tests
     ///       Levels.MovePlayer(19.5f, 0);                          // into a's right exit: room b
     ///   }
     /// A room is 40 x 10 around its origin, with the PolyNav area, spawn points and exits on the named sides
-    /// ("left right up down") and an FSM that starts the camera (SceneInit) and, on event "lock", locks it to the
-    /// child "lockArea" if there is one (SceneLock). Exits are trigger boxes whose FSM runs SceneSwitch.
+    /// ("left right up down") and an FSM that starts the camera (SceneInit), on event "lock" locks it to the child
+    /// "lockArea" (SceneLock) and on "focus" turns it to the child "focus" (SetCameraFollow). Exits are trigger boxes
+    /// whose FSM runs SceneSwitch.
     /// </summary>
     public static class Levels
     {
@@ -66,11 +67,12 @@ namespace Game.Tests
             var room = J("{components: [], children: [{name: 'PolyNav', components: [{type: 'PolyNav2D'}, {type: 'BoxCollider2D', size: [40, 10]}]}]}");
             room["name"] = name;
             ((JArray)room["components"]).Add(scene);
-            var locks = children.Any(c => (string)c["name"] == "lockArea") ? "{BoxCollider2: {Value: '#lockArea'}}" : "{}";
+            Func<string, string, string> ifChild = (n, json) => children.Any(c => (string)c["name"] == n) ? json : "{}";
             ((JArray)room["components"]).Add(Fsm("main", "init",
                 State("init", new[] { Action("SceneInit") }, "FINISHED", "idle"),
-                State("idle", new JObject[0], "lock", "lock"),
-                State("lock", new[] { Action("SceneLock", locks) }, "FINISHED", "idle"))["components"][0]);
+                State("idle", new JObject[0], "lock", "lock", "focus", "focus"),
+                State("lock", new[] { Action("SceneLock", ifChild("lockArea", "{BoxCollider2: {Value: '#lockArea'}}")) }, "FINISHED", "idle"),
+                State("focus", new[] { Action("SetCameraFollow", ifChild("focus", "{cameraFollow: {Name: 'cameraFollow'}, target: {Value: '#focus'}}")) }, "FINISHED", "idle"))["components"][0]);
             for (int i = 0; i < Sides.Length; i++)
             {
                 if (!exits.Contains(Sides[i])) continue;
