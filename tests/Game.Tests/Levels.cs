@@ -98,8 +98,8 @@ namespace Game.Tests
                 State("wait", new[] { Action("MyTrigger2dEvent", "{trigger: 'OnTriggerEnter2D', collideTags: [{Value: 'Player'}], sendEvent: {Name: 'enter'}}") }, "enter", "run"),
                 State("run", new[] { action }));
             box["name"] = name;
-            ((JArray)box["components"]).AddFirst(J("{type: 'Transform', localPosition: [" + x + ", " + y + ", 0]}"));
-            ((JArray)box["components"]).Add(J("{type: 'BoxCollider2D', isTrigger: true, size: [" + w + ", " + h + "]}"));
+            ((JArray)box["components"]).AddFirst(new JObject { ["type"] = "Transform", ["localPosition"] = new JArray(x, y, 0) });
+            ((JArray)box["components"]).Add(new JObject { ["type"] = "BoxCollider2D", ["isTrigger"] = true, ["size"] = new JArray(w, h) });
             return box;
         }
 
