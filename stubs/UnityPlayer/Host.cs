@@ -145,11 +145,18 @@ public static class Host
             string kind = Kind(c.GetType());
             if (kind == null) continue;
             var value = c.GetType().GetProperty(kind == "Image" ? "sprite" : kind == "Slider" ? "value" : "text")?.GetValue(c);
-            if (kind == "Image") value = value is UnityEngine.Object o && o ? o.name : "none";
+            if (kind == "Image") value = (value is UnityEngine.Object o && o ? o.name : "none") + Fill(c);
             sb.Append("  [" + kind + ": " + Convert.ToString(value, CultureInfo.InvariantCulture) + "]");
         }
         output.AppendLine(sb.ToString());
         foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, output);
+    }
+
+    // An Image shows its fill amount where it is not full (bars, cooldown masks).
+    static string Fill(Component image)
+    {
+        var fill = (float)image.GetType().GetProperty("fillAmount").GetValue(image);
+        return fill < 1f ? ", fill " + fill.ToString("0.##", CultureInfo.InvariantCulture) : "";
     }
 
     static string Kind(Type t)
