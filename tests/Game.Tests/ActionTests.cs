@@ -9,7 +9,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Issue 4: the game's custom PlayMaker actions, one family at a time, as an FSM built in the prefab format runs them.
-    /// The flow, movement and story families are in SceneTests.
+    /// The flow, movement and story families are in SceneTests; the room, camera, hit, skill and monster actions in
+    /// BattleTests and CombatTests, as their levels run them.
     /// </summary>
     public class ActionTests
     {
@@ -200,31 +201,6 @@ namespace Game.Tests
                 Seconds(1.1f);
                 Assert.Null(fsm.transform.Find("Talk"));
                 Assert.Equal("start", fsm.State());
-            });
-        }
-
-        [Fact]
-        public void SetCameraFollow_turns_the_room_camera_to_a_new_target_inside_the_room()
-        {
-            World.Run(() =>
-            {
-                using (Levels.Content())
-                {
-                    var room = Levels.Room("a", "", Levels.J("{name: 'statue', components: [{type: 'Transform', localPosition: [30, 0, 0]}]}"));
-                    var states = (Newtonsoft.Json.Linq.JArray)room.SelectToken("components[1].Fsm.States");
-                    states[1]["Transitions"] = Levels.J("{t: [{EventName: 'look', ToState: 'look'}]}")["t"];
-                    states.Add(Levels.State("look", new[] { Levels.Action("SetCameraFollow", "{cameraFollow: {Name: 'cameraFollow'}, target: {Value: '#statue'}}") }));
-                    Levels.Put("huoyanshan", room);
-                    Host.Start();
-                    Levels.Level(1, 1, "a", "a", "a");
-                    Levels.Enter(1);
-                    var cam = Camera.main;
-                    float edge = 20 - cam.aspect * cam.orthographicSize;
-                    Assert.Equal(-edge, cam.transform.position.x, 3);
-                    SceneDataMgr.GameScene.GetComponent<PlayMakerFSM>().SendEvent("look");
-                    Frames(2);
-                    Assert.Equal(edge, cam.transform.position.x, 3);
-                }
             });
         }
     }
