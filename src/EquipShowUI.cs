@@ -50,8 +50,10 @@ public class EquipShowUI : UI
         {
             ItemCollect.DoDrop(new DropInfo(equipEntity.id, 1), Player.current.transform.position);
         }
-        // Removes the world pickup; the view itself is not unloaded here.
+        // Removes the world pickup and closes the card, which no trigger exit closes once the
+        // pickup is gone.
         Destroy(pickData.Item1);
+        UIMgr.UnloadUI(this);
     }
 
     void SetPropsView(EquipData e)
