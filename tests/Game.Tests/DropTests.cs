@@ -26,9 +26,9 @@ namespace Game.Tests
             monster["name"] = "monster";
             monster["components"][0]["Fsm"]["GlobalTransitions"] = Levels.J("{a: [{EventName: 'dead', ToState: 'dead'}]}")["a"];
             var parts = (JArray)monster["components"];
-            parts.AddFirst(Levels.J("{type: 'Monster', avatar: '#', battleObj: '#'}"));
+            parts.AddFirst(Levels.J("{type: 'Monster', avatar: '#monster', battleObj: '#monster'}"));
             parts.AddFirst(Levels.J("{type: 'BattleObject'}"));
-            parts.AddFirst(Levels.J("{type: 'Avatar', skel: '#', autoInitialize: true}"));
+            parts.AddFirst(Levels.J("{type: 'Avatar', skel: '#monster', autoInitialize: true}"));
             parts.AddFirst(Levels.J("{type: 'Spine.Unity.SkeletonAnimation', skeletonDataAsset: '@player/PlayerSkeletonData'}"));
             parts.AddFirst(Levels.J("{type: 'Transform', localPosition: [" + x + ", " + y + ", 0]}"));
             Levels.Put("huoyanshan", Levels.Room("a", "", monster));
