@@ -108,7 +108,7 @@ public class BaseBuffData
         for (int i = 0; i < propChanges.Length; i++)
         {
             var p = propChanges[i];
-            bObj.AddProp(p.type, -p.value, -p.percent * pileRate);
+            bObj.AddProp(p.type, -p.value * pileRate, -p.percent * pileRate);
         }
     }
 }

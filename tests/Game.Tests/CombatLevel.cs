@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Game.Tests
@@ -150,31 +150,20 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A copy of the build's content folder with this level's bundles put in, made the start command's content
-        /// folder (UNITY_STREAMING_ASSETS_PATH).
+        /// The game booted (title screen) on a copy of the content folder (Levels.Content) holding this level's bundles;
+        /// dispose it to point the game back at the build's content.
         /// </summary>
-        public static string Install()
+        public static IDisposable Boot()
         {
-            var to = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "StreamingAssets");
-            Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), to);
-            File.WriteAllText(Path.Combine(to, "AssetBundles", "player.u3d"), PlayerBundle);
-            File.WriteAllText(Path.Combine(to, "AssetBundles", "huoyanshan.u3d"), RoomBundle);
-            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", to);
-            return to;
-        }
-
-        static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (var dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
-        }
-
-        /// <summary>The game booted (title screen) on this level's content.</summary>
-        public static void Boot()
-        {
-            Install();
+            var content = Levels.Content();
+            foreach (var bundle in new[] { ("player", PlayerBundle), ("huoyanshan", RoomBundle) })
+                foreach (var asset in ((JObject)JObject.Parse(bundle.Item2)["assets"]).Properties())
+                {
+                    asset.Value["name"] = asset.Name;
+                    Levels.Put(bundle.Item1, (JObject)asset.Value);
+                }
             Host.Start();
+            return content;
         }
 
         public static GameObject Spawn(string bundle, string asset, Vector3 position)
