@@ -7,6 +7,8 @@ using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using Object = UnityEngine.Object;
 
+using static Game.Tests.Shown;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -19,15 +21,6 @@ namespace Game.Tests
         const string Boxes = Hud + "/MiniMap/bg/boxes";
         const string Results = Hud + "/ClearingUI(Clone)";
 
-        static GameObject Go(string path)
-        {
-            var go = GameObject.Find(path);
-            Assert.True(go != null, "no active " + path);
-            return go;
-        }
-
-        static string Text(string path) { return Go(path).GetComponent<Text>().text; }
-        static string Sprite(string path) { return Go(path).GetComponent<Image>().sprite.name; }
         static float Fill(string path) { return Go(path).GetComponent<Image>().fillAmount; }
         static int Diamonds() { return GameManager.Instance.itemManager.GetAsset(AssetType.DIAMOND); }
         static BattleObject Hero() { return SceneDataMgr.Player.GetComponent<Player>().battleObj; }

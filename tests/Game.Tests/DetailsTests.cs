@@ -3,6 +3,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
+using static Game.Tests.Shown;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -30,15 +32,6 @@ namespace Game.Tests
             Host.Run("wait 1.2");
         }
 
-        static GameObject Go(string path)
-        {
-            var go = GameObject.Find(path);
-            Assert.True(go != null, "no active " + path);
-            return go;
-        }
-
-        static string Text(string path) { return Go(path).GetComponent<Text>().text; }
-        static string Sprite(string path) { return Go(path).GetComponent<Image>().sprite.name; }
         static float Bar(string stat) { return Go(Props + "/mainView/" + stat + "/ProgressBar").GetComponent<Slider>().value; }
         static void Plus(string stat) { Host.Run("click " + Props + "/mainView/" + stat + "/Btn"); }
         static int Coins() { return GameManager.Instance.itemManager.GetAsset(AssetType.COIN); }

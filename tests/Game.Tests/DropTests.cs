@@ -6,6 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+using static Game.Tests.Shown;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -57,7 +59,6 @@ namespace Game.Tests
 
         static void Away() { Levels.MovePlayer(-15, 0); }
 
-        static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
         static int Saved(int itemId)
         {
