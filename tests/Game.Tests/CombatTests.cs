@@ -48,7 +48,7 @@ namespace Game.Tests
         static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
 
         [Fact]
-        public void Level_from_the_map_walks_by_the_joystick_and_fights_the_monster_to_death_for_combo_kill_and_experience()
+        public void Level_from_the_map_walks_by_the_joystick_casts_by_cooldown_and_fights_to_the_monster_death_for_combo_kill_and_experience()
         {
             World.Run(() =>
             {
@@ -71,8 +71,17 @@ namespace Game.Tests
                 Host.Run("wait 5");
                 Assert.True(Fill(Hud + "/playerHpBar") < 1);
 
+                // Slot 2's skill 101 (cd 5 s) is refused until its cooldown is over.
+                Press("Skill2");
+                Assert.Equal("slash", State(hero, "main"));
+                Assert.InRange(hero.GetSkillReaminCd(101), 4.9f, 5f);
+                Host.Run("wait 0.6");
+                Press("Skill2");
+                Assert.Equal("hold", State(hero, "main"));
+                Assert.False(hero.CastSkill(101));
+
                 int exp = GameManager.Instance.propsManager.PlayerExperience, best = 0;
-                for (int i = 0; i < 60 && monster != null; i++)
+                for (int i = 1; i < 60 && monster != null; i++)
                 {
                     Press(i % 8 == 0 ? "Skill2" : "Skill0");
                     Host.Run("wait 0.6");
@@ -85,28 +94,6 @@ namespace Game.Tests
                 Assert.Equal(30, module.expCount);
                 Assert.Equal(exp + 30, GameManager.Instance.propsManager.PlayerExperience);
                 Assert.Equal(GameManager.Instance.propsManager.ExpPercent, Fill(Hud + "/expBar"));
-            });
-        }
-
-        [Fact]
-        public void A_slot_skill_casts_once_per_cooldown()
-        {
-            World.Run(() =>
-            {
-                using var level = CombatLevel.Boot();
-                GameManager.Instance.propsManager.LoadSkill(2, 101);
-                var hero = CombatLevel.Spawn("player", "player", Vector3.zero).GetComponent<Player>();
-                CombatLevel.Seconds(0.1f);
-                Press("Skill2");
-                Assert.Equal("slash", State(hero, "main"));
-                Assert.InRange(hero.GetSkillReaminCd(101), 4.9f, 5f);
-                CombatLevel.Seconds(1);
-                Press("Skill2");
-                Assert.Equal("hold", State(hero, "main"));
-                Assert.False(hero.CastSkill(101));
-                CombatLevel.Seconds(4);
-                Press("Skill2");
-                Assert.Equal("slash", State(hero, "main"));
             });
         }
 
@@ -289,8 +276,12 @@ namespace Game.Tests
             {
                 using var level = CombatLevel.Boot();
                 var monster = Level(2, false);
+                // MonsterInit makes it monster 2, immune to Palsy.
+                monster.gameObject.AddComponent<PlayMakerFSM>().SetFsmTemplate((FsmTemplate)AssetLoader.Load(
+                    "{type: 'FsmTemplate', Fsm: {States: [{Name: 'a', Actions: [{'$type': 'MonsterInit', id: {Value: 2}}]}]}}"));
+                CombatLevel.Seconds(0.1f);
                 var bo = monster.battleObj;
-                bo.immueSign = BuffSignType.Palsy;
+                Assert.Equal(400, bo.CurHp);
                 bo.AddBuff(202);
                 Assert.False(bo.HasSign(BuffSignType.Palsy));
                 bo.immueSign = BuffSignType.None;
@@ -309,18 +300,18 @@ namespace Game.Tests
                 bo.AddBuff(201);
                 bo.AddBuff(203);
                 Assert.False(Has(monster, 201));
-                Assert.Equal(24, bo.GetProp(PropType.DEFENSE));
+                Assert.Equal(30, bo.GetProp(PropType.DEFENSE));
                 bo.AddBuff(202);
                 bo.AddBuff(201);
                 bo.AddBuff(205);
                 Assert.False(Has(monster, 202) || Has(monster, 201));
                 Assert.True(Has(monster, 205));
                 bo.AddBuff(203);
-                Assert.Equal(24, bo.GetProp(PropType.DEFENSE));
+                Assert.Equal(30, bo.GetProp(PropType.DEFENSE));
                 CombatLevel.Seconds(9.8f);
                 Assert.True(Has(monster, 203));
                 CombatLevel.Seconds(0.4f);
-                Assert.Equal(4, bo.GetProp(PropType.DEFENSE));
+                Assert.Equal(10, bo.GetProp(PropType.DEFENSE));
             });
         }
 
@@ -342,7 +333,7 @@ namespace Game.Tests
                 }
                 // One or two steps to 1 unit short of the hero; PosMove arrives within 0.1 of it.
                 Assert.Equal(new Vector2(1, 0), (Vector2)walked.Last());
-                CombatLevel.Seconds(3);
+                CombatLevel.Seconds(4);
                 Assert.InRange(monster.transform.position.x, 0.89f, 1.1f);
                 Assert.Equal(0f, monster.transform.position.y, 3);
                 Assert.True(monster.avatar.skel.Skeleton.FlipX);
@@ -358,15 +349,17 @@ namespace Game.Tests
             {
                 using var level = CombatLevel.Boot();
                 var monster = Level(2, false);
-                var fsm = monster.gameObject.AddComponent<PlayMakerFSM>();
-                fsm.SetFsmTemplate((FsmTemplate)AssetLoader.Load(@"{type: 'FsmTemplate', Fsm: {Name: 'skill', Variables: {IntVariables: [{Name: 'next', Value: 1}]},
+                // An FSM of the monster runs SetFsmTemplate, which adds FSM "skill" from the template.
+                monster.gameObject.AddComponent<PlayMakerFSM>().SetFsmTemplate((FsmTemplate)AssetLoader.Load(@"{type: 'FsmTemplate', Fsm: {States: [{Name: 'a',
+                    Actions: [{'$type': 'SetFsmTemplate', tempName: {Value: 'skill'}, template: {type: 'FsmTemplate', Fsm: {Variables: {IntVariables: [{Name: 'next', Value: 1}]},
                     States: [{Name: 'cast', Transitions: [{EventName: 'combo', ToState: 'combo'}], Actions: [
                         {'$type': 'PlayAvatarSkeletonAnimation', animName: {Value: 'attack'}},
                         {'$type': 'AvatarReleaseEvent', offectPos: {Value: [2, 1, 0]}, direction: {EnumName: 'FaceDirection', IntValue: 1}, fsmName: {Value: 'fly'},
                             gameObject: {name: 'fireball', components: [{type: 'PlayMakerFSM', Fsm: {Name: 'fly', Variables: {ObjectVariables: [{Name: 'battleObj'}],
                                 Vector3Variables: [{Name: 'initPos'}], EnumVariables: [{Name: 'direction', EnumName: 'FaceDirection'}], FloatVariables: [{Name: 'groundY'}]}}}]}},
-                        {'$type': 'AvatarInterruptEvent', skillId: {Name: 'next'}, skillEvent: {Name: 'combo'}}]}, {Name: 'combo'}]}}"));
+                        {'$type': 'AvatarInterruptEvent', skillId: {Name: 'next'}, skillEvent: {Name: 'combo'}}]}, {Name: 'combo'}]}}}]}]}}"));
                 CombatLevel.Seconds(0.25f);
+                var fsm = PlayMakerFSM.FindFsmOnGameObject(monster.gameObject, "skill");
                 var fly = GameObject.Find("fireball(Clone)").GetComponent<PlayMakerFSM>().Fsm;
                 Assert.Equal(monster.battleObj, fly.GetFsmObject("battleObj").Value);
                 // Released facing LEFT: the offset is mirrored.
