@@ -47,7 +47,7 @@ namespace UnityEngine
         // Marked on the type or a base (PlayMaker's own serializer keeps every FsmStateAction subclass).
         internal static bool IsMarked(Type t)
         {
-            for (; t != null; t = t.BaseType) if (t.IsDefined(typeof(SerializableAttribute), false)) return true;
+            for (; t != null && t != typeof(object); t = t.BaseType) if (t.IsDefined(typeof(SerializableAttribute), false)) return true;
             return false;
         }
 

@@ -4,6 +4,7 @@ namespace HutongGames.PlayMaker.Actions {
     /// <summary>
     /// Per-spawn settings, matched to gameObjects by index.
     /// </summary>
+    [System.Serializable]
     public class MonsterInfo {
         public Vector3 initPos;
         public FaceDirection faceDirection;
