@@ -9,7 +9,8 @@ namespace Game.Tests
     /// <summary>
     /// A small fighting level for Levels.Content, its roles on the shipped player skeleton (stand, attack; a role faces
     /// left unless FlipX). The hero walks by the joystick axes and casts slot 0 (skill 1, an overlap hit) and slot 2
-    /// (skill 101, a trigger hit) on virtual buttons Skill0/Skill2. Room1's FSM spawns monster 1 from the config with an
+    /// (skill 101, a trigger hit) on virtual buttons Skill0/Skill2 (the HUD's slot skill1 holds button Skill2; the HUD
+    /// has none for slot 0). Room1's FSM spawns monster 1 from the config with an
     /// FSM from template buffEffects (its buffs' effects under the HP bar); the monster walks to the hero and strikes.
     /// Both have a "beaten" FSM: CheckBeaten from status NoBeaten, at HP 0 death and DestroySelf.
     /// </summary>

@@ -71,12 +71,12 @@ namespace Game.Tests
                 Host.Run("wait 5");
                 Assert.True(Fill(Hud + "/playerHpBar") < 1);
 
-                // Slot 2's skill 101 (cd 5 s) is refused until its cooldown is over.
-                Press("Skill2");
+                // Slot 2's skill 101 (cd 5 s), pressed on its HUD slot, is refused until its cooldown is over.
+                Host.Run("click " + Hud + "/skills/skill1");
                 Assert.Equal("slash", State(hero, "main"));
                 Assert.InRange(hero.GetSkillReaminCd(101), 4.9f, 5f);
                 Host.Run("wait 0.6");
-                Press("Skill2");
+                Host.Run("click " + Hud + "/skills/skill1");
                 Assert.Equal("hold", State(hero, "main"));
                 Assert.False(hero.CastSkill(101));
 

@@ -1,9 +1,8 @@
+// Plain stand-in of PlayMaker's stock actions (PlayMaker): the two that editor-made death graphs use.
 using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions
 {
-    // PlayMaker's own stock actions that an editor-made death needs (the PlayMaker stand-in carries none):
-    // the test level's monsters compare their HP and destroy themselves with them.
     public class IntCompare : FsmStateAction
     {
         public FsmInt integer1;
