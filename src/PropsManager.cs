@@ -28,7 +28,6 @@ public class PropsManager : GameModule
 	/// </summary>
 	public void LoadSkill(int slot, int id)
 	{
-		// Slip mended: was slot + 32 + id (the char ' ' added as the number 32), which logged a sum.
 		Debug.Log(slot + " " + id);
 		switch (id)
 		{
