@@ -5,17 +5,19 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
 
 // Host is also what the tests drive: Start() boots as the start command does, Run(line) runs one command, Screen() is `show`.
 public static class Host
 {
-    static readonly Assembly Engine = typeof(GameObject).Assembly;
-
     static int Main()
     {
         Console.OutputEncoding = Encoding.UTF8;
-        if (!Start()) return 0;
+        Start();
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {
@@ -30,39 +32,30 @@ public static class Host
         return 0;
     }
 
-    public static bool Start()
+    public static void Start()
     {
         Directory.CreateDirectory(Application.persistentDataPath);
-        var game = Assembly.Load("Assembly-CSharp");
-        Type launcher = game.GetType("Launcher"), follow = game.GetType("CameraFollow");
-        if (launcher == null || follow == null)
-        {
-            Console.WriteLine("host: the game assembly has no " + (launcher == null ? "Launcher" : "CameraFollow") + " yet; nothing to run.");
-            return false;
-        }
-        RunInitializers(game, true);
+        RunInitializers(true);
 
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.SetActive(false);
         cam.AddComponent<Camera>();
         var flash = new GameObject("flash");
         flash.transform.SetParent(cam.transform, false);
-        var ren = flash.AddComponent<SpriteRenderer>();
-        var cf = cam.AddComponent(follow);
-        follow.GetField("flashRen")?.SetValue(cf, ren);
+        cam.AddComponent<CameraFollow>().flashRen = flash.AddComponent<SpriteRenderer>();
         var root = new GameObject("Launcher");
         root.SetActive(false);
-        root.AddComponent(launcher);
+        root.AddComponent<Launcher>();
         cam.SetActive(true);
         root.SetActive(true);
-        RunInitializers(game, false);
+        RunInitializers(false);
         Frames(5);
-        return true;
     }
 
-    static void RunInitializers(Assembly game, bool beforeSceneLoad)
+    // The game's [RuntimeInitializeOnLoadMethod]s of one load type (tests that make their own scene call both).
+    public static void RunInitializers(bool beforeSceneLoad)
     {
-        var methods = game.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        var methods = typeof(Launcher).Assembly.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
             .Where(x => x.a != null && (x.a.loadType == RuntimeInitializeLoadType.BeforeSceneLoad) == beforeSceneLoad);
         foreach (var (m, _) in methods) m.Invoke(null, null);
@@ -80,12 +73,12 @@ public static class Host
         switch (cmd)
         {
             case "click":
-                Call("UnityEngine.EventSystems.EventSystem", "SimulateClick", Target(line.Substring(6).Trim()));
+                EventSystem.SimulateClick(Target(line.Substring(6).Trim()));
                 Frames(1);
                 break;
             case "drag":
                 var path = string.Join(" ", parts.Skip(1).Take(parts.Length - 3));
-                Call("UnityEngine.EventSystems.EventSystem", "SimulateDrag", Target(path), new Vector2(Number(parts[parts.Length - 2]), Number(parts[parts.Length - 1])));
+                EventSystem.SimulateDrag(Target(path), new Vector2(Number(parts[parts.Length - 2]), Number(parts[parts.Length - 1])));
                 Frames(1);
                 break;
             case "key":
@@ -93,7 +86,7 @@ public static class Host
                 Frames(1);
                 break;
             case "axis":
-                Call("UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager", "SetAxis", arg, Number(parts[2]));
+                CrossPlatformInputManager.SetAxis(arg, Number(parts[2]));
                 Frames(1);
                 break;
             case "wait":
@@ -103,7 +96,7 @@ public static class Host
                 Console.Write(Screen());
                 break;
             case "answer":
-                Call("UnityEngine.AndroidJavaClass", "AnswerDialog", arg == "yes");
+                AndroidJavaClass.AnswerDialog(arg == "yes");
                 Frames(1);
                 break;
             default:
@@ -121,14 +114,6 @@ public static class Host
         return go;
     }
 
-    static void Call(string typeName, string method, params object[] args)
-    {
-        var m = Engine.GetType(typeName)?.GetMethods(BindingFlags.Static | BindingFlags.Public)
-            .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-        if (m == null) { Console.WriteLine("host: " + typeName + "." + method + " is not available yet"); return; }
-        m.Invoke(null, args);
-    }
-
     public static string Screen()
     {
         var sb = new StringBuilder();
@@ -142,34 +127,27 @@ public static class Host
         var sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
         foreach (var c in go.GetComponents<Component>())
         {
-            string kind = Kind(c.GetType());
-            if (kind == null) continue;
-            var value = c.GetType().GetProperty(kind == "Image" ? "sprite" : kind == "Slider" ? "value" : "text")?.GetValue(c);
-            if (kind == "Image") value = (value is UnityEngine.Object o && o ? o.name : "none") + Fill(c);
-            sb.Append("  [" + kind + ": " + Convert.ToString(value, CultureInfo.InvariantCulture) + "]");
+            string shown = Shown(c);
+            if (shown != null) sb.Append("  [" + shown + "]");
         }
         output.AppendLine(sb.ToString());
         foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, output);
     }
 
-    // An Image shows its fill amount where it is not full (bars, cooldown masks).
-    static string Fill(Component image)
+    // A text's text, an image's sprite (and its fill where not full: bars, cooldown masks), a slider's value.
+    static string Shown(Component c)
     {
-        var fill = (float)image.GetType().GetProperty("fillAmount").GetValue(image);
-        return fill < 1f ? ", fill " + fill.ToString("0.##", CultureInfo.InvariantCulture) : "";
-    }
-
-    static string Kind(Type t)
-    {
-        for (; t != null; t = t.BaseType)
-            switch (t.FullName)
-            {
-                case "UnityEngine.UI.Text": return "Text";
-                case "UnityEngine.UI.Image": return "Image";
-                case "UnityEngine.UI.Slider": return "Slider";
-                case "TMPro.TMP_Text": case "TMPro.TextMeshProUGUI": case "TMPro.TextMeshPro": return "TextMeshPro";
-                case "UnityEngine.TextMesh": return "TextMesh";
-            }
-        return null;
+        switch (c)
+        {
+            case Text t: return "Text: " + t.text;
+            case Image i:
+                return "Image: " + (i.sprite ? i.sprite.name : "none")
+                    + (i.fillAmount < 1f ? ", fill " + i.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) : "");
+            case Slider s: return "Slider: " + s.value.ToString(CultureInfo.InvariantCulture);
+            case TextMeshProUGUI t: return "TextMeshPro: " + t.text;
+            case TextMeshPro t: return "TextMeshPro: " + t.text;
+            case TextMesh t: return "TextMesh: " + t.text;
+            default: return null;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Spine.Unity;
 using UnityEngine;
@@ -103,12 +102,11 @@ namespace Game.Tests
             });
         }
 
-        // What the player does before any scene: the game's [RuntimeInitializeOnLoadMethod]s.
+        // What the player does around a scene placed by hand: the game's [RuntimeInitializeOnLoadMethod]s.
         static void Initialize()
         {
-            foreach (var type in typeof(Launcher).Assembly.GetTypes())
-                foreach (var m in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) m.Invoke(null, null);
+            Host.RunInitializers(true);
+            Host.RunInitializers(false);
         }
 
         [Fact]
