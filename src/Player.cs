@@ -94,12 +94,11 @@ public class Player : Role
     /// </summary>
     public bool CastSkill(int id)
     {
-        var skill = GetSkill(id);
-        if (skill == null || GetSkillReaminCd(id) > 0)
+        if (!CanUseSkill(id, 0))
         {
             return false;
         }
-        m_CdEndTimes[id] = Time.time + skill.cd;
+        m_CdEndTimes[id] = Time.time + GetSkill(id).cd;
         return true;
     }
 }
