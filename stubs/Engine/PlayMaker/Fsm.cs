@@ -46,7 +46,6 @@ namespace HutongGames.PlayMaker
         [NonSerialized] List<DelayedEvent> delayed;
 
         public GameObject GameObject => owner != null ? owner.gameObject : null;
-        public FsmState ActiveState => activeState;
         public string ActiveStateName => activeState != null ? activeState.Name : "";
         internal bool Started { get; private set; }
 
@@ -153,7 +152,7 @@ namespace HutongGames.PlayMaker
         internal void Update()
         {
             if (!Started || activeState == null) return;
-            foreach (var delayedEvent in delayed.ToArray())
+            if (delayed.Count > 0) foreach (var delayedEvent in delayed.ToArray())
             {
                 if (!delayed.Contains(delayedEvent)) continue;
                 delayedEvent.time += Time.deltaTime;
@@ -237,7 +236,7 @@ namespace HutongGames.PlayMaker
         // Fills omitted Fsm* fields (None) and arrays (empty), and swaps named fields for the FSM's or the globals' variables.
         void Bind(object target, int depth)
         {
-            foreach (var field in SerializedFields(target.GetType()))
+            foreach (var field in Serialization.Fields(target.GetType()))
             {
                 var type = field.FieldType;
                 var value = field.GetValue(target);
@@ -290,17 +289,6 @@ namespace HutongGames.PlayMaker
         static bool IsPlainClass(Type type) => type.IsClass && type != typeof(string) && type != typeof(object) && type != typeof(FsmEvent)
             && !type.IsArray && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
 
-        static IEnumerable<FieldInfo> SerializedFields(Type type)
-        {
-            for (; type != null && type != typeof(object); type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField)))) yield return field;
-                }
-            }
-        }
-
         // A deep copy of the serialized data, as Unity copies an asset's data into a new object.
         internal static T Copy<T>(T source) => (T)CopyValue(source);
 
@@ -315,9 +303,8 @@ namespace HutongGames.PlayMaker
                 for (var i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i)), i);
                 return copy;
             }
-            var result = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
-            foreach (var field in SerializedFields(type)) field.SetValue(result, CopyValue(field.GetValue(value)));
+            var result = Serialization.New(type);
+            foreach (var field in Serialization.Fields(type)) field.SetValue(result, CopyValue(field.GetValue(value)));
             return result;
         }
     }

@@ -123,19 +123,7 @@ namespace HutongGames.PlayMaker
             }
         }
 
-        static Type FindEnum(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = assembly.GetTypes(); }
-                catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                var type = types.FirstOrDefault(t => t.IsEnum && (t.FullName == name || t.Name == name));
-                if (type != null) return type;
-            }
-            return null;
-        }
+        static Type FindEnum(string name) => AssetLoader.FindType(name, typeof(Enum));
     }
 
     // Values is built from whichever typed list the data gives.

@@ -49,11 +49,6 @@ namespace UnityEngine
             return Load(JToken.Parse(json), name, typeof(Object), new Context(bundleDirectory ?? DefaultDirectory, null));
         }
 
-        public static GameObject LoadPrefab(JObject json, string bundleDirectory = null)
-        {
-            return (GameObject)Load(json, null, typeof(GameObject), new Context(bundleDirectory ?? DefaultDirectory, null));
-        }
-
         static string DefaultDirectory { get { return Path.Combine(Application.streamingAssetsPath, "AssetBundles"); } }
 
         internal sealed class Context

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static event Action EndOfFrame;
         public static event Action OnReset;
 
-        public static int frameCount { get { return Time.frameCount; } }
 
         internal static void Register(Component c) { s_Live.Add(c); }
         internal static void Unregister(Component c) { s_Live.Remove(c); }
