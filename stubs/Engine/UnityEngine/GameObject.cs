@@ -79,14 +79,9 @@ namespace UnityEngine
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            if (typeof(Transform).IsAssignableFrom(componentType))
-                return componentType == typeof(RectTransform) && !(m_Transform is RectTransform) ? m_Transform.BecomeRect() : m_Transform;
             if (componentType.IsAbstract) { Debug.LogError("Cannot add abstract component " + componentType.Name); return null; }
-            var c = (Component)Activator.CreateInstance(componentType, true);
-            c.m_GameObject = this;
-            c.name = name;
-            m_Components.Add(c);
-            if (activeInHierarchy) c.OnActivated();
+            var c = AddComponentSilently(componentType);
+            if (!(c is Transform) && activeInHierarchy) c.OnActivated();
             return c;
         }
 
