@@ -44,11 +44,8 @@ namespace UnityEngine
         {
             Vector3 a = local.min, b = local.max;
             var w = new Bounds(t.TransformPoint(a), Vector3.zero);
-            w.Encapsulate(t.TransformPoint(new Vector3(a.x, b.y, a.z)));
-            w.Encapsulate(t.TransformPoint(new Vector3(b.x, a.y, a.z)));
-            w.Encapsulate(t.TransformPoint(new Vector3(b.x, b.y, b.z)));
-            w.Encapsulate(t.TransformPoint(new Vector3(a.x, a.y, b.z)));
-            w.Encapsulate(t.TransformPoint(new Vector3(b.x, b.y, a.z)));
+            for (int i = 1; i < 8; i++)
+                w.Encapsulate(t.TransformPoint(new Vector3((i & 1) == 0 ? a.x : b.x, (i & 2) == 0 ? a.y : b.y, (i & 4) == 0 ? a.z : b.z)));
             return w;
         }
     }
