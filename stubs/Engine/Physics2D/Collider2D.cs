@@ -111,33 +111,12 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        // Path 0; paths 1.. are in m_Paths. Each path is a filled polygon (holes are not cut out).
+        // One filled polygon (holes are not cut out).
         public Vector2[] points = new Vector2[0];
-        [NonSerialized] Vector2[][] m_Paths = new Vector2[0][];
-
-        public int pathCount
-        {
-            get { return 1 + m_Paths.Length; }
-            set
-            {
-                int old = m_Paths.Length;
-                Array.Resize(ref m_Paths, Math.Max(0, value - 1));
-                for (int i = old; i < m_Paths.Length; i++) m_Paths[i] = new Vector2[0];
-            }
-        }
-
-        public Vector2[] GetPath(int index) { return (Vector2[])(index == 0 ? points : m_Paths[index - 1]).Clone(); }
-
-        public void SetPath(int index, Vector2[] points)
-        {
-            if (index < 0 || index >= pathCount) throw new ArgumentOutOfRangeException(nameof(index));
-            if (index == 0) this.points = (Vector2[])points.Clone();
-            else m_Paths[index - 1] = (Vector2[])points.Clone();
-        }
 
         internal override void AddPieces(List<Piece2D> pieces)
         {
-            for (int i = 0; i < pathCount; i++) Geometry2D.AddConvexPieces(ToWorld(GetPath(i)), pieces);
+            Geometry2D.AddConvexPieces(ToWorld(points), pieces);
         }
     }
 }

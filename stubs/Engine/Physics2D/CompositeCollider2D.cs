@@ -37,8 +37,7 @@ namespace UnityEngine
             foreach (var c in Merged())
             {
                 var polys = new List<Vector2[]>();
-                if (c is PolygonCollider2D pc)
-                    for (int i = 0; i < pc.pathCount; i++) polys.Add(pc.GetPath(i));
+                if (c is PolygonCollider2D pc) polys.Add(pc.points);
                 else if (c is BoxCollider2D bc) polys.Add(bc.LocalCorners());
                 foreach (var p in polys)
                 {

@@ -18,7 +18,6 @@ namespace UnityEngine
     internal static class Geometry2D
     {
         public static float Cross(Vector2 a, Vector2 b) { return a.x * b.y - a.y * b.x; }
-        public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 
         public static float SignedArea(IList<Vector2> p)
         {
@@ -50,8 +49,8 @@ namespace UnityEngine
         public static Vector2 ClosestOnSegment(Vector2 p, Vector2 a, Vector2 b)
         {
             Vector2 ab = b - a;
-            float len = Dot(ab, ab);
-            float t = len > 0 ? Mathf.Clamp01(Dot(p - a, ab) / len) : 0;
+            float len = Vector2.Dot(ab, ab);
+            float t = len > 0 ? Mathf.Clamp01(Vector2.Dot(p - a, ab) / len) : 0;
             return a + ab * t;
         }
 
@@ -139,8 +138,8 @@ namespace UnityEngine
                 var axis = new Vector2(-e.y, e.x);
                 if (axis == Vector2.zero) continue;
                 float minA = float.MaxValue, maxA = float.MinValue, minB = float.MaxValue, maxB = float.MinValue;
-                foreach (var v in a) { float d = Dot(v, axis); minA = Mathf.Min(minA, d); maxA = Mathf.Max(maxA, d); }
-                foreach (var v in b) { float d = Dot(v, axis); minB = Mathf.Min(minB, d); maxB = Mathf.Max(maxB, d); }
+                foreach (var v in a) { float d = Vector2.Dot(v, axis); minA = Mathf.Min(minA, d); maxA = Mathf.Max(maxA, d); }
+                foreach (var v in b) { float d = Vector2.Dot(v, axis); minB = Mathf.Min(minB, d); maxB = Mathf.Max(maxB, d); }
                 if (maxA < minB || maxB < minA) return true;
             }
             return false;
@@ -196,7 +195,7 @@ namespace UnityEngine
                         {
                             Vector2 c = Q[f], d = Q[(f + 1) % Q.Length];
                             if (SegmentsCross(a, b, c, d)) ts.Add(Cross(c - a, d - c) / Cross(ab, d - c));
-                            if (SegmentDistance(c, a, b) < eps) ts.Add(Dot(c - a, ab) / (len * len));
+                            if (SegmentDistance(c, a, b) < eps) ts.Add(Vector2.Dot(c - a, ab) / (len * len));
                         }
                     }
                     ts.Sort();
@@ -257,7 +256,7 @@ namespace UnityEngine
                     Vector2 c = Q[f], d = Q[(f + 1) % Q.Length];
                     if (SegmentDistance(m, c, d) >= eps) continue;
                     onEdge = true;
-                    if (Dot(d - c, dir) < 0 || j < i) return false;
+                    if (Vector2.Dot(d - c, dir) < 0 || j < i) return false;
                 }
                 if (!onEdge && Inside(Q, m)) return false;
             }

@@ -121,7 +121,7 @@ public class PolyNav2D : MonoBehaviour
     static Vector2 Corner(Vector2 a, Vector2 b, Vector2 c, bool inward)
     {
         Vector2 n1 = Normal(a, b, inward), n2 = Normal(b, c, inward), m = (n1 + n2).normalized;
-        return m / Mathf.Max(0.5f, Geometry2D.Dot(m, n1));
+        return m / Mathf.Max(0.5f, Vector2.Dot(m, n1));
     }
 
     bool InBox(int i, Vector2 lo, Vector2 hi)

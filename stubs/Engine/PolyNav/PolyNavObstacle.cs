@@ -30,19 +30,9 @@ public class PolyNavObstacle : MonoBehaviour
     {
         var box = GetComponent<BoxCollider2D>();
         var poly = GetComponent<PolygonCollider2D>();
-        Vector2[] local = shapeType == ShapeType.Box && box != null ? GetBoxCollider2D(box)
-            : poly != null ? Offset(poly.points, poly.offset)
-            : box != null ? GetBoxCollider2D(box) : null;
-        if (local == null || local.Length < 3) return null;
-        var w = new Vector2[local.Length];
-        for (int i = 0; i < local.Length; i++) w[i] = transform.TransformPoint(local[i]);
-        return w;
-    }
-
-    static Vector2[] Offset(Vector2[] points, Vector2 offset)
-    {
-        var r = new Vector2[points.Length];
-        for (int i = 0; i < points.Length; i++) r[i] = points[i] + offset;
-        return r;
+        Vector2[] w = shapeType == ShapeType.Box && box != null ? box.ToWorld(box.LocalCorners())
+            : poly != null ? poly.ToWorld(poly.points)
+            : box != null ? box.ToWorld(box.LocalCorners()) : null;
+        return w == null || w.Length < 3 ? null : w;
     }
 }
