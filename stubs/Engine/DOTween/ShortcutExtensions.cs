@@ -18,11 +18,6 @@ namespace DG.Tweening
             return new Vector3(Lerp(a.x, b.x, t), Lerp(a.y, b.y, t), Lerp(a.z, b.z, t));
         }
 
-        static Color Lerp(Color a, Color b, float t)
-        {
-            return new Color(Lerp(a.r, b.r, t), Lerp(a.g, b.g, t), Lerp(a.b, b.b, t), Lerp(a.a, b.a, t));
-        }
-
         static float Snap(float v, bool snapping) { return snapping ? (float)Math.Round(v) : v; }
 
         static Vector3 Snap(Vector3 v, bool snapping)
@@ -112,7 +107,7 @@ namespace DG.Tweening
                 points[0] = target.localPosition;
                 path.CopyTo(points, 1);
                 var at = new float[points.Length];
-                for (int i = 1; i < points.Length; i++) at[i] = at[i - 1] + Distance(points[i - 1], points[i]);
+                for (int i = 1; i < points.Length; i++) at[i] = at[i - 1] + Vector3.Distance(points[i - 1], points[i]);
                 return p =>
                 {
                     float d = p * at[at.Length - 1];
@@ -125,18 +120,12 @@ namespace DG.Tweening
             });
         }
 
-        static float Distance(Vector3 a, Vector3 b)
-        {
-            float x = b.x - a.x, y = b.y - a.y, z = b.z - a.z;
-            return (float)Math.Sqrt(x * x + y * y + z * z);
-        }
-
         // Like DOTween's Punch: vibrato * duration swings (at least 2), alternately toward punch and
         // back (scaled by elasticity), shrinking to zero, each longer than the last; each swing eases OutQuad.
         public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false)
         {
             elasticity = Math.Clamp(elasticity, 0, 1);
-            float length = Distance(Vector3.zero, punch), strength = length;
+            float length = punch.magnitude, strength = length;
             int n = Math.Max(2, (int)(vibrato * duration));
             float decay = strength / n, sum = 0;
             var to = new Vector3[n];
@@ -176,7 +165,7 @@ namespace DG.Tweening
             return To(target, duration, () =>
             {
                 var s = target.color;
-                return p => target.color = Lerp(s, endValue, p);
+                return p => target.color = Color.LerpUnclamped(s, endValue, p);
             });
         }
 
@@ -185,7 +174,7 @@ namespace DG.Tweening
             return To(target, duration, () =>
             {
                 var s = target.color;
-                return p => target.color = Lerp(s, endValue, p);
+                return p => target.color = Color.LerpUnclamped(s, endValue, p);
             });
         }
     }
