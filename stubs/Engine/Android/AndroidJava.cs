@@ -76,8 +76,7 @@ namespace UnityEngine
 
         public virtual AndroidJavaObject Invoke(string methodName, object[] args)
         {
-            var method = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+            var method = Messages.Find(GetType(), methodName, args.Length);
             if (method == null) throw new Exception("No such proxy method: " + javaInterface.m_ClassName + "." + methodName);
             var result = method.Invoke(this, args);
             return result == null ? null : result as AndroidJavaObject ?? new AndroidJavaObject(result.GetType().Name, result, true);
