@@ -21,7 +21,6 @@ namespace Game.Tests
         const string Boxes = Hud + "/MiniMap/bg/boxes";
         const string Results = Hud + "/ClearingUI(Clone)";
 
-        static float Fill(string path) { return Go(path).GetComponent<Image>().fillAmount; }
         static int Diamonds() { return GameManager.Instance.itemManager.GetAsset(AssetType.DIAMOND); }
         static BattleObject Hero() { return SceneDataMgr.Player.GetComponent<Player>().battleObj; }
 
@@ -74,12 +73,8 @@ namespace Game.Tests
                 Assert.Null(GameObject.Find(Hud + "/pauseLayer"));
 
                 Host.Run("click " + Hud + "/PauseBtn");
-                var output = new StringWriter();
-                var console = Console.Out;
-                Console.SetOut(output);
-                try { Host.Run("click " + Hud + "/pauseLayer/BackBtn"); }
-                finally { Console.SetOut(console); }
-                Assert.Contains("Statistics.onFailed(1-1, cancel)", output.ToString());
+                var output = Output(() => Host.Run("click " + Hud + "/pauseLayer/BackBtn"));
+                Assert.Contains("Statistics.onFailed(1-1, cancel)", output);
                 Assert.Equal(1f, Time.timeScale);
                 Host.Run("wait 0.1");
                 Go("UIRoot/LevelScreen(Clone)/chapters/level1");

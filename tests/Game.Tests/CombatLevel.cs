@@ -138,10 +138,5 @@ namespace Game.Tests
             go.transform.position = position;
             return go;
         }
-
-        public static void Seconds(float s)
-        {
-            for (int i = Mathf.RoundToInt(s * 60); i > 0; i--) PlayerLoop.RunFrame();
-        }
     }
 }

@@ -7,6 +7,8 @@ using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using Object = UnityEngine.Object;
 
+using static Game.Tests.Shown;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -24,7 +26,7 @@ namespace Game.Tests
             var room = CombatLevel.Spawn("huoyanshan", "room1", Vector3.zero);
             if (target) SceneDataMgr.SetGameScene(room.GetComponent<GameScene>(), new Vector3(heroX, 0, 0));
             else CombatLevel.Spawn("player", "player", new Vector3(heroX, 0, 0));
-            CombatLevel.Seconds(0.1f);
+            SceneKit.Seconds(0.1f);
             return Object.FindObjectOfType<Monster>();
         }
 
@@ -45,7 +47,6 @@ namespace Game.Tests
 
         static bool Has(Component role, int buffId) { return role.GetComponent<BattleBuff>().Buffs.Any(b => b.GetBuffData().id == buffId); }
 
-        static float Fill(string path) { return GameObject.Find(path).GetComponent<Image>().fillAmount; }
 
         [Fact]
         public void Level_from_the_map_walks_by_the_joystick_casts_by_cooldown_and_fights_to_the_monster_death_for_combo_kill_and_experience()
@@ -85,7 +86,7 @@ namespace Game.Tests
                 {
                     Press(i % 8 == 0 ? "Skill2" : "Skill0");
                     Host.Run("wait 0.6");
-                    int.TryParse(GameObject.Find(Hud + "/comboIcon/comboText").GetComponent<Text>().text, out int combo);
+                    int.TryParse(Text(Hud + "/comboIcon/comboText"), out int combo);
                     best = Math.Max(best, combo);
                 }
                 Assert.True(monster == null);
@@ -118,10 +119,10 @@ namespace Game.Tests
                 Assert.InRange(int.Parse(texts[0]), (int)attack, (int)(attack * 1.1f * crit));
 
                 // Skill 101 (x1.2 + 10) stays in the attack box for several physics steps; it may burn too.
-                CombatLevel.Seconds(1);
+                SceneKit.Seconds(1);
                 hp = monster.battleObj.CurHp;
                 Press("Skill2");
-                CombatLevel.Seconds(0.5f);
+                SceneKit.Seconds(0.5f);
                 texts = HitTexts(monster).Where(t => !t.StartsWith("-")).ToArray();
                 Assert.Equal(2, texts.Length);
                 Assert.InRange(int.Parse(texts[1]), (int)(attack * 1.2f + 10), (int)((attack * 1.1f * 1.2f + 10) * crit));
@@ -130,7 +131,7 @@ namespace Game.Tests
                 // A fixed damage above 0 goes to the victim as it is: no formula, HP untouched.
                 var fsm = PlayMakerFSM.FindFsmOnGameObject(Player.current.gameObject, "main").Fsm;
                 fsm.States.First(st => st.Name == "attack").Actions.OfType<OverlapColliderEvent>().Single().skill.attacks[0].damage = 30;
-                CombatLevel.Seconds(2.5f);
+                SceneKit.Seconds(2.5f);
                 hp = monster.battleObj.CurHp;
                 Press("Skill0");
                 Assert.Equal("30", HitTexts(monster).Last());
@@ -240,30 +241,30 @@ namespace Game.Tests
                 Assert.Equal((int)(17 * 1.1f), bo.GetProp(PropType.ATTACK));
                 bo.AddBuff(205);
                 Assert.Equal((int)(22 * 1.2f), bo.GetProp(PropType.ATTACK));
-                CombatLevel.Seconds(4.1f);
+                SceneKit.Seconds(4.1f);
                 Assert.False(Has(monster, 205));
                 Assert.Equal(12, bo.GetProp(PropType.ATTACK));
 
                 // Burn: -3 HP a stack every 0.5 s (first the next frame) for 2 s, each tick a "beaten", its effect shown.
                 int hp = bo.CurHp;
                 bo.AddBuff(201);
-                CombatLevel.Seconds(0.75f);
+                SceneKit.Seconds(0.75f);
                 Assert.Equal(hp - 6, bo.CurHp);
                 Assert.Equal(new[] { "-3", "-3" }, HitTexts(monster));
                 Assert.NotNull(monster.hpBar.transform.Find("burn(Clone)"));
                 bo.AddBuff(201);
-                CombatLevel.Seconds(0.5f);
+                SceneKit.Seconds(0.5f);
                 Assert.Equal(hp - 12, bo.CurHp);
-                CombatLevel.Seconds(1.5f);
+                SceneKit.Seconds(1.5f);
                 Assert.False(Has(monster, 201));
                 hp = bo.CurHp;
-                CombatLevel.Seconds(1);
+                SceneKit.Seconds(1);
                 Assert.Equal(hp, bo.CurHp);
                 Assert.Null(monster.hpBar.transform.Find("burn(Clone)"));
 
                 // Heal: +5 a second, shown as a restore number.
                 bo.AddBuff(204);
-                CombatLevel.Seconds(0.1f);
+                SceneKit.Seconds(0.1f);
                 Assert.Equal(hp + 5, bo.CurHp);
                 Assert.Equal("5", monster.transform.Find("RestoreBloodText(Clone)").GetComponentInChildren<TextMesh>().text);
             });
@@ -279,7 +280,7 @@ namespace Game.Tests
                 // MonsterInit makes it monster 2, immune to Palsy.
                 monster.gameObject.AddComponent<PlayMakerFSM>().SetFsmTemplate((FsmTemplate)AssetLoader.Load(
                     "{type: 'FsmTemplate', Fsm: {States: [{Name: 'a', Actions: [{'$type': 'MonsterInit', id: {Value: 2}}]}]}}"));
-                CombatLevel.Seconds(0.1f);
+                SceneKit.Seconds(0.1f);
                 var bo = monster.battleObj;
                 Assert.Equal(400, bo.CurHp);
                 bo.AddBuff(202);
@@ -288,11 +289,11 @@ namespace Game.Tests
 
                 // Palsy (Replace pile, 1.5 s) added again after 1 s lasts until 2.5 s.
                 bo.AddBuff(202);
-                CombatLevel.Seconds(1);
+                SceneKit.Seconds(1);
                 bo.AddBuff(202);
-                CombatLevel.Seconds(1.3f);
+                SceneKit.Seconds(1.3f);
                 Assert.True(bo.HasSign(BuffSignType.Palsy));
-                CombatLevel.Seconds(0.3f);
+                SceneKit.Seconds(0.3f);
                 Assert.False(bo.HasSign(BuffSignType.Palsy));
 
                 // Shield (YourDaddy, immune to Palsy, DEFENSE +20, Time pile, 5 s) purges the harmful burn, keeps harmful
@@ -308,9 +309,9 @@ namespace Game.Tests
                 Assert.True(Has(monster, 205));
                 bo.AddBuff(203);
                 Assert.Equal(30, bo.GetProp(PropType.DEFENSE));
-                CombatLevel.Seconds(9.8f);
+                SceneKit.Seconds(9.8f);
                 Assert.True(Has(monster, 203));
-                CombatLevel.Seconds(0.4f);
+                SceneKit.Seconds(0.4f);
                 Assert.Equal(10, bo.GetProp(PropType.DEFENSE));
             });
         }
@@ -333,7 +334,7 @@ namespace Game.Tests
                 }
                 // One or two steps to 1 unit short of the hero; PosMove arrives within 0.1 of it.
                 Assert.Equal(new Vector2(1, 0), (Vector2)walked.Last());
-                CombatLevel.Seconds(4);
+                SceneKit.Seconds(4);
                 Assert.InRange(monster.transform.position.x, 0.89f, 1.1f);
                 Assert.Equal(0f, monster.transform.position.y, 3);
                 Assert.True(monster.avatar.skel.Skeleton.FlipX);
@@ -358,14 +359,14 @@ namespace Game.Tests
                             gameObject: {name: 'fireball', components: [{type: 'PlayMakerFSM', Fsm: {Name: 'fly', Variables: {ObjectVariables: [{Name: 'battleObj'}],
                                 Vector3Variables: [{Name: 'initPos'}], EnumVariables: [{Name: 'direction', EnumName: 'FaceDirection'}], FloatVariables: [{Name: 'groundY'}]}}}]}},
                         {'$type': 'AvatarInterruptEvent', skillId: {Name: 'next'}, skillEvent: {Name: 'combo'}}]}, {Name: 'combo'}]}}}]}]}}"));
-                CombatLevel.Seconds(0.25f);
+                SceneKit.Seconds(0.25f);
                 var fsm = PlayMakerFSM.FindFsmOnGameObject(monster.gameObject, "skill");
                 var fly = GameObject.Find("fireball(Clone)").GetComponent<PlayMakerFSM>().Fsm;
                 Assert.Equal(monster.battleObj, fly.GetFsmObject("battleObj").Value);
                 // Released facing LEFT: the offset is mirrored.
                 Assert.Equal(new Vector3(-5, 1, 0), fly.GetFsmVector3("initPos").Value);
                 Assert.Equal("cast", fsm.Fsm.ActiveStateName);
-                CombatLevel.Seconds(0.1f);
+                SceneKit.Seconds(0.1f);
                 Assert.Equal("combo", fsm.Fsm.ActiveStateName);
             });
         }

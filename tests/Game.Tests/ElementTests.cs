@@ -8,6 +8,8 @@ using UnityEngine.UI.Extensions;
 using Xunit;
 using Object = UnityEngine.Object;
 
+using static Game.Tests.SceneKit;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -26,16 +28,12 @@ namespace Game.Tests
                 Assert.Equal("100", Row(ui.costGo, 0));
                 Assert.Equal("<color=#82bfbc>攻击 </color>0<color=#00ff00>↑2</color>", Row(ui.propGo, 1));
 
-                var log = new StringWriter();
-                var console = Console.Out;
-                Console.SetOut(log);
-                try { Click(ui.upgradeBtn); }
-                finally { Console.SetOut(console); }
+                var log = Shown.Output(() => Click(ui.upgradeBtn));
                 Assert.Equal(1, config.elementLevel);
                 Assert.Equal(400, items.GetAsset(AssetType.COIN));
                 Assert.EndsWith(" 1/3", ui.elementLevel.text);
                 Assert.Equal("diamond", ui.costGo.transform.GetChild(1).Find("Image").GetComponent<Image>().sprite.name);
-                Assert.Contains("[android] com.zenbevik.natives.Statistics.onEvent(CoinUse, {number=", log.ToString());
+                Assert.Contains("[android] com.zenbevik.natives.Statistics.onEvent(CoinUse, {number=", log);
 
                 items.AddAsset(AssetType.COIN, 50 - items.GetAsset(AssetType.COIN));
                 Click(ui.upgradeBtn);
@@ -149,12 +147,6 @@ namespace Game.Tests
         {
             var icon = page.skillGo.transform.GetChild(skill).GetChild(0);
             EventSystem.SimulateDrag(icon.gameObject, page.loadedGo.transform.GetChild(slot).position - icon.position);
-            PlayerLoop.RunFrame();
-        }
-
-        static void Click(Component c)
-        {
-            EventSystem.SimulateClick(c.gameObject);
             PlayerLoop.RunFrame();
         }
 

@@ -67,12 +67,9 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var device = new StringWriter();
-                var console = Console.Out;
-                Console.SetOut(device);
                 bool? paid = null;
                 string answer = null;
-                try
+                var device = Shown.Output(() =>
                 {
                     using (Levels.Content())
                     {
@@ -89,14 +86,13 @@ namespace Game.Tests
                     }
                     GameManager.Instance.platformGateway.SendEvent("asset_changed", AssetType.DIAMOND, -5, Stastics.UpgradeTalent, 2);
                     GameManager.Instance.platformGateway.Pay("alipay", 3, (ok, code) => { paid = ok; answer = code; });
-                }
-                finally { Console.SetOut(console); }
+                });
                 Assert.Equal(new[] {
                     "Pay.javaInit()", "Statistics.onBegin(1-1)", "Statistics.onCompleted(1-1)",
                     "Statistics.onEvent(CoinAdd, {number=12, status=1-1})", "Statistics.onEvent(DiamondAdd, {number=0, status=1-1})",
                     "Statistics.onEvent(EnegyAdd, {number=0, status=1-1})", "Statistics.onEvent(DiamondUse, {number=5, status=2})",
                     "Pay.doPay(alipay, com.zenbevik.natives.NativeCbListener, 3)" },
-                    device.ToString().Split('\n').Where(l => l.StartsWith("[android] ")).Select(l => l.Substring(31).TrimEnd()).ToArray());
+                    device.Split('\n').Where(l => l.StartsWith("[android] ")).Select(l => l.Substring(31).TrimEnd()).ToArray());
                 Assert.False(paid);
                 Assert.Equal("unpaid", answer);
             });

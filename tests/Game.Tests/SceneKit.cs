@@ -36,6 +36,12 @@ namespace Game.Tests
 
         public static void Seconds(float s) { Frames(Mathf.RoundToInt(s * 60)); }
 
+        public static void Click(Component c)
+        {
+            UnityEngine.EventSystems.EventSystem.SimulateClick(c.gameObject);
+            Frames(1);
+        }
+
         // A walkable area: a nav box of the given size at the origin.
         public static PolyNav2D Nav(float w, float h)
         {

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,5 +18,17 @@ namespace Game.Tests
 
         public static string Text(string path) { return Go(path).GetComponent<Text>().text; }
         public static string Sprite(string path) { return Go(path).GetComponent<Image>().sprite.name; }
+        // What the game prints (Debug.Log, the Android stand-in's calls) while body runs.
+        public static string Output(Action body)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try { body(); }
+            finally { Console.SetOut(console); }
+            return output.ToString();
+        }
+
+        public static float Fill(string path) { return Go(path).GetComponent<Image>().fillAmount; }
     }
 }

@@ -4,6 +4,8 @@ using UnityEngine.EventSystems;
 using UniRx;
 using Xunit;
 
+using static Game.Tests.SceneKit;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -52,7 +54,7 @@ namespace Game.Tests
                 var map = OpenMap();
                 var card = OpenCard(map);
                 Assert.False(map.detailsBtn.gameObject.activeSelf);
-                Click(card.closeBtn.gameObject);
+                Click(card.closeBtn);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<LevelSelectUI>());
                 Assert.True(map.detailsBtn.gameObject.activeSelf);
                 Assert.True(map.elementBtn.gameObject.activeSelf);
@@ -79,18 +81,14 @@ namespace Game.Tests
             World.Run(() =>
             {
                 OpenMap();
-                var output = new System.IO.StringWriter();
-                var console = Console.Out;
-                Console.SetOut(output);
-                try
+                var output = Shown.Output(() =>
                 {
                     Input.PressKey(KeyCode.Escape);
                     Frames(1);
                     AndroidJavaClass.AnswerDialog(false);
                     Frames(1);
-                }
-                finally { Console.SetOut(console); }
-                Assert.Contains("com.zenbevik.natives.Pay.onBackPressed", output.ToString());
+                });
+                Assert.Contains("com.zenbevik.natives.Pay.onBackPressed", output);
                 Assert.False(Application.quitRequested);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelScreen>());
             });
@@ -99,13 +97,13 @@ namespace Game.Tests
         static LevelScreen OpenMap()
         {
             Host.Start();
-            Click(UnityEngine.Object.FindObjectOfType<InitialScreen>().bg.gameObject);
+            Click(UnityEngine.Object.FindObjectOfType<InitialScreen>().bg);
             return UnityEngine.Object.FindObjectOfType<LevelScreen>();
         }
 
         static LevelSelectUI OpenCard(LevelScreen map)
         {
-            Click(Level(map, 0).gameObject);
+            Click(Level(map, 0));
             Frames(60);
             return UnityEngine.Object.FindObjectOfType<LevelSelectUI>();
         }
@@ -121,17 +119,6 @@ namespace Game.Tests
         static UIObject.LevelPoint Level(LevelScreen map, int index)
         {
             return map.chapters.GetComponentsInChildren<UIObject.LevelPoint>()[index];
-        }
-
-        static void Click(GameObject go)
-        {
-            EventSystem.SimulateClick(go);
-            Frames(1);
-        }
-
-        static void Frames(int n)
-        {
-            for (int i = 0; i < n; i++) PlayerLoop.RunFrame();
         }
     }
 }
