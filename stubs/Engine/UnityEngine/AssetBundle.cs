@@ -61,9 +61,7 @@ namespace UnityEngine
             if (!m_Loaded.TryGetValue(key, out var asset) || !asset)
                 m_Loaded[key] = asset = AssetLoader.Load(m_Assets[key], Path.GetFileNameWithoutExtension(key), type,
                     new AssetLoader.Context(Path.GetDirectoryName(m_Path), this));
-            if (type.IsInstanceOfType(asset)) return asset;
-            if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
-            return null;
+            return AssetLoader.As(asset, type);
         }
 
         public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }

@@ -49,7 +49,14 @@ namespace UnityEngine
             return Load(JToken.Parse(json), name, typeof(Object), new Context(bundleDirectory ?? DefaultDirectory, null));
         }
 
-        static string DefaultDirectory { get { return Path.Combine(Application.streamingAssetsPath, "AssetBundles"); } }
+        internal static string DefaultDirectory { get { return Path.Combine(Application.streamingAssetsPath, "AssetBundles"); } }
+
+        // The asset as the type asked for: itself, or that component of a prefab's root.
+        internal static Object As(Object asset, Type type)
+        {
+            if (type.IsInstanceOfType(asset)) return asset;
+            return asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+        }
 
         internal sealed class Context
         {
@@ -199,9 +206,7 @@ namespace UnityEngine
                 if (ctx.m_Root == null) throw new FormatException("'" + s + "' is only valid inside a prefab");
                 var t = s.Length == 1 ? ctx.m_Root.transform : ctx.m_Root.transform.Find(s.Substring(1));
                 if (t == null) { Debug.LogError("No object '" + s + "' in prefab " + ctx.m_Root.name); return null; }
-                if (type.IsInstanceOfType(t.gameObject)) return t.gameObject;
-                if (typeof(Component).IsAssignableFrom(type)) return t.GetComponent(type);
-                return null;
+                return As(t.gameObject, type);
             }
             if (!s.StartsWith("@")) throw new FormatException("A reference is \"#path\" or \"@bundle/asset\": " + s);
             var body = s.Substring(1);

@@ -20,10 +20,9 @@ namespace UnityEngine
                 var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
                 if (!File.Exists(file)) return null;
                 s_Loaded[path] = asset = AssetLoader.Load(JToken.Parse(File.ReadAllText(file)), Path.GetFileName(path), systemTypeInstance,
-                    new AssetLoader.Context(Path.Combine(Application.streamingAssetsPath, "AssetBundles"), null));
+                    new AssetLoader.Context(AssetLoader.DefaultDirectory, null));
             }
-            if (systemTypeInstance.IsInstanceOfType(asset)) return asset;
-            return asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance) ? go.GetComponent(systemTypeInstance) : null;
+            return AssetLoader.As(asset, systemTypeInstance);
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
