@@ -19,10 +19,14 @@ public class Role : MonoBehaviour
 
     /// <summary>
     /// Gives the BattleObject its props and this role's camp; its BattleBuff then belongs to this
-    /// role.
+    /// role. The avatar gets its feet boxes once, the ones that traps react to.
     /// </summary>
     public virtual void Init(int[] props)
     {
+        if (avatar != null && avatar.roleFeetBox == null)
+        {
+            avatar.InitRoleFeetBox(avatar.transform);
+        }
         if (battleObj == null)
         {
             battleObj = gameObject.GetOrAddComponent<BattleObject>();

@@ -106,7 +106,8 @@ using UniRx.Triggers;
 
         protected virtual void OnDamage( DamageArgs obj )
         {
-
+            curHitNum++;
+            AddHitNum();
         }
 
         protected virtual void AddHitNum()

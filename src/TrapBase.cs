@@ -68,4 +68,14 @@ using UnityEngine;
         {
 
         }
+
+        /// <summary>
+        /// Takes damage from the role's HP and shows the hit through its "beaten" FSM, as buff
+        /// damage does.
+        /// </summary>
+        protected void Hurt( Role role, int damage )
+        {
+            role.battleObj.CurHp -= damage;
+            role.battleObj.SendDamage( -damage );
+        }
     }

@@ -9,12 +9,13 @@ using UniRx.Triggers;
     public class TrapQuagmire : TrapBase
     {
         /// <summary>
-        /// Not read by this class.
+        /// The move speed percent added to a role while it stands in the quagmire.
         /// </summary>
         public float speed = -0.4f;
 
         /// <summary>
-        /// Both handlers only filter by layer and camp. The enter and exit effects are left empty.
+        /// Both handlers filter by layer and camp: entering slows the role, leaving gives its
+        /// speed back.
         /// </summary>
         void Start()
         {
@@ -25,6 +26,7 @@ using UniRx.Triggers;
                     if( !CheckJumpLayer( collider.gameObject ) ) return;
                     Role role = collider.gameObject.GetComponentInParent<Role>();
                     if( !IsRoleTarget( role ) ) return;
+                    role.battleObj.AddProp( PropType.MOVE_SPEED, 0, speed );
                 } ).AddTo( gameObject );
 
             trigger.OnTriggerExit2DAsObservable().Subscribe( collider =>
@@ -32,6 +34,7 @@ using UniRx.Triggers;
                 if( !CheckJumpLayer( collider.gameObject ) ) return;
                 Role role = collider.gameObject.GetComponentInParent<Role>();
                 if( !IsRoleTarget( role ) ) return;
+                role.battleObj.AddProp( PropType.MOVE_SPEED, 0, -speed );
             } ).AddTo( gameObject );
         }
     }

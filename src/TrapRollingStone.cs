@@ -51,7 +51,8 @@ using UniRx.Triggers;
         private static readonly Vector3 effectRightPos = new Vector3( -0.997f, 0.172f, 0f );
 
         /// <summary>
-        /// Starts rolling as soon as the object starts; there is no wait for a trigger.
+        /// Hurts a target role that it touches within its depth band. Starts rolling as soon as
+        /// the object starts unless it waits for its trigger group.
         /// </summary>
         void Start()
         {
@@ -60,9 +61,13 @@ using UniRx.Triggers;
                 .Subscribe( collision =>
                 {
                     if( !CheckJumpLayer( collision.gameObject ) ) return;
+                    Role role = collision.gameObject.GetComponentInParent<Role>();
+                    if( !IsRoleTarget( role ) || !CheckDepth( role.transform ) ) return;
+                    Hurt( role, damage );
                 } ).AddTo( gameObject );
 
-            Trigger();
+            if( !dependTrigger )
+                Trigger();
         }
 
 

@@ -40,7 +40,7 @@ namespace Game.Tests
         static JObject Role(string name, string type, params JObject[] fsms)
         {
             var role = J("{name: '" + name + "', components: [{type: 'Spine.Unity.SkeletonAnimation', skeletonDataAsset: '@player/PlayerSkeletonData'}, "
-                + "{type: 'Avatar', skel: '#', autoInitialize: true}, {type: 'BattleObject'}, {type: '" + type + "', avatar: '#', battleObj: '#'}]}");
+                + "{type: 'Avatar', skel: '#', autoInitialize: true}, {type: 'BattleObject'}, {type: '" + type + "', avatar: '#', battleObj: '#'}, {type: 'Rigidbody2D'}]}");
             foreach (var fsm in fsms.Append(Beaten())) ((JArray)role["components"]).Add(fsm);
             return role;
         }

@@ -29,6 +29,7 @@ namespace Game.Tests
             monster["components"][0]["Fsm"]["GlobalTransitions"] = Levels.J("{a: [{EventName: 'dead', ToState: 'dead'}]}")["a"];
             var parts = (JArray)monster["components"];
             parts.AddFirst(Levels.J("{type: 'Monster', avatar: '#monster', battleObj: '#monster'}"));
+            parts.AddFirst(Levels.J("{type: 'Rigidbody2D'}"));
             parts.AddFirst(Levels.J("{type: 'BattleObject'}"));
             parts.AddFirst(Levels.J("{type: 'Avatar', skel: '#monster', autoInitialize: true}"));
             parts.AddFirst(Levels.J("{type: 'Spine.Unity.SkeletonAnimation', skeletonDataAsset: '@player/PlayerSkeletonData'}"));

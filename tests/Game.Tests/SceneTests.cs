@@ -137,9 +137,25 @@ namespace Game.Tests
             });
         }
 
-        // The player's touch: a trigger box tagged Player on a Role of the player's camp.
+        // The player's touch: a trigger box tagged Player on a Role (and body) of the player's camp.
         const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
-            "{type: 'Role', roleCamp: 'PLAYER'}]}";
+            "{type: 'Rigidbody2D'}, {type: 'Role', roleCamp: 'PLAYER'}]}";
+
+        // A role of the player's camp as the game sets one up (Role.Init: its avatar's feet boxes), 100 HP, move speed 1000.
+        static Role Walker(float x, float y)
+        {
+            var role = Make("{name: 'walker', components: [{type: 'Rigidbody2D'}, {type: 'Avatar'}, {type: 'BattleObject'}, " +
+                "{type: 'Role', roleCamp: 'PLAYER', avatar: '#', battleObj: '#'}]}").GetComponent<Role>();
+            role.Init(new[] { 100, 0, 0, 0, 1000, 0, 0, 0, 0, 0, 0, 0 });
+            role.transform.position = new Vector3(x, y);
+            return role;
+        }
+
+        // A hittable trap's "beaten" graph: it hands the hit to the trap's BattleObject (PlayMaker's Call Method).
+        const string Beaten = "{type: 'PlayMakerFSM', Fsm: {Name: 'beaten', StartState: 'idle', Variables: {ObjectVariables: [{Name: 'damageArgs'}]}, " +
+            "GlobalTransitions: [{EventName: 'beaten', ToState: 'hit'}], States: [{Name: 'idle'}, {Name: 'hit', Actions: [{'$type': 'CallMethod', " +
+            "behaviour: {Value: '#'}, methodName: {Value: 'OnDamage'}, parameters: [{variableName: 'damageArgs', type: 'Object'}]}], " +
+            "Transitions: [{EventName: 'FINISHED', ToState: 'idle'}]}]}}";
         static readonly string Monster = Player.Replace("tag: 'Player'", "tag: 'Monsters'");
 
         static GameObject Stone(string fields)
@@ -169,10 +185,97 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A_rolling_stone_hurts_a_player_it_rolls_over_within_its_depth_and_one_that_depends_on_its_group_waits_for_it()
+        {
+            World.Run(() =>
+            {
+                var stone = Stone("faceDirection: 'RIGHT', moveSpeed: 4, holdTime: 1, damage: 10, upDepth: 0.5, downDepth: 0.5");
+                stone.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
+                var hit = Walker(2, 0);
+                var behind = Walker(2, 0.8f);
+                var waiting = Stone("dependTrigger: true, moveSpeed: 4, holdTime: 1");
+                var group = Make("{name: 'group', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapGroupTrigger', trapTriggerType: 'Triger'}]}");
+                group.GetComponent<TrapGroupTrigger>().traps = new[] { waiting };
+                waiting.transform.position = new Vector3(0, -10);
+                group.transform.position = new Vector3(10, -10);
+                Seconds(0.9f);
+                Assert.Equal(90, hit.battleObj.CurHp);
+                Assert.Equal(100, behind.battleObj.CurHp);
+                Assert.Equal(0f, waiting.transform.position.x);
+                behind.transform.position = group.transform.position;
+                Seconds(0.5f);
+                Assert.Equal(1.9f, waiting.transform.position.x, 0.2f);
+            });
+        }
+
+        [Fact]
+        public void A_quagmire_slows_a_player_while_it_stands_in_it()
+        {
+            World.Run(() =>
+            {
+                Make("{name: 'mud', components: [{type: 'BoxCollider2D', size: [2, 2], isTrigger: true}, {type: 'TrapQuagmire', speed: -0.4}]}");
+                var role = Walker(5, 0);
+                Frames(2);
+                role.transform.position = Vector3.zero;
+                Frames(2);
+                Assert.Equal(600, role.battleObj.GetProp(PropType.MOVE_SPEED));
+                role.transform.position = new Vector3(5, 0);
+                Frames(2);
+                Assert.Equal(1000, role.battleObj.GetProp(PropType.MOVE_SPEED));
+            });
+        }
+
+        [Fact]
+        public void A_barrel_shakes_under_hits_and_breaks_on_its_last()
+        {
+            World.Run(() =>
+            {
+                var barrel = Make("{name: 'barrel', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBarrels', trapActivityType: 'Hit', " +
+                    "MaxHitNum: 3, skeletonAnimation: '#anim', sprite: '#sprite'}, " + Beaten + "], children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, " +
+                    "{name: 'anim', components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}");
+                var body = barrel.GetComponent<BattleObject>();
+                body.SendDamage(-5);
+                body.SendDamage(-5);
+                Seconds(0.5f);
+                Assert.True(barrel.transform.Find("sprite").gameObject.activeSelf);
+                body.SendDamage(-5);
+                Frames(1);
+                Assert.False(barrel.transform.Find("sprite").gameObject.activeSelf);
+                Seconds(1.1f);
+                Assert.True(barrel == null);
+            });
+        }
+
+        [Fact]
+        public void A_bomb_barrel_flashes_then_hurts_the_players_inside_its_blast_and_is_gone()
+        {
+            World.Run(() =>
+            {
+                var bomb = Make("{name: 'bomb', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBombBarrels', trapActivityType: 'Hit', " +
+                    "MaxHitNum: 1, damage: 30, time: 0.5, offset: [0, 1, 0], sprite: '#sprite', boxCollider2D: '#blast'}, " + Beaten + "], " +
+                    "children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, {name: 'blast', components: [{type: 'BoxCollider2D', size: [4, 2], isTrigger: true}]}, " +
+                    "{name: 'boom', active: false, components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}");
+                var inside = Walker(1.5f, 0);
+                var outside = Walker(2.5f, 0);
+                bomb.GetComponent<BattleObject>().SendDamage(-5);
+                Seconds(0.3f);
+                Assert.NotEqual(Color.white, bomb.transform.Find("sprite").GetComponent<SpriteRenderer>().color);
+                Assert.Equal(100, inside.battleObj.CurHp);
+                Seconds(0.3f);
+                Assert.Equal(70, inside.battleObj.CurHp);
+                Assert.Equal(100, outside.battleObj.CurHp);
+                Assert.Equal(new Vector2(0, 1), (Vector2)bomb.transform.Find("boom").position);
+                Seconds(1.1f);
+                Assert.True(bomb == null);
+            });
+        }
+
+        [Fact]
         public void A_trap_group_destroys_its_traps_and_a_rolling_one_at_the_end_of_its_roll()
         {
             World.Run(() =>
             {
+                Nav(40, 40);
                 var traps = Make("{name: 'traps', children: [{name: 'a', components: [{type: 'TrapBase'}]}, " +
                     "{name: 'b', components: [{type: 'TrapQuagmire'}]}]}");
                 var stone = Stone("moveSpeed: 2, holdTime: 1, TrapType: 'Loop'");
@@ -181,6 +284,7 @@ namespace Game.Tests
                 group.transform.position = new Vector3(10, 10);
                 var player = Make(Player);
                 Seconds(0.5f);
+                Assert.Equal(2, traps.transform.childCount);
                 player.transform.position = group.transform.position;
                 Frames(2);
                 Assert.Equal(0, traps.transform.childCount);

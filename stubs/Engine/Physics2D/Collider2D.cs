@@ -53,7 +53,7 @@ namespace UnityEngine
         }
 
         // Colliders touching this one that pass the filter; this one and the other colliders of its GameObject
-        // are left out (the stand-in has no Rigidbody2D, so a GameObject plays the part of a body).
+        // are left out.
         public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results)
         {
             if (!Physics2D.IsSimulated(this)) return 0;

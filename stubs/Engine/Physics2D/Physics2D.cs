@@ -47,12 +47,13 @@ namespace UnityEngine
             return false;
         }
 
-        // Unlike Unity, no Rigidbody2D is needed on either collider (placeholder prefabs carry none); the
-        // colliders of one GameObject stand for one body and never trigger each other. Messages go to the
-        // collider's own GameObject only (Unity also tells the Rigidbody2D's GameObject).
+        // As in Unity, a pair reports only when a Rigidbody2D (on a collider's object or a parent) is on at least
+        // one side, and the colliders of one body never trigger each other. Messages go to the collider's own
+        // GameObject only (Unity also tells the Rigidbody2D's GameObject).
         static void Step()
         {
             var all = Simulated();
+            var bodies = all.ConvertAll(c => c.GetComponentInParent<Rigidbody2D>());
             var pieces = new List<List<Piece2D>>();
             var min = new List<Vector2>();
             var max = new List<Vector2>();
@@ -71,7 +72,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject) continue;
+                    if (!a.isTrigger && !b.isTrigger || bodies[i] == bodies[j]) continue;
                     if (max[i].x < min[j].x || max[j].x < min[i].x || max[i].y < min[j].y || max[j].y < min[i].y) continue;
                     if (Overlap(pieces[i], pieces[j])) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }

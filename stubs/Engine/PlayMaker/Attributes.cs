@@ -7,7 +7,7 @@ namespace HutongGames.PlayMaker
 
     public enum UIHint { Variable, Tag, Layer }
 
-    public enum VariableType { GameObject, String, Vector2, Vector3 }
+    public enum VariableType { GameObject, String, Vector2, Vector3, Object }
 
     public enum Trigger2DType { OnTriggerEnter2D, OnTriggerStay2D, OnTriggerExit2D }
 

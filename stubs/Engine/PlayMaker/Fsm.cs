@@ -277,12 +277,15 @@ namespace HutongGames.PlayMaker
             }
             else if (!string.IsNullOrEmpty(variable.Name))
             {
-                variable = Variables.Find(variable.Name, type) ?? PlayMakerGlobals.Instance.Variables.Find(variable.Name, type) ?? variable;
+                variable = FindVariable(variable.Name, type) ?? variable;
             }
             var objectType = field?.GetCustomAttribute<ObjectTypeAttribute>();
             if (variable is FsmEnum fsmEnum && string.IsNullOrEmpty(fsmEnum.EnumName) && objectType != null) fsmEnum.EnumType = objectType.ObjectType;
             return variable;
         }
+
+        // This FSM's variable of that name and type, else the global one.
+        internal NamedVariable FindVariable(string name, Type type) => Variables.Find(name, type) ?? PlayMakerGlobals.Instance.Variables.Find(name, type);
 
         static bool IsVariable(Type type) => typeof(NamedVariable).IsAssignableFrom(type) || type == typeof(FsmOwnerDefault);
 

@@ -172,6 +172,21 @@ namespace HutongGames.PlayMaker
         static object[] Box<T>(T[] array) => array == null ? null : array.Select(v => (object)v).ToArray();
     }
 
+    // An argument handed on from the FSM: the value of its variable of that name and type.
+    [Serializable]
+    public class FsmVar
+    {
+        public string variableName;
+        public VariableType type;
+
+        internal object GetValue(Fsm fsm)
+        {
+            var variableType = typeof(NamedVariable).Assembly.GetType(typeof(NamedVariable).Namespace + ".Fsm" + type);
+            var variable = fsm.FindVariable(variableName, variableType);
+            return variable == null ? null : variableType.GetField("Value").GetValue(variable);
+        }
+    }
+
     public enum OwnerDefaultOption { UseOwner, SpecifyGameObject }
 
     [Serializable]
