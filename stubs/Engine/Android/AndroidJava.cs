@@ -140,17 +140,6 @@ namespace UnityEngine
         static readonly Dictionary<string, JavaClass> s_Classes = new Dictionary<string, JavaClass>();
         internal static AndroidJavaProxy s_QuitListener;
 
-        static JavaDevice()
-        {
-            PlayerLoop.OnReset += () =>
-            {
-                s_Refs.Clear();
-                s_RefIds.Clear();
-                s_Classes.Clear();
-                s_QuitListener = null;
-            };
-        }
-
         internal static IntPtr Ref(object value)
         {
             if (value == null) return IntPtr.Zero;

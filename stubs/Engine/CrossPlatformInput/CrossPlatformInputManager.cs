@@ -19,11 +19,6 @@ namespace UnityStandardAssets.CrossPlatformInput
         static CrossPlatformInputManager()
         {
             PlayerLoop.EndOfFrame += () => s_Frame++;
-            PlayerLoop.OnReset += () =>
-            {
-                s_Axes.Clear();
-                s_Buttons.Clear();
-            };
         }
 
         public static bool AxisExists(string name) { return s_Axes.ContainsKey(name); }

@@ -28,12 +28,6 @@ namespace DG.Tweening
         static DOTween()
         {
             PlayerLoop.Update += Update;
-            PlayerLoop.OnReset += () =>
-            {
-                foreach (var t in s_Tweens) t.active = false;
-                s_Tweens.Clear();
-                useSafeMode = true;
-            };
         }
 
         internal static void Add(Tween t) { s_Tweens.Add(t); }

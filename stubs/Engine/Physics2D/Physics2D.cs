@@ -22,7 +22,6 @@ namespace UnityEngine
             if (s_Init) return;
             s_Init = true;
             PlayerLoop.FixedStep += Step;
-            PlayerLoop.OnReset += () => s_Touching.Clear();
         }
 
         // Enabled colliders on active objects; a collider merged into a CompositeCollider2D acts through it.

@@ -96,11 +96,6 @@ public class PlayMakerGlobals : ScriptableObject
 
     public FsmVariables Variables = new FsmVariables();
 
-    static PlayMakerGlobals()
-    {
-        PlayerLoop.OnReset += () => instance = null;
-    }
-
     public static PlayMakerGlobals Instance
     {
         get

@@ -22,8 +22,6 @@ public class PolyNav2D : MonoBehaviour
     byte[,] m_Visible = new byte[0, 0];
     bool m_Dirty = true;
 
-    static PolyNav2D() { PlayerLoop.OnReset += () => current = null; }
-
     void OnEnable() { current = this; m_Dirty = true; }
     void OnDisable() { if (current == this) current = null; }
 

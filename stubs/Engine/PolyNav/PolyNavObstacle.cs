@@ -10,8 +10,6 @@ public class PolyNavObstacle : MonoBehaviour
 
     internal static readonly List<PolyNavObstacle> s_Enabled = new List<PolyNavObstacle>();
 
-    static PolyNavObstacle() { PlayerLoop.OnReset += () => s_Enabled.Clear(); }
-
     void OnEnable() { s_Enabled.Add(this); }
     void OnDisable() { s_Enabled.Remove(this); }
 

@@ -34,12 +34,6 @@ namespace UniRx
             PlayerLoop.Update += () => Step(FrameCountType.Update);
             PlayerLoop.FixedStep += () => Step(FrameCountType.FixedUpdate);
             PlayerLoop.EndOfFrame += () => Step(FrameCountType.EndOfFrame);
-            PlayerLoop.OnReset += () =>
-            {
-                foreach (var r in s_Routines) r.dead = true;
-                s_Routines.Clear();
-                time = 0;
-            };
         }
 
         internal static void Hook() { }

@@ -8,11 +8,6 @@ namespace UnityEngine.UI
     {
         private static Material s_DefaultUI;
 
-        static Graphic()
-        {
-            PlayerLoop.OnReset += () => s_DefaultUI = null;
-        }
-
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;

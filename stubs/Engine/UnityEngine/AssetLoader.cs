@@ -263,7 +263,5 @@ namespace UnityEngine
             if (found != null) s_Types[key] = found;
             return found;
         }
-
-        internal static void Clear() { s_Hidden.Clear(); }
     }
 }

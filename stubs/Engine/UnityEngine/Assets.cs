@@ -67,7 +67,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        internal static void Clear() { s_Shaders.Clear(); }
     }
 
     public class Material : Object

@@ -26,8 +26,6 @@ namespace UnityEngine
             s_Held.ExceptWith(s_Down);
             s_Down.Clear();
         }
-
-        internal static void Clear() { s_Down.Clear(); s_Held.Clear(); s_Up.Clear(); mousePosition = Vector3.zero; }
     }
 
     public enum KeyCode

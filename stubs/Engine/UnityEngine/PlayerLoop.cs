@@ -16,8 +16,6 @@ namespace UnityEngine
         public static event Action Update;
         public static event Action LateUpdate;
         public static event Action EndOfFrame;
-        public static event Action OnReset;
-
 
         internal static void Register(Component c) { s_Live.Add(c); }
         internal static void Unregister(Component c) { s_Live.Remove(c); }
@@ -100,26 +98,6 @@ namespace UnityEngine
         {
             foreach (var c in s_Live.ToArray()) if (!c.m_Destroyed) Messages.Call(c, "OnApplicationQuit");
             PlayerPrefs.Save();
-        }
-
-        public static void Reset()
-        {
-            foreach (var go in GameObject.s_Roots.ToArray()) go.DestroyNow();
-            s_Live.Clear();
-            s_ToDestroy.Clear();
-            s_Coroutines.Clear();
-            s_Operations.Clear();
-            GameObject.s_Roots.Clear();
-            Time.Clear();
-            Input.Clear();
-            Shader.Clear();
-            AssetLoader.Clear();
-            Resources.Clear();
-            PlayerPrefs.Clear();
-            AssetBundle.s_Open.Clear();
-            Application.quitRequested = false;
-            Application.targetFrameRate = -1;
-            OnReset?.Invoke();
         }
     }
 }

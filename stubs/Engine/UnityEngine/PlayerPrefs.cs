@@ -51,7 +51,5 @@ namespace UnityEngine
             Directory.CreateDirectory(Path.GetDirectoryName(s_Path));
             File.WriteAllText(s_Path, p.ToString(Formatting.Indented));
         }
-
-        internal static void Clear() { s_Prefs = null; s_Path = null; }
     }
 }

@@ -26,7 +26,5 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-
-        internal static void Clear() { s_Loaded.Clear(); }
     }
 }

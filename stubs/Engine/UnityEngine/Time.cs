@@ -22,13 +22,5 @@ namespace UnityEngine
             unscaledTime += unscaledDeltaTime;
             time += deltaTime;
         }
-
-        internal static void Clear()
-        {
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
-            timeScale = 1f;
-            fixedDeltaTime = 0.02f;
-            frameCount = 0;
-        }
     }
 }
