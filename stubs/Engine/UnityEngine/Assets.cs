@@ -7,7 +7,6 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(string className) { return CreateInstance(AssetLoader.FindType(className, typeof(ScriptableObject))); }
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -31,31 +30,18 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public virtual int width { get; }
+        public virtual int height { get; }
     }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
         internal Texture2D() { }
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; internal set; }
         public Rect rect { get; internal set; }
-        public Vector2 pivot { get; internal set; }
-        public float pixelsPerUnit { get; internal set; } = 100f;
-        public Bounds bounds
-        {
-            get
-            {
-                var size = rect.size / pixelsPerUnit;
-                var center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-                return new Bounds(center, new Vector3(size.x, size.y, 0f));
-            }
-        }
     }
 
     public class Shader : Object
@@ -87,8 +73,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) { m_Props[name] = value; }
         public Color GetColor(string name) { return m_Props.TryGetValue(name, out var v) && v is Color c ? c : Color.white; }
-        public void SetFloat(string name, float value) { m_Props[name] = value; }
-        public float GetFloat(string name) { return m_Props.TryGetValue(name, out var v) && v is float f ? f : 0f; }
     }
 
     public sealed class Mesh : Object
@@ -97,7 +81,6 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Color[] colors { get; set; } = new Color[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Bounds bounds { get; set; }
 
         public void Clear()
         {
@@ -105,14 +88,6 @@ namespace UnityEngine
             triangles = new int[0];
             colors = new Color[0];
             normals = new Vector3[0];
-        }
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (var v in vertices) b.Encapsulate(v);
-            bounds = b;
         }
 
         public void RecalculateNormals()

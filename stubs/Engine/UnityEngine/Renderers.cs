@@ -19,16 +19,8 @@ namespace UnityEngine
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
             set { m_Materials = new[] { value }; m_Instanced = false; }
         }
-        public Material material
-        {
-            get { Instance(); return sharedMaterial; }
-            set { sharedMaterial = value; m_Instanced = true; }
-        }
-        public Material[] materials
-        {
-            get { Instance(); return (Material[])m_Materials.Clone(); }
-            set { m_Materials = (Material[])value.Clone(); m_Instanced = true; }
-        }
+        public Material material { get { Instance(); return sharedMaterial; } }
+        public Material[] materials { get { Instance(); return (Material[])m_Materials.Clone(); } }
 
         // Like Unity, the first use of material(s) gives this renderer its own copies.
         void Instance()
@@ -37,51 +29,24 @@ namespace UnityEngine
             m_Instanced = true;
             m_Materials = m_Materials.Select(m => m != null ? new Material(m) { name = m.name + " (Instance)" } : null).ToArray();
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
-        internal static Bounds WorldBounds(Transform t, Bounds local)
-        {
-            Vector3 a = local.min, b = local.max;
-            var w = new Bounds(t.TransformPoint(a), Vector3.zero);
-            for (int i = 1; i < 8; i++)
-                w.Encapsulate(t.TransformPoint(new Vector3((i & 1) == 0 ? a.x : b.x, (i & 2) == 0 ? a.y : b.y, (i & 4) == 0 ? a.z : b.z)));
-            return w;
-        }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public override Bounds bounds { get { return sprite != null ? WorldBounds(transform, sprite.bounds) : base.bounds; } }
     }
 
-    public class MeshRenderer : Renderer
-    {
-        public override Bounds bounds
-        {
-            get
-            {
-                var f = GetComponent<MeshFilter>();
-                if (f == null || f.sharedMesh == null) return base.bounds;
-                f.sharedMesh.RecalculateBounds();
-                return WorldBounds(transform, f.sharedMesh.bounds);
-            }
-        }
-    }
+    public class MeshRenderer : Renderer { }
 
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class AudioSource : Behaviour
@@ -89,7 +54,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
+        public bool playOnAwake { get; } = true;
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         readonly List<float> m_OneShots = new List<float>();
@@ -122,7 +87,7 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
+        public WrapMode wrapMode { get; }
         public bool isPlaying { get { return m_Playing != null; } }
 
         void OnEnable() { if (playAutomatically && clip != null) Play(); }
@@ -159,9 +124,8 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
+        public float nearClipPlane { get; } = 0.3f;
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
