@@ -110,7 +110,7 @@ namespace UnityEngine
             }
             foreach (var c in go.m_Components.ToArray())
                 foreach (RequireComponent req in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    foreach (var t in new[] { req.m_Type0, req.m_Type1 })
                         if (t != null && !t.IsAbstract && go.GetComponent(t) == null) go.AddComponentSilently(t);
             foreach (JObject cj in (j["children"] as JArray ?? new JArray()))
             {

@@ -5,24 +5,19 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_Held = new HashSet<KeyCode>();
 
-        // Stand-in member: the key is down (GetKeyDown and GetKey) during the next frame only, and up (GetKeyUp) the frame after.
+        // Stand-in member: the key is down (GetKeyDown and GetKey) during the next frame only.
         public static void PressKey(KeyCode key) { s_Down.Add(key); s_Held.Add(key); }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         // The setter is a stand-in member: tests place the mouse, then PressKey(KeyCode.Mouse0).
         public static Vector3 mousePosition { get; set; }
 
         internal static void EndFrame()
         {
-            s_Up.Clear();
-            foreach (var k in s_Held) if (s_Down.Contains(k)) s_Up.Add(k);
             s_Held.ExceptWith(s_Down);
             s_Down.Clear();
         }

@@ -32,9 +32,7 @@ namespace UnityEngine
 
         static void Set(string key, JToken value) { Prefs[key] = value; Save(); }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { var v = Get(key, JTokenType.Integer); return v != null ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { var v = Get(key, JTokenType.Float); return v != null ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { var v = Get(key, JTokenType.String); return v != null ? (string)v : defaultValue; }

@@ -70,12 +70,6 @@ namespace UnityEngine
 
     static class Cloner
     {
-        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            var copy = Instantiate(original, parent, false, position, rotation);
-            return copy;
-        }
-
         internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             return Instantiate(original, parent, worldPositionStays, null, null);
