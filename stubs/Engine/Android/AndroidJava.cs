@@ -25,7 +25,7 @@ namespace UnityEngine
         [FieldOffset(0)] public IntPtr l;
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly string m_ClassName;
         internal readonly object m_Value;
@@ -42,13 +42,9 @@ namespace UnityEngine
             m_Value = value;
         }
 
-        public void Call(string methodName, params object[] args) { JavaDevice.Call(m_ClassName, m_Value, methodName, JavaDevice.ToJava(args)); }
-        public T Call<T>(string methodName, params object[] args) { return JavaDevice.FromJava<T>(JavaDevice.Call(m_ClassName, m_Value, methodName, JavaDevice.ToJava(args))); }
         public void CallStatic(string methodName, params object[] args) { JavaDevice.Call(m_ClassName, null, methodName, JavaDevice.ToJava(args)); }
-        public T CallStatic<T>(string methodName, params object[] args) { return JavaDevice.FromJava<T>(JavaDevice.Call(m_ClassName, null, methodName, JavaDevice.ToJava(args))); }
         public IntPtr GetRawObject() { return JavaDevice.Ref(m_Value); }
         public IntPtr GetRawClass() { return JavaDevice.Ref(JavaDevice.ClassOf(m_ClassName)); }
-        public void Dispose() { }
         public override string ToString() { return JavaDevice.Text(m_Value); }
     }
 
@@ -120,11 +116,8 @@ namespace UnityEngine
             var javaArgs = new List<object>();
             for (int p = sig.IndexOf('(') + 1, k = 0; p > 0 && p < sig.Length && sig[p] != ')'; k++)
             {
-                char t = sig[p];
-                javaArgs.Add(t == 'Z' ? args[k].z : t == 'I' ? args[k].i : t == 'J' ? args[k].j : t == 'F' ? args[k].f
-                    : t == 'D' ? args[k].d : JavaDevice.Deref(args[k].l));
-                while (sig[p] == '[') p++;
-                p = sig[p] == 'L' ? sig.IndexOf(';', p) + 1 : p + 1;
+                javaArgs.Add(JavaDevice.Deref(args[k].l));
+                p = sig.IndexOf(';', p) + 1;
             }
             return JavaDevice.Ref(JavaDevice.Call(method.ClassName, JavaDevice.Deref(obj), method.Name, javaArgs.ToArray()));
         }
@@ -163,13 +156,6 @@ namespace UnityEngine
             return (args ?? new object[0]).Select(a => a is AndroidJavaObject o ? o.m_Value : a).ToArray();
         }
 
-        internal static T FromJava<T>(object value)
-        {
-            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)(value == null ? null : new AndroidJavaObject(value.GetType().Name, value, true));
-            if (typeof(T) == typeof(string)) return (T)(object)(value == null ? null : Text(value));
-            return (T)value;
-        }
-
         internal static object New(string className, object[] args)
         {
             switch (className)
@@ -183,7 +169,7 @@ namespace UnityEngine
                         throw new AndroidJavaException("java.lang.NumberFormatException: For input string: \"" + Text(args[0]) + "\"");
                     return parsed;
                 case "java.util.HashMap":
-                    return new JavaHashMap(args.Length == 0 ? 16 : (int)args[0]);
+                    return new JavaHashMap();
             }
             throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
         }
@@ -192,13 +178,7 @@ namespace UnityEngine
         {
             if (target is JavaHashMap map)
             {
-                switch (method)
-                {
-                    case "put": return map.Put(args[0], args[1]);
-                    case "get": return map.Get(args[0]);
-                    case "size": return map.Count;
-                    case "toString": return map.ToString();
-                }
+                if (method == "put") return map.Put(args[0], args[1]);
             }
             else if (target != null && method == "toString")
                 return Text(target);
@@ -230,18 +210,10 @@ namespace UnityEngine
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        // java.util.HashMap: iteration (and toString) goes by hash bucket, then insertion order.
+        // java.util.HashMap: toString lists the pairs in the order they were put.
         sealed class JavaHashMap
         {
             readonly List<KeyValuePair<object, object>> m_Entries = new List<KeyValuePair<object, object>>();
-            int m_Capacity = 1;
-
-            public JavaHashMap(int initialCapacity)
-            {
-                while (m_Capacity < initialCapacity) m_Capacity *= 2;
-            }
-
-            public int Count { get { return m_Entries.Count; } }
 
             public object Put(object key, object value)
             {
@@ -253,26 +225,12 @@ namespace UnityEngine
                     return old;
                 }
                 m_Entries.Add(new KeyValuePair<object, object>(key, value));
-                if (m_Entries.Count > m_Capacity * 3 / 4) m_Capacity *= 2;
                 return null;
-            }
-
-            public object Get(object key) { return m_Entries.FirstOrDefault(e => Equals(e.Key, key)).Value; }
-
-            static int Hash(object key)
-            {
-                int h = 0;
-                if (key is string s) foreach (char c in s) h = unchecked(31 * h + c);
-                else if (key is int n) h = n;
-                else if (key is bool b) h = b ? 1231 : 1237;
-                else if (key != null) h = key.GetHashCode();
-                return h ^ (int)((uint)h >> 16);
             }
 
             public override string ToString()
             {
-                var ordered = m_Entries.Select((e, i) => (e, i)).OrderBy(x => Hash(x.e.Key) & (m_Capacity - 1)).ThenBy(x => x.i);
-                return "{" + string.Join(", ", ordered.Select(x => Text(x.e.Key) + "=" + Text(x.e.Value))) + "}";
+                return "{" + string.Join(", ", m_Entries.Select(e => Text(e.Key) + "=" + Text(e.Value))) + "}";
             }
         }
     }

@@ -18,12 +18,6 @@ namespace UnityEngine
             return this;
         }
 
-        public void SetLayerMask(LayerMask layerMask)
-        {
-            this.layerMask = layerMask;
-            useLayerMask = true;
-        }
-
         internal bool Accepts(Collider2D c)
         {
             if (useLayerMask && (layerMask.value & (1 << c.gameObject.layer)) == 0) return false;
@@ -96,17 +90,6 @@ namespace UnityEngine
         }
 
         internal override void AddPieces(List<Piece2D> pieces) { pieces.Add(Piece2D.Polygon(ToWorld(LocalCorners()))); }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-
-        internal override void AddPieces(List<Piece2D> pieces)
-        {
-            var s = transform.lossyScale;
-            pieces.Add(Piece2D.Circle(transform.TransformPoint(offset), radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y))));
-        }
     }
 
     public class PolygonCollider2D : Collider2D

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector2 center;
         public float radius;
 
-        public static Piece2D Circle(Vector2 c, float r) { return new Piece2D { center = c, radius = r }; }
         public static Piece2D Polygon(Vector2[] p) { return new Piece2D { poly = p }; }
     }
 

@@ -14,10 +14,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -54,7 +50,7 @@ namespace UnityEngine
                     if (dist < 0 || dist > best) continue;
                     best = dist;
                     hit = true;
-                    hitInfo = new RaycastHit { point = o + d * dist, normal = Vector3.Cross(e1, e2).normalized, distance = dist, collider = mc };
+                    hitInfo = new RaycastHit { point = o + d * dist };
                 }
             }
             return hit;

@@ -89,7 +89,7 @@ namespace Spine.Unity
     {
         [NonSerialized] public Spine.AnimationState state;
         public event UpdateBonesDelegate UpdateLocal, UpdateWorld, UpdateComplete;
-        [SerializeField] [SpineAnimation] string _animationName;
+        [SerializeField] string _animationName;
         public bool loop;
         public float timeScale = 1;
 
@@ -190,21 +190,6 @@ namespace Spine.Unity
     public class SpineSkin : SpineAttributeBase
     {
         public SpineSkin(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
-    }
-
-    public class SpineAnimation : SpineAttributeBase
-    {
-        public SpineAnimation(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
-    }
-
-    public class SpineBone : SpineAttributeBase
-    {
-        public SpineBone(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
-    }
-
-    public class SpineEvent : SpineAttributeBase
-    {
-        public SpineEvent(string startsWith = "", string dataField = "") : base(startsWith, dataField) { }
     }
 }
 

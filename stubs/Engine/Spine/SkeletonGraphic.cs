@@ -8,7 +8,7 @@ namespace Spine.Unity
     {
         public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName = "default";
-        [SpineAnimation] public string startingAnimation;
+        public string startingAnimation;
         public bool startingLoop;
         public float timeScale = 1f;
         public bool freeze;

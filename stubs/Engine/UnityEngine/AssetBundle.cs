@@ -51,7 +51,6 @@ namespace UnityEngine
         public bool Contains(string name) { return !m_Unloaded && Key(name) != null; }
         public string[] GetAllAssetNames() { return m_Assets.Properties().Select(p => p.Name.ToLowerInvariant()).ToArray(); }
 
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
         public Object LoadAsset(string name, Type type)
         {
@@ -71,7 +70,6 @@ namespace UnityEngine
             return m_Assets.Properties().Select(p => LoadAsset(p.Name, type)).Where(a => a != null).ToArray();
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
         public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest(() => new[] { LoadAsset(name, type) }); }
         public AssetBundleRequest LoadAllAssetsAsync() { return LoadAllAssetsAsync(typeof(Object)); }
@@ -102,7 +100,6 @@ namespace UnityEngine
 
         Entry Find(string name) { return bundles.FirstOrDefault(b => b.name == name); }
 
-        public string[] GetAllAssetBundles() { return bundles.Select(b => b.name).ToArray(); }
         public string[] GetDirectDependencies(string assetBundleName) { return (Find(assetBundleName)?.dependencies ?? new string[0]).ToArray(); }
         public string[] GetAllDependencies(string assetBundleName)
         {
