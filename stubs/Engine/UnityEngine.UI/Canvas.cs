@@ -1,24 +1,10 @@
 // Plain stand-in of UnityEngine.Canvas (uGUI): a root overlay canvas fits its RectTransform to the screen at its scale factor.
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : MonoBehaviour
     {
-        [SerializeField] private RenderMode m_RenderMode;
         [SerializeField] private float m_ScaleFactor = 1f;
-
-        public RenderMode renderMode
-        {
-            get { return m_RenderMode; }
-            set { m_RenderMode = value; Fit(); }
-        }
 
         public float scaleFactor
         {
@@ -40,7 +26,7 @@ namespace UnityEngine
         void Fit()
         {
             var rt = transform as RectTransform;
-            if (rt == null || m_RenderMode != RenderMode.ScreenSpaceOverlay || !isRootCanvas)
+            if (rt == null || !isRootCanvas)
                 return;
             rt.localScale = new Vector3(m_ScaleFactor, m_ScaleFactor, m_ScaleFactor);
             rt.sizeDelta = new Vector2(Screen.width / m_ScaleFactor, Screen.height / m_ScaleFactor);

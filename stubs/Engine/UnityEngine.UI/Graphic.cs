@@ -41,7 +41,6 @@ namespace UnityEngine.UI
 
         public virtual bool raycastTarget
         {
-            get { return m_RaycastTarget; }
             set { m_RaycastTarget = value; }
         }
 
@@ -53,14 +52,5 @@ namespace UnityEngine.UI
         public virtual void SetNativeSize() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
-    }
+    public abstract class MaskableGraphic : Graphic { }
 }

@@ -21,12 +21,6 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set { SetToggleGroup(value, true); }
-        }
-
         public bool isOn
         {
             get { return m_IsOn; }
@@ -36,22 +30,20 @@ namespace UnityEngine.UI
         protected override void OnEnable()
         {
             base.OnEnable();
-            SetToggleGroup(m_Group, false);
+            SetToggleGroup(m_Group);
         }
 
         protected override void OnDisable()
         {
-            SetToggleGroup(null, false);
+            SetToggleGroup(null);
             base.OnDisable();
         }
 
-        private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
+        private void SetToggleGroup(ToggleGroup newGroup)
         {
             var oldGroup = m_Group;
             if (m_Group != null)
                 m_Group.UnregisterToggle(this);
-            if (setMemberValue)
-                m_Group = newGroup;
             if (newGroup != null && IsActive())
                 newGroup.RegisterToggle(this);
             if (newGroup != null && newGroup != oldGroup && isOn && IsActive())
