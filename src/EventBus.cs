@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public static class EventBus
 {
-    private static readonly Dictionary<string, Delegate> s_Handlers = new Dictionary<string, Delegate>();
+    private static readonly Dictionary<string, Delegate> _handlers = new Dictionary<string, Delegate>();
 
     public static void SubscribeEvent<T>(EventType type, Action<T> handler)
     {
@@ -36,7 +36,7 @@ public static class EventBus
     public static void SendEvent<T>(string name, T arg)
     {
         Delegate handler;
-        if (s_Handlers.TryGetValue(name, out handler))
+        if (_handlers.TryGetValue(name, out handler))
         {
             ((Action<T>)handler)(arg);
         }
@@ -45,7 +45,7 @@ public static class EventBus
     public static void SendEvent<T1, T2>(string name, T1 arg1, T2 arg2)
     {
         Delegate handler;
-        if (s_Handlers.TryGetValue(name, out handler))
+        if (_handlers.TryGetValue(name, out handler))
         {
             ((Action<T1, T2>)handler)(arg1, arg2);
         }
@@ -54,23 +54,23 @@ public static class EventBus
     private static void Subscribe(string name, Delegate handler)
     {
         Delegate handlers;
-        s_Handlers.TryGetValue(name, out handlers);
-        s_Handlers[name] = Delegate.Combine(handlers, handler);
+        _handlers.TryGetValue(name, out handlers);
+        _handlers[name] = Delegate.Combine(handlers, handler);
     }
 
     private static void Unsubscribe(string name, Delegate handler)
     {
         Delegate handlers;
-        if (s_Handlers.TryGetValue(name, out handlers))
+        if (_handlers.TryGetValue(name, out handlers))
         {
             handlers = Delegate.Remove(handlers, handler);
             if (handlers == null)
             {
-                s_Handlers.Remove(name);
+                _handlers.Remove(name);
             }
             else
             {
-                s_Handlers[name] = handlers;
+                _handlers[name] = handlers;
             }
         }
     }

@@ -7,21 +7,21 @@ using UnityEngine;
 /// </summary>
 public class GameManager : MonoBehaviour
 {
-    private static GameManager s_Instance;
+    private static GameManager _instance;
 
     public static GameManager Instance
     {
         get
         {
-            if (s_Instance == null)
+            if (_instance == null)
             {
                 GameObject go = Instantiate(Resources.Load<GameObject>("GameManager"));
                 go.name = "GameManager";
                 DontDestroyOnLoad(go);
-                s_Instance = go.GetComponent<GameManager>();
-                s_Instance.Init();
+                _instance = go.GetComponent<GameManager>();
+                _instance.Init();
             }
-            return s_Instance;
+            return _instance;
         }
     }
 

@@ -7,7 +7,7 @@ using UniRx;
 /// </summary>
 public static class GameMessageBroker
 {
-    private static readonly Dictionary<GameEventType, Subject<object>> s_Subjects = new Dictionary<GameEventType, Subject<object>>();
+    private static readonly Dictionary<GameEventType, Subject<object>> _subjects = new Dictionary<GameEventType, Subject<object>>();
 
     public static void Publish(GameEventType type, object data = null)
     {
@@ -27,10 +27,10 @@ public static class GameMessageBroker
     private static Subject<object> GetSubject(GameEventType type)
     {
         Subject<object> subject;
-        if (!s_Subjects.TryGetValue(type, out subject))
+        if (!_subjects.TryGetValue(type, out subject))
         {
             subject = new Subject<object>();
-            s_Subjects.Add(type, subject);
+            _subjects.Add(type, subject);
         }
         return subject;
     }

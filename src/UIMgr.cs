@@ -12,8 +12,8 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class UIMgr
 {
-    private static readonly List<UI> s_Loaded = new List<UI>();
-    private static Transform s_Root;
+    private static readonly List<UI> _loaded = new List<UI>();
+    private static Transform _root;
 
     /// <summary>
     /// The default parent: a canvas made on first use and kept across screens.
@@ -22,13 +22,13 @@ public static class UIMgr
     {
         get
         {
-            if (s_Root == null)
+            if (_root == null)
             {
                 var go = new GameObject("UIRoot", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
                 Object.DontDestroyOnLoad(go);
-                s_Root = go.transform;
+                _root = go.transform;
             }
-            return s_Root;
+            return _root;
         }
     }
 
@@ -56,7 +56,7 @@ public static class UIMgr
     public static UI LoadUI(UI ui, Transform parent = null)
     {
         DropDead();
-        if (s_Loaded.Contains(ui))
+        if (_loaded.Contains(ui))
         {
             return ui;
         }
@@ -80,7 +80,7 @@ public static class UIMgr
     public static void UnloadUI(UI ui)
     {
         DropDead();
-        if (ui == null || !s_Loaded.Remove(ui))
+        if (ui == null || !_loaded.Remove(ui))
         {
             return;
         }
@@ -123,7 +123,7 @@ public static class UIMgr
 
     private static UI Open(UI ui, object data)
     {
-        s_Loaded.Add(ui);
+        _loaded.Add(ui);
         ui.OnInitView(data);
         return ui;
     }
@@ -131,11 +131,11 @@ public static class UIMgr
     private static UI Find(Type type)
     {
         DropDead();
-        for (int i = s_Loaded.Count - 1; i >= 0; i--)
+        for (int i = _loaded.Count - 1; i >= 0; i--)
         {
-            if (s_Loaded[i].GetType() == type)
+            if (_loaded[i].GetType() == type)
             {
-                return s_Loaded[i];
+                return _loaded[i];
             }
         }
         return null;
@@ -146,6 +146,6 @@ public static class UIMgr
     /// </summary>
     private static void DropDead()
     {
-        s_Loaded.RemoveAll(ui => ui == null);
+        _loaded.RemoveAll(ui => ui == null);
     }
 }

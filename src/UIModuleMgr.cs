@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class UIModuleMgr
 {
-    private static readonly List<UIModuleBase> s_Modules = new List<UIModuleBase>();
+    private static readonly List<UIModuleBase> _modules = new List<UIModuleBase>();
 
     /// <summary>
     /// The open module of this type, or a new one.
@@ -22,7 +22,7 @@ public static class UIModuleMgr
         T module = new T();
         GameObject view = AssetBundleMgr.LoadAssetBundle(UIModuleAttribute.Of(typeof(T)));
         UIMgr.Place(view.transform, null);
-        s_Modules.Add(module);
+        _modules.Add(module);
         module.Open(view);
         return module;
     }
@@ -32,10 +32,10 @@ public static class UIModuleMgr
     /// </summary>
     public static T GetModule<T>() where T : UIModuleBase
     {
-        s_Modules.RemoveAll(m => !m.IsAlive);
-        for (int i = s_Modules.Count - 1; i >= 0; i--)
+        _modules.RemoveAll(m => !m.IsAlive);
+        for (int i = _modules.Count - 1; i >= 0; i--)
         {
-            if (s_Modules[i] is T module)
+            if (_modules[i] is T module)
             {
                 return module;
             }
@@ -48,15 +48,15 @@ public static class UIModuleMgr
         T module = GetModule<T>();
         if (module != null)
         {
-            s_Modules.Remove(module);
+            _modules.Remove(module);
             Close(module);
         }
     }
 
     public static void DestroyAllUIModule()
     {
-        var modules = s_Modules.ToArray();
-        s_Modules.Clear();
+        var modules = _modules.ToArray();
+        _modules.Clear();
         foreach (var module in modules)
         {
             Close(module);
