@@ -1,6 +1,4 @@
-/// <summary>
-/// Imported by the Avatar actions; the namespace holds nothing they use.
-/// </summary>
+// Imported by the Avatar actions; the namespace holds nothing they use.
 namespace TelsaTor
 {
 }
