@@ -8,11 +8,6 @@ namespace UnityEngine.UI
     {
         private static Material s_DefaultUI;
 
-        static Graphic()
-        {
-            PlayerLoop.OnReset += () => s_DefaultUI = null;
-        }
-
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
@@ -46,7 +41,6 @@ namespace UnityEngine.UI
 
         public virtual bool raycastTarget
         {
-            get { return m_RaycastTarget; }
             set { m_RaycastTarget = value; }
         }
 
@@ -58,14 +52,5 @@ namespace UnityEngine.UI
         public virtual void SetNativeSize() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
-    }
+    public abstract class MaskableGraphic : Graphic { }
 }

@@ -10,8 +10,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static int frameCount { get; internal set; }
 
         internal static void Advance()
@@ -21,14 +20,6 @@ namespace UnityEngine
             deltaTime = FrameStep * timeScale;
             unscaledTime += unscaledDeltaTime;
             time += deltaTime;
-        }
-
-        internal static void Clear()
-        {
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0f;
-            timeScale = 1f;
-            fixedDeltaTime = 0.02f;
-            frameCount = 0;
         }
     }
 }
