@@ -1,4 +1,4 @@
-// Plain stand-in of Collider2D, BoxCollider2D, CircleCollider2D, PolygonCollider2D and ContactFilter2D (Physics2D): shapes in world space from the Transform, overlap queries.
+// Plain stand-in of Collider2D, BoxCollider2D, PolygonCollider2D and ContactFilter2D (Physics2D): shapes in world space from the Transform, overlap queries.
 using System;
 using System.Collections.Generic;
 

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // A convex world-space piece of a collider: a polygon, or a circle when poly is null.
+    // A convex world-space piece of a collider.
     internal struct Piece2D
     {
         public Vector2[] poly;
-        public Vector2 center;
-        public float radius;
 
         public static Piece2D Polygon(Vector2[] p) { return new Piece2D { poly = p }; }
     }
@@ -103,30 +101,13 @@ namespace UnityEngine
 
         public static void GetExtents(Piece2D p, ref Vector2 min, ref Vector2 max)
         {
-            if (p.poly == null)
-            {
-                min = Vector2.Min(min, p.center - new Vector2(p.radius, p.radius));
-                max = Vector2.Max(max, p.center + new Vector2(p.radius, p.radius));
-                return;
-            }
             foreach (var v in p.poly) { min = Vector2.Min(min, v); max = Vector2.Max(max, v); }
         }
 
         // Touching counts as overlapping.
         public static bool Overlap(Piece2D a, Piece2D b)
         {
-            if (a.poly == null && b.poly == null) return (a.center - b.center).magnitude <= a.radius + b.radius;
-            if (a.poly == null) return CirclePolygon(a.center, a.radius, b.poly);
-            if (b.poly == null) return CirclePolygon(b.center, b.radius, a.poly);
             return !HasSeparatingAxis(a.poly, b.poly) && !HasSeparatingAxis(b.poly, a.poly);
-        }
-
-        static bool CirclePolygon(Vector2 c, float r, Vector2[] poly)
-        {
-            if (Inside(poly, c)) return true;
-            for (int i = 0; i < poly.Length; i++)
-                if (SegmentDistance(c, poly[i], poly[(i + 1) % poly.Length]) <= r) return true;
-            return false;
         }
 
         static bool HasSeparatingAxis(Vector2[] a, Vector2[] b)
