@@ -80,17 +80,16 @@ public class ElementTalentWin : Level1Window {
 		upgradeBtn.AddListenerPlayAudio(() => {
 			if (talent.talentLevel < talent.talents.Length - 1)
 			{
+				var costs = talent.talents[talent.talentLevel].nextLevelCosts;
+				var level = talent.talentLevel;
 				eleMgr.IncreaseElementTalent(talent.id, succ => {
 					if (succ)
 					{
-						// Read after the increase succeeded, so the costs and level in the event
-						// belong to the talent's new level.
-						var costs = talent.talents[talent.talentLevel].nextLevelCosts;
 						for (int i = 0; i < costs.Length; i++)
 						{
 							GameManager.Instance.platformGateway.SendEvent("asset_changed"
 								, costs[i].type, -costs[i].value
-								, Stastics.UpgradeTalent, talent.talentLevel);
+								, Stastics.UpgradeTalent, level);
 						}
 						Refresh(talent);
 					}

@@ -68,17 +68,16 @@ public class ElementUI : Level1Window {
 			upgradeBtn.onClick.AddListener(() => {
 				if (eConfig.elementLevel < eConfig.elementIncreases.Length - 1)
 				{
+					var costs = eConfig.elementIncreases[eConfig.elementLevel].costs;
+					var level = eConfig.elementLevel;
 					eleMgr.IncreaseElement(succ => {
 						if (succ)
 						{
-							// Read after a successful increase, so the reported costs and level
-							// are those of the new element level.
-							var costs = eConfig.elementIncreases[eConfig.elementLevel].costs;
 							for (int i = 0; i < costs.Length; i++)
 							{
 								GameManager.Instance.platformGateway.SendEvent("asset_changed"
 									, costs[i].type, -costs[i].value
-									, Stastics.UpgradeElement, eConfig.elementLevel);
+									, Stastics.UpgradeElement, level);
 							}
 							OnElementRefresh(eConfig);
 						}

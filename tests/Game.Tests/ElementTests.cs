@@ -33,7 +33,8 @@ namespace Game.Tests
                 Assert.Equal(400, items.GetAsset(AssetType.COIN));
                 Assert.EndsWith(" 1/3", ui.elementLevel.text);
                 Assert.Equal("diamond", ui.costGo.transform.GetChild(1).Find("Image").GetComponent<Image>().sprite.name);
-                Assert.Contains("[android] com.zenbevik.natives.Statistics.onEvent(CoinUse, {number=", log);
+                Assert.Contains("[android] com.zenbevik.natives.Statistics.onEvent(CoinUse, {number=100,", log);
+                Assert.DoesNotContain("DiamondUse", log);
 
                 items.AddAsset(AssetType.COIN, 50 - items.GetAsset(AssetType.COIN));
                 Click(ui.upgradeBtn);
@@ -68,7 +69,7 @@ namespace Game.Tests
                 var win = Object.FindObjectOfType<ElementTalentWin>();
                 Assert.Equal("烈焰之心", win.name.text);
                 Assert.Equal("0/2", win.level.text);
-                Click(win.upgradeBtn);
+                Assert.Contains("onEvent(CoinUse, {number=50,", Shown.Output(() => Click(win.upgradeBtn)));
                 Assert.Equal(1, config.GetElementTalent(1).talentLevel);
                 Assert.Equal(450, GameManager.Instance.itemManager.GetAsset(AssetType.COIN));
                 Assert.Equal("1/2", win.level.text);
