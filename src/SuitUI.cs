@@ -33,8 +33,8 @@ public class SuitUI : UI
         var data = GameManager.Instance.config.GetSuitData(id);
         var isActiveted = GameManager.Instance.itemManager.CurrentSuitId() == id;
         // Shows the activated text only when the item manager's current suit is this id. Otherwise
-        // the format gets the piece count 4 and the suit name.
-        introText.text = isActiveted ? "已激活" : string.Format(introFormat, 4, data.name);
+        // the format gets the suit's piece count and name.
+        introText.text = isActiveted ? "已激活" : string.Format(introFormat, data.equips.Length, data.name);
     }
 
     //关闭套装UI

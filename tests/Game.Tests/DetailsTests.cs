@@ -174,7 +174,7 @@ namespace Game.Tests
                 Assert.Equal("130/130", Text(Details + "/hpText"));
                 Assert.Equal(Vector2.zero, ((RectTransform)Go(Details + "/equipsView/HEAD/icon").transform).sizeDelta);
                 Host.Run("click " + Suit + "/IntroBtn");
-                Assert.Equal("穿着全部4件火焰套装后激活", Text(Details + "/Pages/SuitUI(Clone)/introText"));
+                Assert.Equal("穿着全部3件火焰套装后激活", Text(Details + "/Pages/SuitUI(Clone)/introText"));
             });
         }
 
