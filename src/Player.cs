@@ -17,6 +17,7 @@ public class Player : Role
         current = this;
         roleCamp = CampType.PLAYER;
         Init(GameManager.Instance.propsManager.GetTotalProps());
+        battleObj.level = GameManager.Instance.propsManager.PlayerLevel;
         battleObj.ObserveEveryValueChanged(b => b.CurHp).Subscribe(hp =>
         {
             int max = battleObj.GetProp(PropType.HP);

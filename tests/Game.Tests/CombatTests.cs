@@ -167,6 +167,8 @@ namespace Game.Tests
                 Assert.Equal(damage, sent);
                 // DEFENSE 30 at level 1 takes 900 / (1350 + 600) x 0.8 off; ADDITION 300 - DERATE 100 is x1.2, by coef, at least x0.1.
                 Assert.InRange(Hit(hero, Fighter(5000, 0, 30)), 63, 69);
+                // The hero (DEFENSE 13) at its level 1: 169 / (253.5 + 600) x 0.8 off.
+                Assert.InRange(Hit(hero, CombatLevel.Spawn("player", "player", Vector3.zero).GetComponent<Player>().battleObj), 84, 92);
                 Assert.InRange(Hit(Fighter(200, 100, add: 300), Fighter(5000, 0, derate: 100), 0.5f), 60, 66);
                 Assert.InRange(Hit(hero, Fighter(5000, 0, derate: 2000)), 10, 11);
                 Assert.InRange(Hit(Fighter(200, 100, critProp: 1000, critRate: 500), victim), 150, 165);
