@@ -412,9 +412,9 @@ public class BattleUIModule : UIModule<BattleUI>
 
     void OnLevelComplete(bool complete)
     {
-        levelFinishedCom.Dispose();
         if (complete)
         {
+            levelFinishedCom.Dispose();
             SceneDataMgr.Current.Unlocked = true;
             GameManager.Instance.propsManager.AddPlayerExperience(SceneDataMgr.Current.exp);
             var info = new ClearingInfo(complete, ui.level.text, completeTime, deadCount, killCount, useItemCount, GetRoomNum(), collectAssets[(int)AssetType.COIN], expCount + SceneDataMgr.Current.exp);
@@ -440,6 +440,7 @@ public class BattleUIModule : UIModule<BattleUI>
         }
         else
         {
+            levelFinishedCom.Dispose();
             ClearingInfo info = new ClearingInfo(false, ui.level.text, completeTime, deadCount, killCount, useItemCount, GetRoomNum(), collectAssets[(int)AssetType.COIN], expCount);
             UIMgr.LoadUI<ClearingUI>(ui.transform, info);
         }

@@ -223,6 +223,9 @@ namespace Game.Tests
                     Host.Start();
                     Levels.Level(1, 1, "a", "a", "a");
                     Levels.Enter(1);
+                    // The time counts on after a relive.
+                    Die();
+                    Host.Run("click " + Hud + "/reliveLayer/confirm");
                     Host.Run("wait 2.5");
                     Levels.MovePlayer(5, 0);
                     Assert.Equal(0f, Time.timeScale);
