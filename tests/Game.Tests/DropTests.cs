@@ -214,6 +214,10 @@ namespace Game.Tests
                     Away();
                     Touch(Drops("Item").Single());
                     Assert.Equal("火焰头盔", Text(Card + "/equipName"));
+                    // Picked up again, it is the one 火焰头盔 of the bag, and the dropped 2004 has left it.
+                    Host.Run("click " + Card + "/pickupBtn");
+                    Assert.Equal(1, Saved(2001));
+                    Assert.Equal(0, Saved(2004));
                 }
             });
         }
