@@ -1,8 +1,7 @@
 using System;
 
 /// <summary>
-/// What a talent adds to the skill affectSkillId; also the sums a DynamicAttackSkill keeps in
-/// its affectInfo.
+/// What a talent adds to the skill affectSkillId.
 /// </summary>
 [Serializable]
 public struct AffectInfo

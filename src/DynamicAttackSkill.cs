@@ -44,6 +44,15 @@ public class DynamicAttackSkill : AttackSkill
         GameManager.Instance.propsManager.GetSkillAffectInfo(this);
     }
 
+    public struct AffectInfo
+    {
+        public int force;
+        public int damageAdd;
+        public float damageRate;
+        public float moveSpeedScale;
+        public AddBuffInfo[] buffs;
+    }
+
     /// <summary>
     /// As an auto-property this is not saved with the asset.
     /// </summary>

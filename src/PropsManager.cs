@@ -122,7 +122,7 @@ public class PropsManager : GameModule
 
 	public void GetSkillAffectInfo(DynamicAttackSkill dSkill)
 	{
-		AffectInfo affectInfo = new AffectInfo();
+		DynamicAttackSkill.AffectInfo affectInfo = new DynamicAttackSkill.AffectInfo();
 		List<AddBuffInfo> list = new List<AddBuffInfo>();
 		for (int i = 0; i < _elementConfig.elementTalents.Length; i++)
 		{
