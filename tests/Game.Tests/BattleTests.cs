@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The battle screen and the level flow (issue 10): HUD, rooms and mini-map, pause, level end, relive, camera.
-    /// The shipped level 1 is one blank room; the other tests play small levels made by Levels.
+    /// The shipped level 1 is two blank rooms, room1 and room2; the other tests play small levels made by Levels.
     /// </summary>
     public class BattleTests
     {
@@ -48,7 +48,7 @@ namespace Game.Tests
                 Assert.Equal("room1(Clone)", SceneDataMgr.GameScene.name);
                 Assert.Equal(1f, Fill(Hud + "/playerHpBar"));
                 Assert.Equal(Hero().GetProp(PropType.HP), Hero().CurHp);
-                Assert.Equal("mapBoxEnd", Sprite(Boxes + "/MapBox0_0"));
+                Assert.Equal("mapBoxEnd", Sprite(Boxes + "/MapBox1_0"));
                 AssertMarkerOn("MapBox0_0");
                 Assert.Equal(Diamonds().ToString(), Text(Hud + "/diamond/num"));
 
@@ -255,20 +255,21 @@ namespace Game.Tests
             {
                 using (Levels.Content())
                 {
-                    Levels.Put("huoyanshan", Levels.Room("a", "right", Levels.Goal(5, 0)));
-                    Levels.Put("huoyanshan", Levels.Room("b", "left"));
+                    // Level 1 of the config: start room1, end room2.
+                    Levels.Put("huoyanshan", Levels.Room("room1", "right", Levels.Goal(5, 0)));
+                    Levels.Put("huoyanshan", Levels.Room("room2", "left"));
                     Levels.Put("player", Levels.Player());
                     Host.Start();
-                    Levels.Level(1, 2, "a", "b", "a", "b");
                     Levels.Enter(1);
                     Levels.MovePlayer(19.5f, 0);
+                    Assert.Equal("room2(Clone)", SceneDataMgr.GameScene.name);
                     Levels.MovePlayer(-19.5f, 0);
                     Levels.MovePlayer(5, 0);
                     Assert.Equal("探索房间: 2", Text(Results + "/foundRoomCount"));
                     Host.Run("click " + Results + "/rechallengeBtn");
                     Host.Run("wait 0.5");
                     Assert.Equal(1f, Time.timeScale);
-                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                    Assert.Equal("room1(Clone)", SceneDataMgr.GameScene.name);
                     Assert.Equal(new Vector3(-15, 0, 0), SceneDataMgr.Player.transform.localPosition);
                     AssertMarkerOn("MapBox0_0");
                     Assert.Single(Object.FindObjectsOfType<BattleUI>());
@@ -279,7 +280,7 @@ namespace Game.Tests
                     Host.Run("click " + Hud + "/pauseLayer/RebootBtn");
                     Host.Run("wait 0.5");
                     Assert.Equal(1f, Time.timeScale);
-                    Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                    Assert.Equal("room1(Clone)", SceneDataMgr.GameScene.name);
                     Assert.Single(Object.FindObjectsOfType<Player>());
                     Assert.Single(Object.FindObjectsOfType<BattleUI>());
                     Assert.Null(GameObject.Find(Hud + "/pauseLayer"));
