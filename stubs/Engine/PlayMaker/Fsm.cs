@@ -65,7 +65,7 @@ namespace HutongGames.PlayMaker
 
         T GetVariable<T>(string name) where T : NamedVariable, new()
         {
-            return Variables?.Get<T>(name) ?? PlayMakerGlobals.Instance.Variables.Get<T>(name) ?? FsmVariables.Detached<T>(name);
+            return (T)FindVariable(name, typeof(T)) ?? FsmVariables.Detached<T>(name);
         }
 
         public void Event(FsmEvent fsmEvent)
@@ -285,7 +285,7 @@ namespace HutongGames.PlayMaker
         }
 
         // This FSM's variable of that name and type, else the global one.
-        internal NamedVariable FindVariable(string name, Type type) => Variables.Find(name, type) ?? PlayMakerGlobals.Instance.Variables.Find(name, type);
+        internal NamedVariable FindVariable(string name, Type type) => Variables?.Find(name, type) ?? PlayMakerGlobals.Instance.Variables.Find(name, type);
 
         static bool IsVariable(Type type) => typeof(NamedVariable).IsAssignableFrom(type) || type == typeof(FsmOwnerDefault);
 
