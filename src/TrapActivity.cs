@@ -99,7 +99,7 @@ using UniRx.Triggers;
             if( battleObject == null )
             {
                 battleObject = gameObject.AddComponent<BattleObject>();
-                battleObject.Init( new int[ 10 ], CampType.NONE );
+                gameObject.GetOrAddComponent<Role>().Init( new int[ 10 ] );
                 battleObject.onDamage += OnDamage;
             }
         }

@@ -247,6 +247,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A_strike_whose_buff_always_lands_counts_on_a_barrel_and_on_the_target_after_it()
+        {
+            World.Run(() =>
+            {
+                // Skill 104 burns (buff 201) every target that it hits; each barrel breaks on its first hit.
+                Host.Start();
+                GameManager.Instance.propsManager.ElementConfig.GetSkillData<DynamicAttackSkill>(104).RefreshSkillAffects();
+                const string barrel = "{name: 'barrel', tag: 'Trap', layer: 'HitBox', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBarrels', trapActivityType: 'Hit', " +
+                    "MaxHitNum: 1, skeletonAnimation: '#anim', sprite: '#sprite'}, " + Beaten + "], children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, " +
+                    "{name: 'anim', components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}";
+                var barrels = new[] { Make(barrel), Make(barrel) };
+                Fsm("{Name: 'start', Actions: [{'$type': 'OverlapColliderEvent', gameObject: {}, collideTags: [{Value: 'Trap'}], findFsmName: {Value: 'beaten'}, " +
+                    "skill: {type: 'AttackSkill', id: 104, attacks: [{damage: -1, depthUp: 1, depthDown: 1, damageCoef: 1}]}}]}", "",
+                    "{type: 'BoxCollider2D', size: [2, 2], isTrigger: true}, {type: 'BattleObject'}");
+                Frames(1);
+                foreach (var b in barrels)
+                {
+                    Assert.False(b.transform.Find("sprite").gameObject.activeSelf);
+                    Assert.Contains(b.GetComponent<BattleBuff>().Buffs, buff => buff.GetBuffData().id == 201);
+                }
+            });
+        }
+
+        [Fact]
         public void A_bomb_barrel_flashes_then_hurts_the_players_inside_its_blast_and_is_gone()
         {
             World.Run(() =>
