@@ -48,7 +48,7 @@ public class EquipShowUI : UI
         GameManager.Instance.itemManager.SetEquipDressed(true, pickData.Item2.id, true);
         if (equipEntity != null)
         {
-            GameManager.Instance.itemManager.RemoveItem(equipEntity.id);
+            GameManager.Instance.itemManager.AddItem(equipEntity.id, -1);
             ItemCollect.DoDrop(new DropInfo(equipEntity.id, 1), Player.current.transform.position);
         }
         // Removes the world pickup and closes the card, which no trigger exit closes once the

@@ -188,6 +188,7 @@ namespace Game.Tests
                     Level(2);
                     var items = GameManager.Instance.itemManager;
                     Assert.Equal(2001, items.GetBodyEquip(EquipType.HEAD).id);
+                    items.ImproveEquip(items.GetBodyEquip(EquipType.HEAD));
                     Kill();
                     var equip = Drops("Item").Single();
                     Touch(equip);
@@ -215,9 +216,10 @@ namespace Game.Tests
                     Away();
                     Touch(Drops("Item").Single());
                     Assert.Equal("火焰头盔", Text(Card + "/equipName"));
-                    // Picked up again, it is the one 火焰头盔 of the bag, and the dropped 2004 has left it.
+                    // Picked up again, it is the one 火焰头盔 of the bag, at its upgrade level, and the dropped 2004 has left it.
                     Host.Run("click " + Card + "/pickupBtn");
                     Assert.Equal(1, Saved(2001));
+                    Assert.Equal(1, items.GetItemEntity<EquipEntity>(2001).Level);
                     Assert.Equal(0, Saved(2004));
                 }
             });
