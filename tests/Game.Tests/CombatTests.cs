@@ -69,7 +69,8 @@ namespace Game.Tests
                 Host.Run("drag " + Hud + "/joystick -80 0");
                 Host.Run("click " + Hud + "/joystick");
                 Assert.False(hero.avatar.skel.Skeleton.FlipX);
-                Host.Run("wait 5");
+                // The monster's AI may rest (20 %) between its tries, so the hero is waited on until struck, within 30 s.
+                for (int i = 0; i < 60 && Fill(Hud + "/playerHpBar") >= 1; i++) Host.Run("wait 0.5");
                 Assert.True(Fill(Hud + "/playerHpBar") < 1);
 
                 // Slot 2's skill 101 (cd 5 s), pressed on its HUD slot, is refused until its cooldown is over.
