@@ -158,6 +158,14 @@ namespace Game.Tests
             "Transitions: [{EventName: 'FINISHED', ToState: 'idle'}]}]}}";
         static readonly string Monster = Player.Replace("tag: 'Player'", "tag: 'Monsters'");
 
+        // A barrel (tagged Trap, on the hit-box layer) that breaks on its maxHitNum-th hit, with its "beaten" graph.
+        static GameObject Barrel(int maxHitNum)
+        {
+            return Make("{name: 'barrel', tag: 'Trap', layer: 'HitBox', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBarrels', trapActivityType: 'Hit', " +
+                "MaxHitNum: " + maxHitNum + ", skeletonAnimation: '#anim', sprite: '#sprite'}, " + Beaten + "], children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, " +
+                "{name: 'anim', components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}");
+        }
+
         static GameObject Stone(string fields)
         {
             return Make("{name: 'stone', components: [{type: 'TrapRollingStone', " + fields + "}], " +
@@ -230,9 +238,7 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
-                var barrel = Make("{name: 'barrel', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBarrels', trapActivityType: 'Hit', " +
-                    "MaxHitNum: 3, skeletonAnimation: '#anim', sprite: '#sprite'}, " + Beaten + "], children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, " +
-                    "{name: 'anim', components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}");
+                var barrel = Barrel(3);
                 var body = barrel.GetComponent<BattleObject>();
                 body.SendDamage(-5);
                 body.SendDamage(-5);
@@ -254,10 +260,7 @@ namespace Game.Tests
                 // Skill 104 burns (buff 201) every target that it hits; each barrel breaks on its first hit.
                 Host.Start();
                 GameManager.Instance.propsManager.ElementConfig.GetSkillData<DynamicAttackSkill>(104).RefreshSkillAffects();
-                const string barrel = "{name: 'barrel', tag: 'Trap', layer: 'HitBox', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapBarrels', trapActivityType: 'Hit', " +
-                    "MaxHitNum: 1, skeletonAnimation: '#anim', sprite: '#sprite'}, " + Beaten + "], children: [{name: 'sprite', components: [{type: 'SpriteRenderer'}]}, " +
-                    "{name: 'anim', components: [{type: 'Spine.Unity.SkeletonAnimation'}]}]}";
-                var barrels = new[] { Make(barrel), Make(barrel) };
+                var barrels = new[] { Barrel(1), Barrel(1) };
                 Fsm("{Name: 'start', Actions: [{'$type': 'OverlapColliderEvent', gameObject: {}, collideTags: [{Value: 'Trap'}], findFsmName: {Value: 'beaten'}, " +
                     "skill: {type: 'AttackSkill', id: 104, attacks: [{damage: -1, depthUp: 1, depthDown: 1, damageCoef: 1}]}}]}", "",
                     "{type: 'BoxCollider2D', size: [2, 2], isTrigger: true}, {type: 'BattleObject'}");
