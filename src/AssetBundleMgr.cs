@@ -327,6 +327,7 @@ public static class AssetBundleMgr
         string[] dependencies = mainfest.GetAllDependencies(assetBundleName);
 
         var assetBundleTaskList = new List<IObservable<AssetBundleCreateRequest>>();
+        var loadingList = new List<IObservable<GameAssetBundle>>();
 
         //存在前置依赖资源
         if (dependencies != null && dependencies.Length > 0)
@@ -335,8 +336,8 @@ public static class AssetBundleMgr
             {
                 string name = GetAssetBundleName(dependencies[i]);
                 GameAssetBundle parentAsset = null;
-                // Only dependencies not yet cached are requested; ones already loading are not
-                // awaited here.
+                // Dependencies not yet cached are requested; ones an earlier request is still
+                // loading are awaited on their subject.
                 if (!_ASSET_MAP.TryGetValue(name, out parentAsset))
                 {
                     parentAsset = new GameAssetBundle(name);
@@ -344,11 +345,22 @@ public static class AssetBundleMgr
                     assetBundleTaskList.Add(AssetBundle.LoadFromFileAsync(PathTools.GetAssetPath(name))
                         .AsAsyncOperationObservable());
                 }
+                else if (!parentAsset.loadEnd)
+                {
+                    loadingList.Add(parentAsset.Getsubject());
+                }
             }
         }
         assetBundleTaskList.Add(AssetBundle.LoadFromFileAsync(PathTools.GetAssetPath(assetBundleName))
                 .AsAsyncOperationObservable(progress));
-        return Observable.WhenAll(assetBundleTaskList.ToArray());
+        return Observable.WhenAll(loadingList.ToArray()).SelectMany(
+            (loaded) =>
+            {
+                return Observable.WhenAll(assetBundleTaskList.ToArray());
+            }, (loaded, requests) =>
+            {
+                return requests;
+            });
     }
 
     private static GameAssetBundle SetAssetBundle(string assetBundleName, AssetBundleCreateRequest[] requests)

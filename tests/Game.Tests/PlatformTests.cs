@@ -12,14 +12,16 @@ namespace Game.Tests
 {
     public class PlatformTests
     {
-        // A content folder of its own: a.u3d depends on b.u3d (its view points at b's Thing); c.u3d is there but unlisted.
+        // A content folder of its own: a.u3d and x.u3d depend on b.u3d (a's view points at b's Thing); c.u3d is there but
+        // unlisted; d.u3d is listed but missing.
         static string Content()
         {
             var dir = Path.Combine(World.NewDataFolder(), "AssetBundles");
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "AssetBundles"), @"{""assets"": {""AssetBundleManifest"": {""type"": ""AssetBundleManifest"",
-                ""bundles"": [{""name"": ""a.u3d"", ""dependencies"": [""b.u3d""]}, {""name"": ""b.u3d""}]}}}");
+                ""bundles"": [{""name"": ""a.u3d"", ""dependencies"": [""b.u3d""]}, {""name"": ""b.u3d""}, {""name"": ""x.u3d"", ""dependencies"": [""b.u3d""]}, {""name"": ""d.u3d""}]}}}");
             File.WriteAllText(Path.Combine(dir, "a.u3d"), @"{""assets"": {""View"": {""components"": [{""type"": ""MainScreen"", ""StoryBtn"": ""@b/Thing""}]}}}");
+            File.WriteAllText(Path.Combine(dir, "x.u3d"), @"{""assets"": {}}");
             File.WriteAllText(Path.Combine(dir, "b.u3d"), @"{""assets"": {""Thing"": {""components"": [{""type"": ""Button""}]}}}");
             File.WriteAllText(Path.Combine(dir, "c.u3d"), @"{""assets"": {""Thing"": {""components"": []}}}");
             return Path.GetDirectoryName(dir);
@@ -51,6 +53,26 @@ namespace Game.Tests
                     Assert.True(thing != null && again != thing);
                     AssetBundleMgr.UnLoadAssetBundle(new UIModuleAttribute("b", "Thing", UIModuleDestroyType.CloseUIAllDestroy));
                     Assert.True(again == null && view != null);
+                }
+                finally { Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null); }
+            });
+        }
+
+        [Fact]
+        public void AsyncBundlesWaitForADependencyStillLoading()
+        {
+            World.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Content());
+                try
+                {
+                    // x is asked for while a's request still loads their dependency b: x comes once b is there too.
+                    var a = AssetBundleMgr.LoadAssetBundleAsync("a");
+                    GameObject thing = null;
+                    AssetBundleMgr.LoadAssetBundleAsync("x").Subscribe(_ => thing = AssetBundleMgr.LoadAssetBundle<GameObject>("b", "Thing"));
+                    a.Subscribe(_ => { });
+                    SceneKit.Frames(2);
+                    Assert.NotNull(thing);
                 }
                 finally { Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null); }
             });
