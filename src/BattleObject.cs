@@ -107,9 +107,7 @@ public class BattleObject : MonoBehaviour
                 else if (trigger.target == TargetType.ENEMYS)
                 {
                     var scene = SceneDataMgr.GameScene;
-                    // ENEMYS here uses this object's own camp, whereas TryAddBuff uses the enemy's
-                    // camp.
-                    var roles = scene.GetCampRole(_camp);
+                    var roles = scene.GetCampRole(enemy._camp);
                     for (int j = 0; j < roles.Count; j++)
                         roles[j].GetComponent<BattleObject>().AddBuff(trigger.buffId);
                 }

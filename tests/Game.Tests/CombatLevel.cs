@@ -102,6 +102,7 @@ namespace Game.Tests
                 State("strike", new[] { Play("attack"), Strike("OverlapColliderEvent", "Player",
                     "{type: 'MonsterAttackSkill', attacks: [{damage: -1, force: 10, depthUp: 0.5, depthDown: 0.5, damageCoef: 1}], buffs: []}") }, "FINISHED", "think")));
             monster["components"][3]["hpBar"] = "#hpBar";
+            monster["components"][3]["roleCamp"] = "MONSTER";
             monster["children"] = J("{a: [{name: 'hpBar', components: [{type: 'HpBar', fill: '#hpBar/fill'}], children: [{name: 'fill'}]}]}")["a"];
             return monster;
         }

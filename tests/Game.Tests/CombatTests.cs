@@ -343,6 +343,12 @@ namespace Game.Tests
                 Assert.True(monster.avatar.skel.Skeleton.FlipX);
                 Assert.True(hero.battleObj.CurHp < hp);
                 Assert.Equal((hp - hero.battleObj.CurHp).ToString(), HitTexts(hero).First());
+
+                // A hit whose trigger aims at all enemies buffs the victim's camp, not the hitter's.
+                hero.battleObj.triggers = new[] { new AffectTrigger { triggerType = AffectTriggerType.ON_ATTACK_ENEMY, target = TargetType.ENEMYS, buffId = 205, prop = 1000 } };
+                BattleObject.GetDamage(0, 0, 1, hero.battleObj, monster.battleObj);
+                Assert.True(Has(monster, 205));
+                Assert.False(Has(hero, 205));
             });
         }
 
