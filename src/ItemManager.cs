@@ -220,8 +220,8 @@ public class ItemManager : GameModule
 	}
 
 	/// <summary>
-	/// Bag must load before body equipment; worn items are rebuilt from their own keys. Re-saving
-	/// drops ids whose data was skipped.
+	/// Bag must load before body equipment; worn items are the bag's entries of the saved ids.
+	/// Re-saving drops ids whose data was skipped.
 	/// </summary>
 	public override void OnModuleInit(GameManager mgr)
 	{
@@ -236,7 +236,7 @@ public class ItemManager : GameModule
 		});
 		InitBagItems(addTobag: false, items, delegate(ItemEntity e)
 		{
-			SetDress(dressed: true, (EquipEntity)e);
+			SetDress(dressed: true, GetItemEntity<EquipEntity>(e.id));
 		});
 		SaveBag();
 		SaveBodyEquip(showChange: false);

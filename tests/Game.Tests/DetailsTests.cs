@@ -205,6 +205,10 @@ namespace Game.Tests
                 Assert.Equal("huoyanHead", Sprite(Details + "/equipsView/HEAD/icon"));
                 Assert.Equal(15, GameManager.Instance.itemManager.GetAsset(AssetType.DIAMOND));
                 Assert.Equal(1, GameManager.Instance.itemManager.GetItemEntity(2003).Count);
+                // The worn helmet is the bag's one: its upgrade is the worn piece's.
+                var items = GameManager.Instance.itemManager;
+                items.ImproveEquip(items.GetItemEntity<EquipEntity>(2001));
+                Assert.Equal(1, items.GetBodyEquip(EquipType.HEAD).Level);
             }, dir);
         }
     }
