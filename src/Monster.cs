@@ -34,8 +34,12 @@ public class Monster : Role
 
     private void OnDestroy()
     {
-        // Death work runs in OnDestroy, so any destruction, scene unload included, grants
-        // experience and a kill.
+        // Death work runs in OnDestroy for a monster killed (its HP at 0); one destroyed alive,
+        // with its room or level, grants no experience and no kill.
+        if (battleObj.CurHp > 0)
+        {
+            return;
+        }
         onDead?.Invoke(this);
         if (GameManager.Instance.propsManager != null)
         {

@@ -228,6 +228,12 @@ namespace Game.Tests
                 Assert.Equal("idle KnockDown", Beat(monster, 70, BeatenStatus.KnockDown));
                 Assert.Equal("fly BeatenFly", Beat(monster, 71, BeatenStatus.KnockDown));
                 Assert.Equal("idle BeatenMove", Beat(monster, 71, BeatenStatus.BeatenMove));
+
+                // Destroyed alive (its room left), it is no kill: no experience.
+                int exp = GameManager.Instance.propsManager.PlayerExperience;
+                Object.Destroy(monster.gameObject);
+                SceneKit.Frames(1);
+                Assert.Equal(exp, GameManager.Instance.propsManager.PlayerExperience);
             });
         }
 
