@@ -24,11 +24,10 @@ public class TrapGroupTrigger : MonoBehaviour
                 {
                     GameObject goTmp = traps[ i ];
 
-                // A null entry returns and stops processing the remaining entries, not only that
-                // one.
+                // An empty or destroyed entry is skipped; the entries after it still go.
                 if( goTmp == null )
                 {
-                    return;
+                    continue;
                 }
                 var colliders = goTmp.GetComponentsInChildren<TrapBase>();
                 if( colliders == null )

@@ -298,7 +298,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void A_trap_group_destroys_its_traps_and_a_rolling_one_at_the_end_of_its_roll()
+        public void A_trap_group_destroys_its_traps_past_an_empty_entry_and_a_rolling_one_at_the_end_of_its_roll()
         {
             World.Run(() =>
             {
@@ -307,7 +307,7 @@ namespace Game.Tests
                     "{name: 'b', components: [{type: 'TrapQuagmire'}]}]}");
                 var stone = Stone("moveSpeed: 2, holdTime: 1, TrapType: 'Loop'");
                 var group = Make("{name: 'group', components: [{type: 'BoxCollider2D', isTrigger: true}, {type: 'TrapGroupTrigger', trapTriggerType: 'Destroy'}]}");
-                group.GetComponent<TrapGroupTrigger>().traps = new[] { traps, stone };
+                group.GetComponent<TrapGroupTrigger>().traps = new[] { null, traps, stone };
                 group.transform.position = new Vector3(10, 10);
                 var player = Make(Player);
                 Seconds(0.5f);
