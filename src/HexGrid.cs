@@ -191,7 +191,13 @@ public class HexGrid : MonoBehaviour
                 spr.gameObject.name = $"{spr.sprite.name},({x},{z})";
                 if (grid.inmoveable)
                 {
-                    var cl = colliderObj.AddComponent<PolygonCollider2D>();
+                    // GetCorners runs this again for every cell, so a blocked cell's collider is
+                    // found by its offset and reused.
+                    var cl = colliderObj.GetComponents<PolygonCollider2D>().FirstOrDefault(c => c.offset == new Vector2(pos.x, pos.z));
+                    if (cl == null)
+                    {
+                        cl = colliderObj.AddComponent<PolygonCollider2D>();
+                    }
                     // Corners are divided back by scale (nudged by 0.0001) so the collider uses
                     // unscaled size; scale of exactly 0.0001 divides by zero.
                     cl.points = new Vector2[] {

@@ -52,6 +52,8 @@ namespace Game.Tests
                 grid.Refresh();
                 Assert.True(map.PointIsValid(Centre(1, 0)));
                 Assert.False(map.PointIsValid(Centre(2, 0)));
+                var blocks = grid.transform.Find("colliderObj");
+                Assert.Single(blocks.GetComponents<PolygonCollider2D>());
 
                 // A click on cell (2,1) selects it (an inner black hex is drawn), the editor's revert ray unselects it.
                 Input.mousePosition = Camera.main.WorldToScreenPoint(Centre(2, 1));
@@ -60,6 +62,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { 2 | 1 << 16 }, grid.selecteds);
                 Assert.Equal(7 * 6 * 3, mesh.triangles.Length);
                 Assert.Equal(Color.black, mesh.colors.Last());
+                Assert.Single(blocks.GetComponents<PolygonCollider2D>());
                 Assert.True(grid.HandleEditorInput(Camera.main.ScreenPointToRay(Input.mousePosition), true));
                 Assert.Empty(grid.selecteds);
                 Assert.Equal(6 * 6 * 3, mesh.triangles.Length);
