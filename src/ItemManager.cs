@@ -312,6 +312,10 @@ public class ItemManager : GameModule
 	/// </summary>
 	public void SetBattleItemNum(int id, int num, bool isAssignment = false)
 	{
+		if (m_BattleItemList == null)
+		{
+			GetAllBattleItem();
+		}
 		BattleItemEntity battleItemEntity = m_BattleItemList.Find((BattleItemEntity entity) => entity.id == id);
 		if (battleItemEntity != null)
 		{

@@ -191,6 +191,8 @@ namespace Game.Tests
                 props.AddPlayerExperience(150);
                 GameManager.Instance.itemManager.SetEquipDressed(false, 2003);
                 GameManager.Instance.itemManager.AddAsset(AssetType.DIAMOND, 5);
+                // Battle items bought before any battle read their list.
+                GameManager.Instance.itemManager.SetBattleItemNum(1002, 4);
             }, dir);
             World.Run(() =>
             {
@@ -209,6 +211,7 @@ namespace Game.Tests
                 var items = GameManager.Instance.itemManager;
                 items.ImproveEquip(items.GetItemEntity<EquipEntity>(2001));
                 Assert.Equal(1, items.GetBodyEquip(EquipType.HEAD).Level);
+                Assert.Equal(4, items.GetBattleItemNum(1002));
             }, dir);
         }
     }
