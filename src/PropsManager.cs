@@ -48,15 +48,16 @@ public class PropsManager : GameModule
 	public ElementConfig ElementConfig => _elementConfig;
 
 	/// <summary>
-	/// No guard stops the index: at max level the error is logged, then talents[talentLevel]
-	/// indexes past the array end and throws.
+	/// The last talents entry is the max level: there the error is logged and nothing changes,
+	/// with no callback.
 	/// </summary>
 	public void IncreaseElementTalent(int id, Action<bool> cb)
 	{
 		ElementTalentData elementTalent = _elementConfig.GetElementTalent(id);
-		if (elementTalent.talentLevel == elementTalent.talents.Length)
+		if (elementTalent.talentLevel == elementTalent.talents.Length - 1)
 		{
 			Debug.LogError("已达到最高等级,请执行安全检查");
+			return;
 		}
 		// Costs are checked before spending, so a failed check leaves both assets and the level
 		// unchanged; the callback still receives false.

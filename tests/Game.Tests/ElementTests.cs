@@ -93,6 +93,9 @@ namespace Game.Tests
                 Assert.Equal(1, config.GetElementTalent(2).talentLevel);
                 Assert.Equal(370, GameManager.Instance.itemManager.GetAsset(AssetType.COIN));
                 Assert.Equal("升满啦,不能再升啦", Tip());
+                // Asked for at the top all the same, the upgrade changes nothing.
+                GameManager.Instance.propsManager.IncreaseElementTalent(2, null);
+                Assert.Equal(1, config.GetElementTalent(2).talentLevel);
             });
         }
 
