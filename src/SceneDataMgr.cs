@@ -124,8 +124,8 @@ using UnityEngine;
 
 
         /// <summary>
-        /// Moves one cell in the given direction. DOWN increases y, so row 1 is the top. There is
-        /// no bounds check here, and an out-of-grid position throws in Switch.
+        /// Moves one cell in the given direction. DOWN increases y, so row 1 is the top. A cell
+        /// past the grid's edge or without a room is no way out: the player stays in this room.
         /// </summary>
         public static void UpdateGameScene( FaceDirection direction )
         {
@@ -150,6 +150,11 @@ using UnityEngine;
                 case FaceDirection.RIGHT:
                     pos.x += 1;
                     break;
+            }
+            if( pos.x < 1 || pos.y < 1 || pos.x > sceneConfig.boxPos.x || pos.y > sceneConfig.boxPos.y
+                || string.IsNullOrEmpty( sceneConfig.mapName[ pos.y - 1, pos.x - 1 ] ) )
+            {
+                return;
             }
             Switch( pos, direction );
         }

@@ -180,6 +180,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ExitsPastTheGridOrToACellWithoutARoomKeepThePlayerInItsRoom()
+        {
+            World.Run(() =>
+            {
+                using (Levels.Content())
+                {
+                    Levels.Put("huoyanshan", Levels.Room("a", "left right"));
+                    Levels.Put("player", Levels.Player());
+                    Host.Start();
+                    Levels.Level(1, 2, "a", "a", "a", null);
+                    Levels.Enter(1);
+                    foreach (var exit in new[] { -19.5f, 19.5f })
+                    {
+                        Levels.MovePlayer(exit, 0);
+                        Assert.Equal("a(Clone)", SceneDataMgr.GameScene.name);
+                        Assert.Same(SceneDataMgr.GameScene.transform, SceneDataMgr.Player.transform.parent);
+                        Assert.Null(GameObject.Find("UIRoot/LoadingScreen(Clone)"));
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void CameraFollowsThePlayerInsideTheRoomAndItsLockedArea()
         {
             World.Run(() =>
