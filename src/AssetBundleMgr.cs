@@ -315,6 +315,19 @@ public static class AssetBundleMgr
                 Select((assetBundleList) =>
                 {
                     return SetAssetBundle(assetBundleName, assetBundleList);
+                }).DoOnError((e) =>
+                {
+                    // A failed load leaves no unloaded entry of this bundle or its dependencies:
+                    // their waiters get the error and a later load tries again.
+                    foreach (var name in mainfest.GetAllDependencies(assetBundleName).Select(GetAssetBundleName).Concat(new[] { assetBundleName }))
+                    {
+                        GameAssetBundle failed = null;
+                        if (_ASSET_MAP.TryGetValue(name, out failed) && !failed.loadEnd)
+                        {
+                            _ASSET_MAP.Remove(name);
+                            failed.Getsubject().OnError(e);
+                        }
+                    }
                 });
     }
 

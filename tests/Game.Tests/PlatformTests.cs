@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AsyncBundlesWaitForADependencyStillLoading()
+        public void AsyncBundlesWaitForADependencyStillLoadingAndAFailedLoadReachesItsWaiters()
         {
             World.Run(() =>
             {
@@ -73,6 +73,16 @@ namespace Game.Tests
                     a.Subscribe(_ => { });
                     SceneKit.Frames(2);
                     Assert.NotNull(thing);
+
+                    // A load that fails tells the caller waiting on the same bundle too, and a later load tries again.
+                    Exception first = null, waiter = null, again = null;
+                    AssetBundleMgr.LoadAssetBundleAsync("d").Subscribe(_ => { }, e => first = e);
+                    AssetBundleMgr.LoadAssetBundleAsync("d").Subscribe(_ => { }, e => waiter = e);
+                    SceneKit.Frames(2);
+                    Assert.True(first != null && waiter != null);
+                    AssetBundleMgr.LoadAssetBundleAsync("d").Subscribe(_ => { }, e => again = e);
+                    SceneKit.Frames(2);
+                    Assert.NotNull(again);
                 }
                 finally { Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null); }
             });

@@ -108,6 +108,11 @@ namespace UniRx
             return Rx.Select(source, selector);
         }
 
+        public static IObservable<T> DoOnError<T>(this IObservable<T> source, Action<Exception> onError)
+        {
+            return Rx.Do(source, _ => { }, onError);
+        }
+
         public static IObservable<TR> SelectMany<T, TC, TR>(this IObservable<T> source, Func<T, IObservable<TC>> collectionSelector, Func<T, TC, TR> resultSelector)
         {
             return Rx.SelectMany(source, collectionSelector, resultSelector);
