@@ -48,8 +48,8 @@ public class BattleObject : MonoBehaviour
             return _curHp;
         }
         set {
-            // HP is kept in 0..base HP from Props, not the percent-boosted value from GetProp.
-            _curHp = Mathf.Clamp(value, 0, Props[(int)PropType.HP]);
+            // HP is kept in 0..max HP, the percent-boosted value from GetProp.
+            _curHp = Mathf.Clamp(value, 0, GetProp(PropType.HP));
         }
     }
     

@@ -195,6 +195,11 @@ namespace Game.Tests
                 Assert.False(Has(victim, 201));
                 Hit(hero, victim, skillId: 104);
                 Assert.True(Has(victim, 201));
+
+                // A percent HP bonus raises max HP and HP with it.
+                var tough = Fighter(100, 0);
+                tough.AddProp(PropType.HP, 0, 0.5f);
+                Assert.Equal(150, tough.CurHp);
             });
         }
 
