@@ -319,13 +319,16 @@ public class HexGrid : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps a world hit to a cell and marks or clears it; a hit outside the grid gives an index out
-    /// of range.
+    /// Maps a world hit to a cell and marks or clears it; a hit outside the grid touches no cell.
     /// </summary>
     void TouchCell(Vector3 pos, bool revert = false)
     {
         pos = transform.InverseTransformPoint(pos);
         HexCoordinates coordinates = gridInfo.vert ? HexCoordinates.FromPositionVert(pos, gridInfo.outerRadius.Value, gridInfo.innerRadius) : HexCoordinates.FromPositionHor(pos, gridInfo.outerRadius.Value, gridInfo.innerRadius);
+        if (coordinates.X < 0 || coordinates.X >= gridInfo.row.Value || coordinates.Z < 0 || coordinates.Z >= gridInfo.col.Value)
+        {
+            return;
+        }
         int index = coordinates.X + coordinates.Z * gridInfo.row.Value;
         HexCell cell = cells[index];
         // Same x | z<<16 packing as painted grid data.

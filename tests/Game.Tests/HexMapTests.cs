@@ -66,6 +66,16 @@ namespace Game.Tests
                 Assert.True(grid.HandleEditorInput(Camera.main.ScreenPointToRay(Input.mousePosition), true));
                 Assert.Empty(grid.selecteds);
                 Assert.Equal(6 * 6 * 3, mesh.triangles.Length);
+
+                // A click on another grid just past this one's row edge selects that grid's cell (0,0), none of this one.
+                var other = ((GameObject)Object.Instantiate(AssetLoader.Load(Grid))).GetComponent<HexGrid>();
+                other.transform.position = new Vector3(3 * Mathf.Sqrt(3), 0, 0);
+                other.Refresh();
+                Input.mousePosition = Camera.main.WorldToScreenPoint(Centre(3, 0));
+                Input.PressKey(KeyCode.Mouse0);
+                PlayerLoop.RunFrame();
+                Assert.Equal(new[] { 0 }, other.selecteds);
+                Assert.Empty(grid.selecteds);
             });
         }
     }
