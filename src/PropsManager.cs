@@ -75,14 +75,15 @@ public class PropsManager : GameModule
 	}
 
 	/// <summary>
-	/// Same flow as the talent upgrade, but on the overall element level; at the last entry the
-	/// lookup below goes out of range.
+	/// Same flow as the talent upgrade, but on the overall element level; at the last entry it
+	/// logs and returns.
 	/// </summary>
 	public void IncreaseElement(Action<bool> cb)
 	{
-		if (_elementConfig.elementLevel == _elementConfig.elementIncreases.Length)
+		if (_elementConfig.elementLevel == _elementConfig.elementIncreases.Length - 1)
 		{
 			Debug.LogError("已达到最高等级,请执行安全检查");
+			return;
 		}
 		AssetPair[] costs = _elementConfig.elementIncreases[_elementConfig.elementLevel].costs;
 		bool bEnough = costs.CheckCosts();

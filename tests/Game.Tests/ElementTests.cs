@@ -49,6 +49,9 @@ namespace Game.Tests
                 Assert.Equal(config.elementIncreases.Length - 1, config.elementLevel);
                 Assert.Equal(50, items.GetAsset(AssetType.COIN));
                 Assert.Equal("已经到顶级啦.", Tip());
+                // Asked for at the top all the same, the upgrade changes nothing.
+                GameManager.Instance.propsManager.IncreaseElement(null);
+                Assert.Equal(config.elementIncreases.Length - 1, config.elementLevel);
             });
         }
 
