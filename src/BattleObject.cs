@@ -163,10 +163,10 @@ public class BattleObject : MonoBehaviour
     public void AddProp(PropType type, int value, float percent)
     {
         int index = (int)type;
+        int oldValue = GetProp(type);
         // Percent bonuses add up, so two +0.1 bonuses give +0.2 rather than compounding.
         _extraPercents[index] += percent;
 
-        int oldValue = Props[index];
         Props[index] += value;
 
         if (type == PropType.HP)

@@ -196,10 +196,13 @@ namespace Game.Tests
                 Hit(hero, victim, skillId: 104);
                 Assert.True(Has(victim, 201));
 
-                // A percent HP bonus raises max HP and HP with it.
+                // A percent HP bonus raises max HP and HP with it; flat HP on top moves HP by the max's change.
                 var tough = Fighter(100, 0);
                 tough.AddProp(PropType.HP, 0, 0.5f);
                 Assert.Equal(150, tough.CurHp);
+                tough.CurHp = 100;
+                tough.AddProp(PropType.HP, 10, 0);
+                Assert.Equal(115, tough.CurHp);
             });
         }
 
