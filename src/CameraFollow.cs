@@ -180,13 +180,13 @@ public class CameraFollow : MonoBehaviour
 
     public void AdjustCamera()
     {
-        AdjustPos(m_target.transform.localPosition);
+        m_Trans.localPosition = AdjustPos(m_target.transform.localPosition);
     }
 
     public void AdjustCamera(GameObject target)
     {
         m_target = target.transform;
-        AdjustPos(m_target.transform.localPosition);
+        m_Trans.localPosition = AdjustPos(m_target.transform.localPosition);
     }
 
     private Vector3 AdjustPos(Vector3 pos)
