@@ -186,7 +186,8 @@ public class BattleBuff : MonoBehaviour
     {
         var time = Time.time;
 
-        for (var i = 0; i < buffs.Count; i++)
+        // From the end, so a buff that expires and leaves the list skips none after it.
+        for (var i = buffs.Count - 1; i >= 0; i--)
         {
             var buff = buffs[i];
             buff.Update(time);
