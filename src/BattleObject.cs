@@ -264,7 +264,7 @@ public class BattleObject : MonoBehaviour
 		{
 			hitObj.CurHp = 0;
 			// Kill heal is a per mille share of the attacker's boosted max HP; the CurHp clamp
-			// limits it to base HP.
+			// limits it to that max.
 			int heroKS = battleObj.GetProp(PropType.KILL_RETURN_HP);
 			if(heroKS > 0)
 			{
