@@ -111,7 +111,7 @@ namespace Game.Tests
             return J("{name: 'room1', components: [{type: 'GameScene', defaultPos: [2, 0]}], children: [{name: 'nav', components: [{type: 'PolyNav2D'}, "
                 + "{type: 'BoxCollider2D', size: [16, 6]}]}]}").Also(r => ((JArray)r["components"]).Add(Fsm("room", "spawn", "", State("spawn", new[] {
                 A("MonsterSpawn", "{parent: {Value: '#'}, gameObjects: [{Value: '@xiaoyao'}], monsters: {Name: 'monsters'}, monsterInfos: [{initPos: [-3, 0, 0], faceDirection: 'RIGHT', "
-                + "id: 1, initEvent: {Name: 'spawned'}, templates: ['@buffEffects'], tempNames: [{Value: 'buff'}]}]}") }))));
+                + "id: 1, initEvent: {Name: 'spawned'}, templates: ['@buffEffects'], tempNames: [{Value: 'buff'}]}]}") }, "FINISHED", "spawned"), State("spawned", new JObject[0]))));
         }
 
         /// <summary>

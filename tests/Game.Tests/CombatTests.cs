@@ -61,6 +61,7 @@ namespace Game.Tests
                 var hero = Player.current;
                 Assert.Equal(GameManager.Instance.config.GetMonsterData(1).props, monster.battleObj.Props);
                 Assert.Contains(monster.gameObject, PlayMakerGlobals.Instance.Variables.GetFsmArray("monsters").Values);
+                Assert.Equal("spawned", State(Object.FindObjectOfType<GameScene>(), "room"));
                 // Pushed right the joystick walks the hero 3 units a second (MOVE_SPEED 100 x Scale 30) until let go.
                 Host.Run("drag " + Hud + "/joystick 80 0");
                 Host.Run("wait 0.5");

@@ -24,7 +24,7 @@ namespace HutongGames.PlayMaker.Actions {
 
         public override void OnEnter() {
             base.OnEnter();
-            // With no prefabs the action finishes at once. Otherwise it never calls Finish.
+            // With no prefabs the action finishes at once, otherwise once every prefab is spawned.
             if(gameObjects.Length <= 0) {
                 Finish();
                 return;
@@ -79,6 +79,7 @@ namespace HutongGames.PlayMaker.Actions {
                         fsms[i].SendEvent(monsterInfos[k].initEvent.Name);
                 }
             }
+            Finish();
         }
     }
 }
