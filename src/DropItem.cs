@@ -21,5 +21,6 @@ using HutongGames.PlayMaker;
                     if(group.id != 0) group.TryDrop(go.transform.position);
                 }
             }
+            Finish();
         }
     }

@@ -13,7 +13,7 @@ namespace Game.Tests
     /// <summary>
     /// Drops and pickups (issue 12): a slain monster's loot by its drop table, coins and diamonds flying into the HUD's
     /// counters and the saved assets, potions giving their buff, equipment through its compare card, bag items.
-    /// Level 1 is one room (Levels) with a monster of the config; its FSM runs DropItem and dies on event "dead".
+    /// Level 1 is one room (Levels) with a monster of the config; on event "dead" its FSM runs DropItem, then DestroySelf.
     /// </summary>
     public class DropTests
     {
@@ -24,7 +24,7 @@ namespace Game.Tests
         {
             var monster = Levels.Fsm("main", "init",
                 Levels.State("init", new[] { Levels.Action("MonsterInit", "{gameObject: {}, id: {Value: " + monsterId + "}}") }),
-                Levels.State("dead", new[] { Levels.Action("DropItem", "{gameObject: {}}"), Levels.Action("DestroySelf") }));
+                Levels.State("dead", new[] { Levels.Action("DropItem", "{gameObject: {}}") }, "FINISHED", "gone"), Levels.State("gone", new[] { Levels.Action("DestroySelf") }));
             monster["name"] = "monster";
             monster["components"][0]["Fsm"]["GlobalTransitions"] = Levels.J("{a: [{EventName: 'dead', ToState: 'dead'}]}")["a"];
             var parts = (JArray)monster["components"];
