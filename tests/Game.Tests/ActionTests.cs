@@ -110,6 +110,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlaySkeletonAnimations_waits_on_the_last_object_with_a_skeleton()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PlaySkeletonAnimations', gameObjects: [{Value: '#a'}, {Value: '#b'}], animName: {Value: 'open'}, " +
+                    "timeScale: {Value: 2}, finishEvent: {Name: 'done'}}], Transitions: [{EventName: 'done', ToState: 'end'}]}, {Name: 'end'}",
+                    "", "", "{name: 'a', components: [{type: 'SkeletonAnimation'}]}, {name: 'b'}");
+                Seconds(0.55f);
+                Assert.Equal("end", fsm.State());
+            });
+        }
+
+        [Fact]
         public void PlayAudio_plays_music_once_at_its_volume()
         {
             World.Run(() =>

@@ -47,9 +47,10 @@ namespace HutongGames.PlayMaker.Actions
             for (int i = 0; i < gameObjects.Length; i++)
             {
                 // A null entry's Value throws here; entries without SkeletonAnimation are skipped.
-                lastSkeletonAnimation = gameObjects[i].Value.GetComponent<SkeletonAnimation>();
-                if (lastSkeletonAnimation != null)
+                var skeletonAnimation = gameObjects[i].Value.GetComponent<SkeletonAnimation>();
+                if (skeletonAnimation != null)
                 {
+                    lastSkeletonAnimation = skeletonAnimation;
                     lastSkeletonAnimation.state.SetAnimation(0, animName.Value, loop.Value);
                     lastSkeletonAnimation.state.TimeScale = timeScale.Value;
                 }
