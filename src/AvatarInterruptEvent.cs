@@ -39,7 +39,8 @@ public class AvatarInterruptEvent : ComponentAction<Avatar>
     public override void OnExit()
     {
         base.OnExit();
-        avatar.onEvent -= OnEvent;
+        if (avatar != null)
+            avatar.onEvent -= OnEvent;
     }
 
     void OnEvent(Avatar.Event evt)

@@ -36,7 +36,8 @@ public class AvatarMove : ComponentAction<Avatar>
     public override void OnExit()
     {
         base.OnExit();
-        avatar.onAvatarMove -= OnAvatarMove;
+        if (avatar != null)
+            avatar.onAvatarMove -= OnAvatarMove;
     }
 
     void OnAvatarMove()

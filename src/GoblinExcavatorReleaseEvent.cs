@@ -33,7 +33,8 @@ using HutongGames.PlayMaker.Actions;
 			base.OnExit ();
 			// Unsubscribe on exit, or the handler would keep spawning rockets after the state is
 			// left.
-			avatar.onEvent -= OnEvent;
+			if (avatar != null)
+				avatar.onEvent -= OnEvent;
 		}
 
 		void OnEvent (Avatar.Event evt)

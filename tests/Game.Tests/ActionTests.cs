@@ -123,6 +123,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_avatar_actions_end_on_an_object_without_their_component_and_their_state_is_left()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'AvatarInterruptEvent'}, {'$type': 'AvatarMove'}, {'$type': 'PlayAvatarSkeletonAnimation', " +
+                    "finishEvent: {Name: 'done'}}, {'$type': 'PlaySkeletonAnimation', finishEvent: {Name: 'done'}}], Transitions: [{EventName: 'FINISHED', ToState: 'end'}]}, {Name: 'end'}");
+                Assert.DoesNotContain("Exception", Shown.Output(() => Frames(1)));
+                Assert.Equal("end", fsm.State());
+            });
+        }
+
+        [Fact]
         public void PlayAudio_plays_music_once_at_its_volume()
         {
             World.Run(() =>

@@ -55,7 +55,7 @@ namespace HutongGames.PlayMaker.Actions
             base.OnExit();
             // Removes the handler when the state is left early, so a later Complete cannot fire
             // into another state.
-            if (finishEvent != null)
+            if (finishEvent != null && avatar != null)
             {
                 avatar.skel.state.Complete -= OnplayComplete;
             }

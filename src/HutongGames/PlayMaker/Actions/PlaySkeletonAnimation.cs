@@ -56,7 +56,7 @@ namespace HutongGames.PlayMaker.Actions
             base.OnExit();
             // Removing an unsubscribed handler has no effect, so this is harmless after
             // OnplayComplete ran.
-            if (finishEvent != null)
+            if (finishEvent != null && skeletonAnimation != null)
             {
                 skeletonAnimation.state.Complete -= OnplayComplete;
             }
