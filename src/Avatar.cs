@@ -389,7 +389,7 @@ public class Avatar : MonoBehaviour
             if (lastLoopCount != loopCount)
                 delta += fullDelta;
 
-            // The X delta is mirrored when the skeleton faces left.
+            // The X delta is mirrored when the skeleton is flipped (faces right).
             if (skeleton.FlipX)
                 delta.x = -delta.x;
             return delta;
@@ -620,8 +620,8 @@ public class Avatar : MonoBehaviour
 
     public FaceDirection faceDirection
     {
-        get { return skel.Skeleton.FlipX ? FaceDirection.LEFT : FaceDirection.RIGHT; }
-        // FlipX is true when facing RIGHT, while the getter reports LEFT when FlipX is true.
+        // The skeletons face left unflipped, so FlipX is true when facing RIGHT.
+        get { return skel.Skeleton.FlipX ? FaceDirection.RIGHT : FaceDirection.LEFT; }
         set { skel.Skeleton.FlipX = value == FaceDirection.RIGHT; }
     }
 

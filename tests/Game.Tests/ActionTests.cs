@@ -83,8 +83,9 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
+                // LEFT (1) leaves the skeleton unflipped (facing left), as read into face; isReverse then turns it away from LEFT.
                 var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'SetSkeletonAnimationDirection', setDirectionValue: {IntValue: 1}}, " +
-                    "{'$type': 'GetSkeletonAnimationDirection', setDirectionValue: {Name: 'face'}}, " +
+                    "{'$type': 'GetSkeletonAnimationDirection', setDirectionValue: {Name: 'face'}}, {'$type': 'SetAvatarDirection', setDirectionValue: {IntValue: 1}, isReverse: {Value: true}}, " +
                     "{'$type': 'PlaySkeletonAnimation', animName: {Value: 'open'}, timeScale: {Value: 2}, finishEvent: {Name: 'done'}}], " +
                     "Transitions: [{EventName: 'done', ToState: 'turn'}]}, {Name: 'turn', Actions: [{'$type': 'TargetSkeletonAnimationDirection', " +
                     "target: {Name: 'target'}}, {'$type': 'InputSkeletonAnimationDirection', isUpdate: {Value: true}}]}",
@@ -94,15 +95,18 @@ namespace Game.Tests
                 target.transform.position = new Vector3(-2, 0);
                 fsm.Fsm.GetFsmGameObject("target").Value = target;
                 var skeleton = fsm.GetComponent<Spine.Unity.SkeletonAnimation>().skeleton;
+                var avatar = fsm.GetComponent<Avatar>();
                 Frames(1);
                 Assert.True(skeleton.FlipX);
                 Assert.Equal(FaceDirection.LEFT, fsm.Fsm.GetFsmEnum("face").Value);
+                Assert.Equal(FaceDirection.RIGHT, avatar.faceDirection);
                 Assert.Equal("open", fsm.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
                 Seconds(0.45f);
                 Assert.Equal("start", fsm.State());
                 Seconds(0.1f);
                 Assert.Equal("turn", fsm.State());
                 Assert.False(skeleton.FlipX);
+                Assert.Equal(FaceDirection.LEFT, avatar.faceDirection);
                 CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
                 Frames(1);
                 Assert.True(skeleton.FlipX);

@@ -2,7 +2,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Reads the avatar's flip into setDirectionValue; flipped means LEFT.
+    /// Reads the avatar's flip into setDirectionValue; flipped means RIGHT.
     /// </summary>
     [ActionCategory("MyAction/Spine")]
     public class GetSkeletonAnimationDirection : ComponentAction<Avatar>
@@ -42,7 +42,7 @@ namespace HutongGames.PlayMaker.Actions
         }
         void UpdateDirection()
         {
-            setDirectionValue.Value = avatar.skel.Skeleton.FlipX ? FaceDirection.LEFT : FaceDirection.RIGHT;
+            setDirectionValue.Value = avatar.skel.Skeleton.FlipX ? FaceDirection.RIGHT : FaceDirection.LEFT;
         }
     }
 }

@@ -41,8 +41,7 @@ namespace HutongGames.PlayMaker.Actions
             // released.
             if (hor != 0)
             {
-                // Positive input sets FlipX true, the opposite mapping from the LEFT-is-flipped
-                // rule in the other direction actions.
+                // Positive input sets FlipX true: the avatar faces right.
                 avatar.skel.skeleton.FlipX = hor >= 0 ? true : false;
             }
         }

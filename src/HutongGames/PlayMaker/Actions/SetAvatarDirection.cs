@@ -2,7 +2,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Sets avatar facing; FlipX true means LEFT.
+    /// Sets avatar facing; FlipX true means RIGHT.
     /// </summary>
     [ActionCategory("MyAction/Spine")]
     public class SetAvatarDirection : ComponentAction<Avatar>
@@ -47,7 +47,7 @@ namespace HutongGames.PlayMaker.Actions
             // flip back and forth.
             if (isReverse.Value)
             {
-                var cur = avatar.skel.Skeleton.FlipX ? FaceDirection.LEFT : FaceDirection.RIGHT;
+                var cur = avatar.skel.Skeleton.FlipX ? FaceDirection.RIGHT : FaceDirection.LEFT;
                 if (cur == (FaceDirection)setDirectionValue.Value)
                 {
                     avatar.skel.Skeleton.FlipX = !avatar.skel.Skeleton.FlipX;
@@ -56,7 +56,7 @@ namespace HutongGames.PlayMaker.Actions
             else
             {
                 // Any value other than LEFT counts as RIGHT.
-                avatar.skel.Skeleton.FlipX = (FaceDirection)setDirectionValue.Value == FaceDirection.LEFT ? true : false;
+                avatar.skel.Skeleton.FlipX = (FaceDirection)setDirectionValue.Value == FaceDirection.LEFT ? false : true;
             }
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace HutongGames.PlayMaker.Actions
 {
     /// <summary>
-    /// Sets a SkeletonAnimation's facing; LEFT means FlipX true.
+    /// Sets a SkeletonAnimation's facing; LEFT means FlipX false.
     /// </summary>
     [ActionCategory("MyAction/Spine")]
     public class SetSkeletonAnimationDirection : ComponentAction<SkeletonAnimation>
@@ -44,8 +44,8 @@ namespace HutongGames.PlayMaker.Actions
         }
         void UpdateDirection()
         {
-            // Any value other than LEFT clears the flip.
-            skeletonAnimation.skeleton.FlipX = (FaceDirection)setDirectionValue.Value == FaceDirection.LEFT ? true : false;
+            // Any value other than LEFT sets the flip.
+            skeletonAnimation.skeleton.FlipX = (FaceDirection)setDirectionValue.Value == FaceDirection.LEFT ? false : true;
         }
     }
 }
