@@ -9,9 +9,12 @@ public class RefreshEffectBuff : FsmStateAction {
 	class EffectBuff{
 		public int id;
 		public GameObject go;
+		public IDisposable load;
 		public EffectBuff(){
 		}
 		public void RemoveEffect(){
+			// A load still pending is cancelled, so its object never appears.
+			load.Dispose ();
 			if (go != null) {
 				UnityEngine.Object.Destroy (go);
 			}
@@ -42,9 +45,11 @@ public class RefreshEffectBuff : FsmStateAction {
 
 	public override void OnExit(){
 		base.OnExit ();
-		// Disposing cancels pending loads, but effect objects that are already spawned stay.
+		// Clearing cancels pending loads and keeps the container for the next entry, which loads
+		// them again; effect objects that are already spawned stay.
 		if (disposable != null) {
-			disposable.Dispose ();
+			disposable.Clear ();
+			effects.RemoveAll (effect => effect.go == null);
 		}
 	}
 
@@ -72,7 +77,7 @@ public class RefreshEffectBuff : FsmStateAction {
 			if (effect == null && !string.IsNullOrEmpty(buffData.effectName)) {
 				effect = new EffectBuff ();
 				effect.id = buffData.id;
-				AssetBundleMgr.LoadAssetBundleAsync ("buffs", buffData.effectName).Subscribe (o => {
+				effect.load = AssetBundleMgr.LoadAssetBundleAsync ("buffs", buffData.effectName).Subscribe (o => {
 					effect.go = o;
 					effect.go.transform.localScale = new Vector3(buffData.zoom,buffData.zoom,buffData.zoom);
 					// Attached with worldPositionStays false, so scale and offset are local to the

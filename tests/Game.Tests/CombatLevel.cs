@@ -125,7 +125,7 @@ namespace Game.Tests
             Put("player", J("{name: 'HitText', children: [{name: 'text', components: [{type: 'TextMesh'}, {type: 'Animation'}]}]}"));
             Put("huoyanshan", Room());
             Put("huoyanshan", Monster());
-            Put("huoyanshan", J("{name: 'buffEffects', type: 'FsmTemplate', Fsm: {Variables: {GameObjectVariables: [{Name: 'effects'}]}}}").Also(t => t["Fsm"]["States"] = new JArray(
+            Put("huoyanshan", J("{name: 'buffEffects', type: 'FsmTemplate', Fsm: {Variables: {GameObjectVariables: [{Name: 'effects'}]}, GlobalTransitions: [{EventName: 'again', ToState: 'show'}]}}").Also(t => t["Fsm"]["States"] = new JArray(
                 State("init", new[] { A("GameObjectInit", "{paths: [{Value: 'hpBar'}], saveNames: [{Value: 'effects'}]}") }, "FINISHED", "show"),
                 State("show", new[] { A("RefreshEffectBuff", "{parent: {Name: 'effects'}}") }))));
             Host.Start();

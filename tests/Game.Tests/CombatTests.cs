@@ -271,6 +271,20 @@ namespace Game.Tests
                 SceneKit.Seconds(0.1f);
                 Assert.Equal(hp + 5, bo.CurHp);
                 Assert.Equal("5", monster.transform.Find("RestoreBloodText(Clone)").GetComponentInChildren<TextMesh>().text);
+
+                // Its effects' state left and entered again shows a new buff's effect; a buff gone while its effect loads leaves none.
+                PlayMakerFSM.FindFsmOnGameObject(monster.gameObject, "buff").SendEvent("again");
+                bo.AddBuff(201);
+                SceneKit.Seconds(0.1f);
+                Assert.NotNull(monster.hpBar.transform.Find("burn(Clone)"));
+                var buffs = monster.GetComponent<BattleBuff>();
+                buffs.RemoveBuff(201);
+                SceneKit.Frames(1);
+                bo.AddBuff(201);
+                SceneKit.Frames(1);
+                buffs.RemoveBuff(201);
+                SceneKit.Seconds(0.5f);
+                Assert.Null(monster.hpBar.transform.Find("burn(Clone)"));
             });
         }
 
