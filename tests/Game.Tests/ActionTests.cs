@@ -114,6 +114,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_direction_actions_look_at_pos_without_a_target()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'TargetSkeletonAnimationDirection', pos: {Name: 'p'}}, {'$type': 'GetDirection', " +
+                    "target: {Name: 'target'}, pos: {Name: 'p'}, directionValue: {Name: 'dir'}, isUpdate: {Value: true}}]}",
+                    "Vector3Variables: [{Name: 'p', Value: [3, 0, 0]}], EnumVariables: [{Name: 'dir', EnumName: 'FaceDirection'}], GameObjectVariables: [{Name: 'target'}]",
+                    "{type: 'SkeletonAnimation'}, {type: 'Avatar', skel: '#'}, ");
+                fsm.Fsm.GetFsmGameObject("target").Value = new GameObject("target");
+                Frames(1);
+                Assert.True(fsm.GetComponent<Spine.Unity.SkeletonAnimation>().skeleton.FlipX);
+                Assert.Equal(FaceDirection.RIGHT, fsm.Fsm.GetFsmEnum("dir").Value);
+                fsm.Fsm.GetFsmGameObject("target").Value = null;
+                Frames(1);
+                Assert.Equal(FaceDirection.LEFT, fsm.Fsm.GetFsmEnum("dir").Value);
+                fsm.Fsm.GetFsmVector3("p").Value = new Vector3(-3, 0);
+                Frames(1);
+                Assert.Equal(FaceDirection.RIGHT, fsm.Fsm.GetFsmEnum("dir").Value);
+            });
+        }
+
+        [Fact]
         public void PlaySkeletonAnimations_waits_on_the_last_object_with_a_skeleton()
         {
             World.Run(() =>

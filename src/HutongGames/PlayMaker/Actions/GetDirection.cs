@@ -42,11 +42,12 @@ namespace HutongGames.PlayMaker.Actions
         }
         void UpdateDirection()
         {
-            // Starts from the world origin, so without a target the result compares against x = 0.
+            // Starts from the world origin, so with neither target nor pos the result compares
+            // against x = 0.
             var tarPos = Vector2.zero;
             if (!pos.IsNone)
             {
-                pos = pos.Value;
+                tarPos = pos.Value;
             }
             if (target.Value != null)
             {

@@ -42,11 +42,11 @@ namespace HutongGames.PlayMaker.Actions
         }
         void UpdateDirection()
         {
-            // Starts at the world origin, so with no target the avatar faces x = 0.
+            // Starts at the world origin, so with neither target nor pos the avatar faces x = 0.
             var tarPos = Vector2.zero;
             if (!pos.IsNone)
             {
-                pos = pos.Value;
+                tarPos = pos.Value;
             }
 
             if (target.Value != null)
