@@ -52,7 +52,7 @@ namespace HutongGames.PlayMaker.Actions {
                     if(monster != null)
                         monster.avatar.faceDirection = monsterInfos[k].faceDirection;
                     // Id 0 keeps the prefab's own stats.
-                    if(monsterInfos[k].id != 0) {
+                    if(monster != null && monsterInfos[k].id != 0) {
                         var data = GameManager.Instance.config.GetMonsterData(monsterInfos[k].id);
                         monster.Init(data.props);
                         monster.exp = data.exp;
