@@ -5,8 +5,8 @@ using TelsaTor;
 
 
 /// <summary>
-/// Runs Initialize on every Avatar under each listed object, including inactive children. Null
-/// entries in the array are skipped.
+/// Runs Initialize on every Avatar under each listed object, including inactive children. Null,
+/// destroyed or missing entries in the array are skipped.
 /// </summary>
 [ActionCategory("MyAction/Avatar")]
 public class AvatarInitData : FsmStateAction
@@ -18,7 +18,7 @@ public class AvatarInitData : FsmStateAction
     {
         for (var i = 0; i < avatars.Length; i++)
         {
-            var avatar = avatars.Get(i);
+            var avatar = avatars.Get(i) as GameObject;
             if (avatar != null)
             {
                 // Passing true also reaches Avatars on inactive children, so the ones enabled
