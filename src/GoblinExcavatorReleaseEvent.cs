@@ -43,6 +43,7 @@ using HutongGames.PlayMaker.Actions;
 				if (isRelease) {
 					return;
 				}
+				isRelease = true;
                 var r= GameObject.Instantiate (this.rocket.Value);
 				var l= GameObject.Instantiate (this.rocket.Value);
 				r.transform.SetParent(Owner.transform, false);
