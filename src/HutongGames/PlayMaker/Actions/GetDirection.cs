@@ -53,7 +53,7 @@ namespace HutongGames.PlayMaker.Actions
             {
                 tarPos = target.Value.transform.position;
             }
-            Vector2 self = Owner.transform.position;
+            Vector2 self = Fsm.GetOwnerDefaultTarget(gameObject).transform.position;
             // Equal x counts as RIGHT.
             if (self.x >= tarPos.x)
             {

@@ -54,7 +54,7 @@ namespace HutongGames.PlayMaker.Actions
                 // Only x matters; the target's height is ignored.
                 tarPos = target.Value.transform.position;
             }
-            Vector2 self = Owner.transform.position;
+            Vector2 self = avatar.transform.position;
             // Equal x leaves the avatar unflipped.
             avatar.skel.skeleton.FlipX = self.x >= tarPos.x ? false : true;
         }
