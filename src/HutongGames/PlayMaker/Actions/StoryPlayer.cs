@@ -31,7 +31,9 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
             base.OnEnter();
-            // The skip button finishes and marks the story as seen.
+            // The skip button finishes and marks the story as seen; its listener from the last entry
+            // is replaced, so there is one.
+            finishedBtn.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
             finishedBtn.GetComponentInChildren<Button>().AddListenerPlayAudio(() =>
               {
                   Finish();
