@@ -12,17 +12,23 @@ namespace HutongGames.PlayMaker.Actions
         public GameObject go;
         public FsmInt index;
         public FsmFloat duration;
+        IDisposable disposable;
         public override void OnEnter()
         {
             base.OnEnter();
             go.GetComponent<AlterableImage>().Index = index.Value;
-            // The timer is not disposed on exit, so it can still call Finish after the state has
-            // been left.
-            Observable.Timer(TimeSpan.FromSeconds(duration.Value))
+            // The timer is disposed on exit, so it cannot finish a later run of the state.
+            disposable = Observable.Timer(TimeSpan.FromSeconds(duration.Value))
                 .Subscribe(_ =>
                 {
                     Finish();
                 });
+        }
+        public override void OnExit()
+        {
+            base.OnExit();
+            if (disposable != null)
+                disposable.Dispose();
         }
     }
 }
