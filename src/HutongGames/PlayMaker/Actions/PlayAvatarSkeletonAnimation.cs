@@ -32,7 +32,7 @@ namespace HutongGames.PlayMaker.Actions
             }
             // Skips the restart only when the same looping animation already runs at the same
             // speed, so a looping idle is not reset.
-            if (!(avatar.skel.AnimationName == animName.Value && loop.Value && avatar.skel.timeScale == timeScale.Value))
+            if (!(avatar.skel.AnimationName == animName.Value && loop.Value && avatar.skel.state.TimeScale == timeScale.Value))
             {
                 avatar.Play(layer.Value, animName.Value, loop.Value, ignoreSame.Value);
                 avatar.skel.state.TimeScale = timeScale.Value;
