@@ -33,7 +33,8 @@ using HutongGames.PlayMaker.Actions;
 			base.OnExit ();
 			// Unsubscribe on exit, or the handler would keep spawning rockets after the state is
 			// left.
-			avatar.onEvent -= OnEvent;
+			if (avatar != null)
+				avatar.onEvent -= OnEvent;
 		}
 
 		void OnEvent (Avatar.Event evt)
@@ -42,6 +43,7 @@ using HutongGames.PlayMaker.Actions;
 				if (isRelease) {
 					return;
 				}
+				isRelease = true;
                 var r= GameObject.Instantiate (this.rocket.Value);
 				var l= GameObject.Instantiate (this.rocket.Value);
 				r.transform.SetParent(Owner.transform, false);

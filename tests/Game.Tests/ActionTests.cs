@@ -83,8 +83,9 @@ namespace Game.Tests
         {
             World.Run(() =>
             {
+                // LEFT (1) leaves the skeleton unflipped (facing left), as read into face; isReverse then turns it away from LEFT.
                 var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'SetSkeletonAnimationDirection', setDirectionValue: {IntValue: 1}}, " +
-                    "{'$type': 'GetSkeletonAnimationDirection', setDirectionValue: {Name: 'face'}}, " +
+                    "{'$type': 'GetSkeletonAnimationDirection', setDirectionValue: {Name: 'face'}}, {'$type': 'SetAvatarDirection', setDirectionValue: {IntValue: 1}, isReverse: {Value: true}}, " +
                     "{'$type': 'PlaySkeletonAnimation', animName: {Value: 'open'}, timeScale: {Value: 2}, finishEvent: {Name: 'done'}}], " +
                     "Transitions: [{EventName: 'done', ToState: 'turn'}]}, {Name: 'turn', Actions: [{'$type': 'TargetSkeletonAnimationDirection', " +
                     "target: {Name: 'target'}}, {'$type': 'InputSkeletonAnimationDirection', isUpdate: {Value: true}}]}",
@@ -94,18 +95,68 @@ namespace Game.Tests
                 target.transform.position = new Vector3(-2, 0);
                 fsm.Fsm.GetFsmGameObject("target").Value = target;
                 var skeleton = fsm.GetComponent<Spine.Unity.SkeletonAnimation>().skeleton;
+                var avatar = fsm.GetComponent<Avatar>();
                 Frames(1);
                 Assert.True(skeleton.FlipX);
                 Assert.Equal(FaceDirection.LEFT, fsm.Fsm.GetFsmEnum("face").Value);
+                Assert.Equal(FaceDirection.RIGHT, avatar.faceDirection);
                 Assert.Equal("open", fsm.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
                 Seconds(0.45f);
                 Assert.Equal("start", fsm.State());
                 Seconds(0.1f);
                 Assert.Equal("turn", fsm.State());
                 Assert.False(skeleton.FlipX);
+                Assert.Equal(FaceDirection.LEFT, avatar.faceDirection);
                 CrossPlatformInputManager.SetAxis("Horizontal", 0.5f);
                 Frames(1);
                 Assert.True(skeleton.FlipX);
+            });
+        }
+
+        [Fact]
+        public void The_direction_actions_look_at_pos_without_a_target()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'TargetSkeletonAnimationDirection', pos: {Name: 'p'}}, {'$type': 'GetDirection', " +
+                    "target: {Name: 'target'}, pos: {Name: 'p'}, directionValue: {Name: 'dir'}, isUpdate: {Value: true}}]}",
+                    "Vector3Variables: [{Name: 'p', Value: [3, 0, 0]}], EnumVariables: [{Name: 'dir', EnumName: 'FaceDirection'}], GameObjectVariables: [{Name: 'target'}]",
+                    "{type: 'SkeletonAnimation'}, {type: 'Avatar', skel: '#'}, ");
+                fsm.Fsm.GetFsmGameObject("target").Value = new GameObject("target");
+                Frames(1);
+                Assert.True(fsm.GetComponent<Spine.Unity.SkeletonAnimation>().skeleton.FlipX);
+                Assert.Equal(FaceDirection.RIGHT, fsm.Fsm.GetFsmEnum("dir").Value);
+                fsm.Fsm.GetFsmGameObject("target").Value = null;
+                Frames(1);
+                Assert.Equal(FaceDirection.LEFT, fsm.Fsm.GetFsmEnum("dir").Value);
+                fsm.Fsm.GetFsmVector3("p").Value = new Vector3(-3, 0);
+                Frames(1);
+                Assert.Equal(FaceDirection.RIGHT, fsm.Fsm.GetFsmEnum("dir").Value);
+            });
+        }
+
+        [Fact]
+        public void PlaySkeletonAnimations_waits_on_the_last_object_with_a_skeleton()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'PlaySkeletonAnimations', gameObjects: [{Value: '#a'}, {Value: '#b'}], animName: {Value: 'open'}, " +
+                    "timeScale: {Value: 2}, finishEvent: {Name: 'done'}}], Transitions: [{EventName: 'done', ToState: 'end'}]}, {Name: 'end'}",
+                    "", "", "{name: 'a', components: [{type: 'SkeletonAnimation'}]}, {name: 'b'}");
+                Seconds(0.55f);
+                Assert.Equal("end", fsm.State());
+            });
+        }
+
+        [Fact]
+        public void The_avatar_actions_end_on_an_object_without_their_component_and_their_state_is_left()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'AvatarInterruptEvent'}, {'$type': 'AvatarMove'}, {'$type': 'PlayAvatarSkeletonAnimation', " +
+                    "finishEvent: {Name: 'done'}}, {'$type': 'PlaySkeletonAnimation', finishEvent: {Name: 'done'}}], Transitions: [{EventName: 'FINISHED', ToState: 'end'}]}, {Name: 'end'}");
+                Assert.DoesNotContain("Exception", Shown.Output(() => Frames(1)));
+                Assert.Equal("end", fsm.State());
             });
         }
 

@@ -112,7 +112,7 @@ namespace Game.Tests
             return J("{name: 'room1', components: [{type: 'GameScene', defaultPos: [2, 0]}], children: [{name: 'nav', components: [{type: 'PolyNav2D'}, "
                 + "{type: 'BoxCollider2D', size: [16, 6]}]}]}").Also(r => ((JArray)r["components"]).Add(Fsm("room", "spawn", "", State("spawn", new[] {
                 A("MonsterSpawn", "{parent: {Value: '#'}, gameObjects: [{Value: '@xiaoyao'}], monsters: {Name: 'monsters'}, monsterInfos: [{initPos: [-3, 0, 0], faceDirection: 'RIGHT', "
-                + "id: 1, initEvent: {Name: 'spawned'}, templates: ['@buffEffects'], tempNames: [{Value: 'buff'}]}]}") }))));
+                + "id: 1, initEvent: {Name: 'spawned'}, templates: ['@buffEffects'], tempNames: [{Value: 'buff'}]}]}") }, "FINISHED", "spawned"), State("spawned", new JObject[0]))));
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Game.Tests
             Put("player", J("{name: 'HitText', children: [{name: 'text', components: [{type: 'TextMesh'}, {type: 'Animation'}]}]}"));
             Put("huoyanshan", Room());
             Put("huoyanshan", Monster());
-            Put("huoyanshan", J("{name: 'buffEffects', type: 'FsmTemplate', Fsm: {Variables: {GameObjectVariables: [{Name: 'effects'}]}}}").Also(t => t["Fsm"]["States"] = new JArray(
+            Put("huoyanshan", J("{name: 'buffEffects', type: 'FsmTemplate', Fsm: {Variables: {GameObjectVariables: [{Name: 'effects'}]}, GlobalTransitions: [{EventName: 'again', ToState: 'show'}]}}").Also(t => t["Fsm"]["States"] = new JArray(
                 State("init", new[] { A("GameObjectInit", "{paths: [{Value: 'hpBar'}], saveNames: [{Value: 'effects'}]}") }, "FINISHED", "show"),
                 State("show", new[] { A("RefreshEffectBuff", "{parent: {Name: 'effects'}}") }))));
             Host.Start();

@@ -61,6 +61,7 @@ namespace Game.Tests
                 var hero = Player.current;
                 Assert.Equal(GameManager.Instance.config.GetMonsterData(1).props, monster.battleObj.Props);
                 Assert.Contains(monster.gameObject, PlayMakerGlobals.Instance.Variables.GetFsmArray("monsters").Values);
+                Assert.Equal("spawned", State(Object.FindObjectOfType<GameScene>(), "room"));
                 // Pushed right the joystick walks the hero 3 units a second (MOVE_SPEED 100 x Scale 30) until let go.
                 Host.Run("drag " + Hud + "/joystick 80 0");
                 Host.Run("wait 0.5");
@@ -284,6 +285,20 @@ namespace Game.Tests
                 SceneKit.Seconds(0.1f);
                 Assert.Equal(hp + 5, bo.CurHp);
                 Assert.Equal("5", monster.transform.Find("RestoreBloodText(Clone)").GetComponentInChildren<TextMesh>().text);
+
+                // Its effects' state left and entered again shows a new buff's effect; a buff gone while its effect loads leaves none.
+                PlayMakerFSM.FindFsmOnGameObject(monster.gameObject, "buff").SendEvent("again");
+                bo.AddBuff(201);
+                SceneKit.Seconds(0.1f);
+                Assert.NotNull(monster.hpBar.transform.Find("burn(Clone)"));
+                var buffs = monster.GetComponent<BattleBuff>();
+                buffs.RemoveBuff(201);
+                SceneKit.Frames(1);
+                bo.AddBuff(201);
+                SceneKit.Frames(1);
+                buffs.RemoveBuff(201);
+                SceneKit.Seconds(0.5f);
+                Assert.Null(monster.hpBar.transform.Find("burn(Clone)"));
             });
         }
 

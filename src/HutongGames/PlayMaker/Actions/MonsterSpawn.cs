@@ -24,7 +24,7 @@ namespace HutongGames.PlayMaker.Actions {
 
         public override void OnEnter() {
             base.OnEnter();
-            // With no prefabs the action finishes at once. Otherwise it never calls Finish.
+            // With no prefabs the action finishes at once, otherwise once every prefab is spawned.
             if(gameObjects.Length <= 0) {
                 Finish();
                 return;
@@ -52,7 +52,7 @@ namespace HutongGames.PlayMaker.Actions {
                     if(monster != null)
                         monster.avatar.faceDirection = monsterInfos[k].faceDirection;
                     // Id 0 keeps the prefab's own stats.
-                    if(monsterInfos[k].id != 0) {
+                    if(monster != null && monsterInfos[k].id != 0) {
                         var data = GameManager.Instance.config.GetMonsterData(monsterInfos[k].id);
                         monster.Init(data.props);
                         monster.exp = data.exp;
@@ -79,6 +79,7 @@ namespace HutongGames.PlayMaker.Actions {
                         fsms[i].SendEvent(monsterInfos[k].initEvent.Name);
                 }
             }
+            Finish();
         }
     }
 }

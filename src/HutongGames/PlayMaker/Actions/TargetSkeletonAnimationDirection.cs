@@ -42,11 +42,11 @@ namespace HutongGames.PlayMaker.Actions
         }
         void UpdateDirection()
         {
-            // Starts at the world origin, so with no target the avatar faces x = 0.
+            // Starts at the world origin, so with neither target nor pos the avatar faces x = 0.
             var tarPos = Vector2.zero;
             if (!pos.IsNone)
             {
-                pos = pos.Value;
+                tarPos = pos.Value;
             }
 
             if (target.Value != null)
@@ -54,7 +54,7 @@ namespace HutongGames.PlayMaker.Actions
                 // Only x matters; the target's height is ignored.
                 tarPos = target.Value.transform.position;
             }
-            Vector2 self = Owner.transform.position;
+            Vector2 self = avatar.transform.position;
             // Equal x leaves the avatar unflipped.
             avatar.skel.skeleton.FlipX = self.x >= tarPos.x ? false : true;
         }
