@@ -154,12 +154,12 @@ public class ElementSkillUI : UI
                 }
             });
             var id = eleMgr.GetSkillLoaded(CustomVars.Instance.ELEMENT_SLOT_INDEXS[i]);
-            if (id != 0)
+            SkillItem curItem;
+            // dict only has unlocked skills, so a saved slot whose skill is locked again shows
+            // empty.
+            if (id != 0 && dict.TryGetValue(id, out curItem))
             {
                 var temp = trans.GetChild(0).GetComponent<SkillItem>();
-                // Throws if a saved slot holds an id that is not an unlocked skill, since dict
-                // only has unlocked ones.
-                var curItem = dict[id];
                 Copy(temp, curItem);
             }
         }

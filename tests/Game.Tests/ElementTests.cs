@@ -124,6 +124,22 @@ namespace Game.Tests
             }, data);
         }
 
+        [Fact]
+        public void A_slot_whose_skill_is_locked_again_opens_empty_and_the_other_slots_still_load()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                var slots = CustomVars.Instance.ELEMENT_SLOT_INDEXS;
+                // 103 needs 50 of item 3, which the player no longer holds.
+                GameManager.Instance.propsManager.LoadSkill(slots[0], 103);
+                GameManager.Instance.propsManager.LoadSkill(slots[1], 102);
+                var page = OpenSkillPage();
+                Assert.Null(Slot(page, 0).data);
+                Assert.Equal(102, Slot(page, 1).data.id);
+            });
+        }
+
         static ElementUI OpenElements()
         {
             Host.Start();
