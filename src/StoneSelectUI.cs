@@ -42,6 +42,8 @@ public class StoneSelectUI : UI {
 				// Copied per iteration so each toggle handler keeps its own stone index.
 				var idx = i;
 				var stone = stones.GetChild(i);
+				// The view is reused, so the listener of the skill set before goes first.
+				stone.GetComponent<Toggle>().onValueChanged.RemoveAllListeners();
 				stone.GetComponent<Toggle>().onValueChanged.AddListener(selected => {
 					if (selected)
 					{

@@ -140,6 +140,25 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void Picking_a_stone_saves_it_for_the_skill_shown_and_not_for_one_shown_before()
+        {
+            World.Run(() =>
+            {
+                const string stone = "{name: 's', components: [{type: 'Image'}, {type: 'Toggle'}], children: [{name: 'Text', components: [{type: 'Text'}]}]}";
+                var ui = Make("{name: 'StoneSelectUI', components: [{type: 'StoneSelectUI', stones: '#stones', selectImg: '#mark', closeBtn: '#close'}], " +
+                    "children: [{name: 'stones', children: [" + stone + ", " + stone + "]}, {name: 'mark'}, {name: 'close', components: [{type: 'Button'}]}]}").GetComponent<StoneSelectUI>();
+                var data = new SkillDataObsolete { stones = new[] { new StoneData(), new StoneData() } };
+                SkillInfo first = new SkillInfo(1, data), second = new SkillInfo(2, data);
+                ui.Sprites = new Sprite[2];
+                ui.Skill = first;
+                ui.Skill = second;
+                Click(ui.transform.Find("stones").GetChild(1).GetComponent<Toggle>());
+                Assert.Equal(1, second.SelectStone);
+                Assert.Equal(0, first.SelectStone);
+            });
+        }
+
         static ElementUI OpenElements()
         {
             Host.Start();
