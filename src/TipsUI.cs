@@ -20,7 +20,7 @@ public class TipsUI : UI
     public void ShowTips(string tips)
     {
         // Only the first tip starts a Show chain. Later tips wait in the queue, and each running
-        // Show pulls the next one.
+        // Show, or the last tip on screen when it has finished rising, pulls the next one.
         if (!started)
         {
             started = true;
@@ -52,7 +52,9 @@ public class TipsUI : UI
                 trans.SetParent(null);
                 Destroy(trans.gameObject);
                 //如果是最后一条，需要注销UI
-                if (tipses.Count == 1)
+                // With no other tip left on screen the Show chain has stopped, so a queued tip
+                // starts here.
+                if (tipses.Count > 0 && transform.childCount == 1)
                 {
                     StartCoroutine(Show(tipses.Dequeue()));
                 }

@@ -159,6 +159,23 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void Tips_asked_for_after_the_last_one_started_all_show_in_turn()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                UIMgr.LoadUI<TipsUI>().ShowTips("a");
+                Seconds(0.5f);
+                UIMgr.LoadUI<TipsUI>().ShowTips("b");
+                UIMgr.LoadUI<TipsUI>().ShowTips("c");
+                Seconds(0.5f);
+                Assert.Equal("b", Tip());
+                Seconds(0.4f);
+                Assert.Equal("c", Tip());
+            });
+        }
+
         static ElementUI OpenElements()
         {
             Host.Start();
