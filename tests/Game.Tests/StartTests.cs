@@ -76,6 +76,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void The_hero_walks_to_a_tapped_level_at_the_map_speed_and_then_opens_its_card()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                GameManager.Instance.config.SceneConfigs[0].Unlocked = true;
+                Click(UnityEngine.Object.FindObjectOfType<InitialScreen>().bg);
+                var map = UnityEngine.Object.FindObjectOfType<LevelScreen>();
+                // Level 1 to level 2 is about 524 map units: 1.31 s at 400 a second.
+                Click(Level(map, 1));
+                Seconds(1.2f);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<LevelSelectUI>());
+                Seconds(0.3f);
+                Assert.Equal(Level(map, 1).transform.localPosition, map.player.transform.localPosition);
+                Assert.Equal(GameManager.Instance.config.SceneConfigs[1].name, UnityEngine.Object.FindObjectOfType<LevelSelectUI>().nameText.text);
+            });
+        }
+
+        [Fact]
         public void Escape_on_the_map_answered_no_keeps_the_map()
         {
             World.Run(() =>
