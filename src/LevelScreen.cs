@@ -247,7 +247,8 @@ public class LevelScreen : UI
                     }
                     TryGetPath(src.channelsInfo[i].levelPoint, src.channelsInfo[i], dest, ref points, ref succ);
                 }
-                if (!succ)
+                // The start point pushed no channel, so it has none to pop.
+                if (!succ && channel.levelPoint != null)
                 {
                     points.Pop();
                 }
