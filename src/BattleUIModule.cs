@@ -52,11 +52,13 @@ public class BattleUIModule : UIModule<BattleUI>
     private const float comboLimitTime = 2f;
     public int[] collectAssets;
     CompositeDisposable levelFinishedCom;
+    CompositeDisposable itemCom;
 
     protected override void OnInit()
     {
         base.OnInit();
         levelFinishedCom = new CompositeDisposable();
+        itemCom = new CompositeDisposable().AddTo(ui);
         collectAssets = new int[GameUtils.GetEnumCount<AssetType>()];
         completeTime = 0;
         deadCount = 0;
@@ -143,6 +145,8 @@ public class BattleUIModule : UIModule<BattleUI>
 
     void RefreshItem(UniRx.Unit u)
     {
+        // The item buttons' handlers of the last refresh go first, so one press runs one handler.
+        itemCom.Clear();
         int curIndex = 0;
         int[] curItems = GameManager.Instance.itemManager.GetCurUseBattleItem();
         for (int i = 0; i < ui.BattleUiItems.Length; i++)
@@ -178,11 +182,11 @@ public class BattleUIModule : UIModule<BattleUI>
                         {
                             CrossPlatformInputManager.SetButtonDown("UseItem" + btnindex.ToString());
                         }
-                    }).AddTo(ui);
+                    }).AddTo(itemCom);
                     ui.BattleUiItems[i].itemBtn.OnPointerUpAsObservable().Subscribe(data =>
                     {
                         CrossPlatformInputManager.SetButtonUp("UseItem" + btnindex.ToString());
-                    }).AddTo(ui);
+                    }).AddTo(itemCom);
                 }
             }
         }
