@@ -195,6 +195,7 @@ public class BattleUIModule : UIModule<BattleUI>
     protected override void OnDeinit()
     {
         base.OnDeinit();
+        levelFinishedCom.Dispose();
         GameManager.Instance.itemManager.itemChangedCb -= OnItemChanged;
         EventBus.UnsubscribeEvent<Player>(EventType.OnPlayerInited, OnPlayerInited);
         EventBus.UnsubscribeEvent<Role, RoleDamegeEventArgs>(EventType.OnRoleDamaged, OnRoleDamaged);
