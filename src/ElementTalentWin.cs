@@ -49,7 +49,7 @@ public class ElementTalentWin : Level1Window {
 			img.sprite = propIcons.sprites[(int)data.type];
 			img.SetNativeSize();
 		}
-		if (talent.talentLevel < talent.talents.Length)
+		if (talent.talentLevel < talent.talents.Length - 1)
 		{
 			for (int i = 0; i < cur.nextLevelCosts.Length && i < costGo.transform.childCount; i++)
 			{
