@@ -23,7 +23,11 @@ public class ContentPlayer : MonoBehaviour
 
     void OnEnable()
     {
-        unused = new Queue<Text>();
+        // The pool outlives a disable, so lines pooled before it are reused after it.
+        if (unused == null)
+        {
+            unused = new Queue<Text>();
+        }
     }
 
     public void ShowContent(string content,float duration,Action cb)
