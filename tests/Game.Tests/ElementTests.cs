@@ -130,6 +130,58 @@ namespace Game.Tests
             }, data);
         }
 
+        [Fact]
+        public void A_slot_whose_skill_is_locked_again_opens_empty_and_the_other_slots_still_load()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                var slots = CustomVars.Instance.ELEMENT_SLOT_INDEXS;
+                // 103 needs 50 of item 3, which the player no longer holds.
+                GameManager.Instance.propsManager.LoadSkill(slots[0], 103);
+                GameManager.Instance.propsManager.LoadSkill(slots[1], 102);
+                var page = OpenSkillPage();
+                Assert.Null(Slot(page, 0).data);
+                Assert.Equal(102, Slot(page, 1).data.id);
+            });
+        }
+
+        [Fact]
+        public void Picking_a_stone_saves_it_for_the_skill_shown_and_not_for_one_shown_before()
+        {
+            World.Run(() =>
+            {
+                const string stone = "{name: 's', components: [{type: 'Image'}, {type: 'Toggle'}], children: [{name: 'Text', components: [{type: 'Text'}]}]}";
+                var ui = Make("{name: 'StoneSelectUI', components: [{type: 'StoneSelectUI', stones: '#stones', selectImg: '#mark', closeBtn: '#close'}], " +
+                    "children: [{name: 'stones', children: [" + stone + ", " + stone + "]}, {name: 'mark'}, {name: 'close', components: [{type: 'Button'}]}]}").GetComponent<StoneSelectUI>();
+                var data = new SkillDataObsolete { stones = new[] { new StoneData(), new StoneData() } };
+                SkillInfo first = new SkillInfo(1, data), second = new SkillInfo(2, data);
+                ui.Sprites = new Sprite[2];
+                ui.Skill = first;
+                ui.Skill = second;
+                Click(ui.transform.Find("stones").GetChild(1).GetComponent<Toggle>());
+                Assert.Equal(1, second.SelectStone);
+                Assert.Equal(0, first.SelectStone);
+            });
+        }
+
+        [Fact]
+        public void Tips_asked_for_after_the_last_one_started_all_show_in_turn()
+        {
+            World.Run(() =>
+            {
+                Host.Start();
+                UIMgr.LoadUI<TipsUI>().ShowTips("a");
+                Seconds(0.5f);
+                UIMgr.LoadUI<TipsUI>().ShowTips("b");
+                UIMgr.LoadUI<TipsUI>().ShowTips("c");
+                Seconds(0.5f);
+                Assert.Equal("b", Tip());
+                Seconds(0.4f);
+                Assert.Equal("c", Tip());
+            });
+        }
+
         static ElementUI OpenElements()
         {
             Host.Start();
