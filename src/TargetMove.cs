@@ -92,8 +92,8 @@ public class TargetMove : FsmStateAction {
 				pointIsValue = nav2d.PointIsValid(newPos);
 			}
 			// When the step leaves the navmesh, the owner either slides to the nearest edge point
-			// or stays put; either way navEvent fires.
-			if(isPointIsValid.Value&&!pointIsValue) {
+			// or stays put (always, while no navmesh is current); either way navEvent fires.
+			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
                 newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
 			} else if(pointIsValue) {

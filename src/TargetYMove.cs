@@ -71,9 +71,9 @@ public class TargetYMove : FsmStateAction {
 			if(nav2d != null) {
 				pointIsValue = nav2d.PointIsValid(newPos);
 			}
-			// An off-mesh step is clamped to the navmesh edge or skipped, and navEvent is sent in
-			// both cases.
-			if(isPointIsValid.Value&&!pointIsValue) {
+			// An off-mesh step is clamped to the navmesh edge or skipped (always, while no navmesh
+			// is current), and navEvent is sent in both cases.
+			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
                 newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
 			} else if(pointIsValue) {

@@ -62,9 +62,9 @@ public class UpDownMove : FsmStateAction {
 			if(nav2d != null) {
 				pointIsValue = nav2d.PointIsValid(newPos);
 			}
-			// Blocked steps snap to the navmesh edge only when isPointIsValid is set; navEvent
-			// fires whenever the new point is off the mesh.
-			if(isPointIsValid.Value&&!pointIsValue) {
+			// Blocked steps snap to the navmesh edge only when isPointIsValid is set and a navmesh
+			// is current; navEvent fires whenever the new point is off the mesh or there is none.
+			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
                 newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
 			} else if(pointIsValue) {

@@ -137,6 +137,20 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void With_no_nav_map_the_nav_moves_stay_put_and_send_their_nav_event()
+        {
+            World.Run(() =>
+            {
+                var moves = new[] { "LineMove', holdTime: {Value: 5}, NavEvent", "NormalizedMove', holdTime: {Value: 5}, normalizedV3: {Value: [1, 0, 0]}, NavEvent",
+                    "PosMove', singlePos: {Value: [3, 0, 0]}, NavEvent", "UpDownMove', targetObject: {Value: '#'}, navEvent" }.Select(m => Fsm("{Name: 'start', Actions: "
+                    + "[{'$type': '" + m + ": {Name: 'nav'}, speed: {Value: 2}, isNav: {Value: true}, isPointIsValid: {Value: true}}], " + Done)).ToArray();
+                Fsm("{Name: 'start', Actions: [{'$type': 'NavCorrection'}]}");
+                Assert.DoesNotContain("Exception", Shown.Output(() => Frames(2)));
+                Assert.All(moves, m => Assert.Equal(("edge", Vector3.zero), (m.State(), m.transform.position)));
+            });
+        }
+
         // The player's touch: a trigger box tagged Player on a Role (and body) of the player's camp.
         const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
             "{type: 'Rigidbody2D'}, {type: 'Role', roleCamp: 'PLAYER'}]}";

@@ -108,9 +108,9 @@ namespace HutongGames.PlayMaker.Actions
 		            pointValid = nav.PointIsValid(targetPos);
 		        }
 
-		        // With isPointIsValid set the owner is slid to the nearest edge point; otherwise
-		        // an invalid step is not taken at all.
-		        if(isPointIsValid.Value && !pointValid) {
+		        // With isPointIsValid set the owner is slid to the nearest edge point; otherwise,
+		        // or while no nav map is current, an invalid step is not taken at all.
+		        if(isPointIsValid.Value && !pointValid && nav != null) {
 		            var closerEdgePoint = nav.GetCloserEdgePoint(currentPosition,targetPos);
 		            targetPos = closerEdgePoint;
 		            go.transform.position = targetPos;

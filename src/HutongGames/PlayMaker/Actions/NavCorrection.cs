@@ -32,7 +32,7 @@ namespace HutongGames.PlayMaker.Actions
 
 	        // Passing the current position as both arguments asks for the edge point closest to
 	        // where the owner already stands.
-	        if(!pointValid) {
+	        if(!pointValid && nav != null) {
 	        	var closerEdgePoint = nav.GetCloserEdgePoint(currentPosition,currentPosition);
 	            currentPosition = closerEdgePoint;
 	        	go.transform.position = currentPosition;

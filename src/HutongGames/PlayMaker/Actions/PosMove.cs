@@ -132,7 +132,7 @@ namespace HutongGames.PlayMaker.Actions
 		            pointValid = nav.PointIsValid(targetPos);
 		        }
 
-		        if(isPointIsValid.Value && !pointValid) {
+		        if(isPointIsValid.Value && !pointValid && nav != null) {
 		            var closerEdgePoint = nav.GetCloserEdgePoint(currentPosition,targetPos);
 		            targetPos = closerEdgePoint;
 		            go.transform.position = targetPos;
