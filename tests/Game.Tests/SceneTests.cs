@@ -151,6 +151,23 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void A_path_move_walks_a_list_of_3D_points_and_a_fast_nav_move_stops_on_its_point()
+        {
+            World.Run(() =>
+            {
+                var listed = Fsm("{Name: 'start', Actions: [{'$type': 'PosMove', speed: {Value: 3}, posList: {Vector3Values: [[1, 0, 0], [1, 1, 0]]}, "
+                    + "finishEvent: {Name: 'done'}}], " + Done);
+                Nav(10, 6);
+                var fast = Fsm("{Name: 'start', Actions: [{'$type': 'PosMove', speed: {Value: 15}, singlePos: {Value: [2.38, 0, 0]}, isNav: {Value: true}, "
+                    + "finishEvent: {Name: 'done'}}], " + Done);
+                Seconds(1);
+                Assert.Equal(new[] { "end", "end" }, new[] { listed.State(), fast.State() });
+                Assert.Equal(new Vector2(1, 1), (Vector2)listed.transform.position, new Near(0.1f));
+                Assert.Equal(new Vector2(2.38f, 0), (Vector2)fast.transform.position, new Near(0.1f));
+            });
+        }
+
         // The player's touch: a trigger box tagged Player on a Role (and body) of the player's camp.
         const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
             "{type: 'Rigidbody2D'}, {type: 'Role', roleCamp: 'PLAYER'}]}";

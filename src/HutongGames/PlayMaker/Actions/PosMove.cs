@@ -53,9 +53,10 @@ namespace HutongGames.PlayMaker.Actions
 
 			if(!posList.IsNone && posList.Length > 0) {
 				for(int i = 0;i < posList.Length;i++) {
-					// Each element is unboxed straight to Vector2, so posList must hold Vector2
-					// values; path writers here store them that way.
-					paths.Add((Vector2)((object[])posList.Values)[i]);
+					// The path writers here store Vector2 values; a list filled in as declared
+					// holds Vector3 values, of which x and y are taken.
+					object pos = ((object[])posList.Values)[i];
+					paths.Add(pos is Vector3 ? (Vector2)(Vector3)pos : (Vector2)pos);
 				}
 			} else if(!singlePos.IsNone) {
 				paths.Add(singlePos.Value);
@@ -124,6 +125,23 @@ namespace HutongGames.PlayMaker.Actions
             	// left.
             	curAvatar.skel.skeleton.FlipX = (currentPosition.x - curTargetPos.x) >= 0 ? false : true;
             }
+            // Each axis is clamped so one step cannot pass the waypoint, which keeps the 0.1
+            // arrival check reachable at high speed, on the navigation area or off it.
+            if(direction.y < 0 && targetPos.y < curTargetPos.y) {
+            	targetPos.y = curTargetPos.y;
+            }
+            
+            if(direction.y > 0 && targetPos.y > curTargetPos.y) {
+            	targetPos.y = curTargetPos.y;
+            }
+
+            if(direction.x < 0 && targetPos.x < curTargetPos.x) {
+            	targetPos.x = curTargetPos.x;
+            }
+            
+            if(direction.x > 0 && targetPos.x > curTargetPos.x) {
+            	targetPos.x = curTargetPos.x;
+            }
             if(isNav.Value) {
 	            //检测导航点，如果导航点过于靠近导航区域边缘，忽略掉
 	            PolyNav2D nav = PolyNav2D.current;
@@ -144,28 +162,9 @@ namespace HutongGames.PlayMaker.Actions
 		            Fsm.Event(NavEvent);
 		        }
 	        }else {
-		        // Off the navigation area, each axis is clamped so one step cannot pass the
-		        // waypoint, which keeps the 0.1 arrival check reachable at high speed.
-		        if(direction.y < 0 && targetPos.y < curTargetPos.y) {
-		        	targetPos.y = curTargetPos.y;
-		        }
-		        
-		        if(direction.y > 0 && targetPos.y > curTargetPos.y) {
-		        	targetPos.y = curTargetPos.y;
-		        }
-
-		        if(direction.x < 0 && targetPos.x < curTargetPos.x) {
-		        	targetPos.x = curTargetPos.x;
-		        }
-		        
-		        if(direction.x > 0 && targetPos.x > curTargetPos.x) {
-		        	targetPos.x = curTargetPos.x;
-		        }
 	        	go.transform.position = targetPos;
 	        }
 
-	        // The navigation branch has no such clamp, so the owner can only arrive there if a
-	        // step lands within 0.1 of the waypoint.
 	        var distance = Vector2.Distance(go.transform.position,curTargetPos);
 	        
 	        if(distance <= 0.1f) {
