@@ -96,8 +96,9 @@ public class RoleJump : FsmStateAction
          }
          Owner.transform.position = movePos;
       }
-      // Checked after moving so the frame that reaches the top still applies its final step.
-      if (curHigh >= jumpHigh.Value)
+      // Checked after moving so the frame that reaches the top still applies its final step. An
+      // upward jump whose speed has run out short of jumpHigh ends there, at its top.
+      if (curHigh >= jumpHigh.Value || jumpType == JumpType.Up && speed <= 0)
       {
          Finish();
          Fsm.Event(finishEvent);

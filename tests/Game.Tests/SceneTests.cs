@@ -71,6 +71,7 @@ namespace Game.Tests
                     "jumpMoveValue: {Value: [1, 0]}, jumpMoveSpeed: {Value: 30}, moveScale: {Value: [1, 1]}, finishEvent: {Name: 'done'}}], " + Done);
                 var down = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Down', jumpHigh: {Value: 2}, jumpSpeed: {Value: 6}, " +
                     "finishEvent: {Name: 'done'}}], " + Done);
+                var high = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Up', jumpHigh: {Value: 1}, jumpSpeed: {Value: 6}, finishEvent: {Name: 'done'}}], " + Done);
                 Frames(60);
                 Assert.Equal("end", up.State());
                 Assert.Equal(0.5f, up.transform.position.y, 4);
@@ -78,6 +79,8 @@ namespace Game.Tests
                 Assert.Equal("end", down.State());
                 Assert.Equal(-2f, down.transform.position.y, 4);
                 Assert.Equal(0f, down.transform.position.x);
+                Assert.Equal("end", high.State());
+                Assert.Equal(0.55f, high.transform.position.y, 2);
             });
         }
 
