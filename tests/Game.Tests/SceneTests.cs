@@ -171,6 +171,20 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void A_box_collider_move_marks_the_box_corners_once_however_often_it_is_entered()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'BoxColliderPos', BoxCollider2D: '#area'}]}", "", "",
+                    "{name: 'area', components: [{type: 'BoxCollider2D', size: [2, 1]}]}");
+                Frames(1);
+                fsm.SendEvent("again");
+                Frames(1);
+                Assert.Equal(new Vector2(1, 0.5f), (Vector2)PlayerLoop.Roots().Single(g => g.name == "test2").transform.position);
+            });
+        }
+
         // The player's touch: a trigger box tagged Player on a Role (and body) of the player's camp.
         const string Player = "{name: 'player', tag: 'Player', components: [{type: 'BoxCollider2D', size: [0.4, 0.4], isTrigger: true}, " +
             "{type: 'Rigidbody2D'}, {type: 'Role', roleCamp: 'PLAYER'}]}";

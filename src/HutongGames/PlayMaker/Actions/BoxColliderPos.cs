@@ -25,10 +25,10 @@ namespace HutongGames.PlayMaker.Actions {
                 points[loop] = BoxCollider2D.transform.TransformPoint(points[loop]);
             }
 
-            // A marker GameObject named "test" plus its index is created at each corner on every
-            // entry.
+            // A marker GameObject named "test" plus its index is put at each corner on every
+            // entry; it is made on the first and found again after that.
             for (int loop = 0; loop < points.Length; loop++) {
-                GameObject go = new GameObject("test" + loop);
+                GameObject go = GameObject.Find("test" + loop) ?? new GameObject("test" + loop);
                 go.transform.position = points[loop];
             }
 
