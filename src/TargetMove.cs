@@ -107,7 +107,7 @@ public class TargetMove : FsmStateAction {
 
 		// Arrival is checked against the position actually reached, so a blocked nav move may
 		// never finish.
-		var magnitude = (go.transform.position - targetPos).magnitude;
+		var magnitude = ((Vector2)(go.transform.position - targetPos)).magnitude;
 		if(magnitude < 0.1f) {
 			Fsm.Event(finishEvent);
 		}

@@ -85,7 +85,7 @@ public class TargetYMove : FsmStateAction {
 			go.transform.position = newPos;
 		}
 		// finishEvent fires every frame while within 0.1 units, not just once.
-		var magnitude = (go.transform.position - targetPos).magnitude;
+		var magnitude = ((Vector2)(go.transform.position - targetPos)).magnitude;
 		if(magnitude < 0.1f) {
 			Fsm.Event(finishEvent);
 		}

@@ -77,7 +77,7 @@ public class UpDownMove : FsmStateAction {
 		}
 		// The 0.1 threshold keeps it from overshooting back and forth forever; finishEvent repeats
 		// while inside it.
-		var magnitude = (go.transform.position - targetPos).magnitude;
+		var magnitude = ((Vector2)(go.transform.position - targetPos)).magnitude;
 		if(magnitude < 0.1f) {
 			Fsm.Event(finishEvent);
 		}

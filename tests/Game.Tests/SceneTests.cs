@@ -172,6 +172,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A_move_to_a_target_arrives_whatever_the_owner_depth()
+        {
+            World.Run(() =>
+            {
+                var goal = new GameObject("goal");
+                goal.transform.position = new Vector3(0, 1);
+                var moves = new[] { "UpDownMove'", "TargetMove'", "TargetYMove', holdX: {Value: 0}" }.Select(m => Fsm("{Name: 'start', Actions: [{'$type': '" + m
+                    + ", targetObject: {Name: 'goal'}, speed: {Value: 3}, finishEvent: {Name: 'done'}}], " + Done, "GameObjectVariables: [{Name: 'goal'}]")).ToArray();
+                foreach (var m in moves)
+                {
+                    m.Fsm.GetFsmGameObject("goal").Value = goal;
+                    m.transform.position = new Vector3(0, 0, 1);
+                }
+                Seconds(1);
+                Assert.All(moves, m => Assert.Equal("end", m.State()));
+            });
+        }
+
+        [Fact]
         public void A_box_collider_move_marks_the_box_corners_once_however_often_it_is_entered()
         {
             World.Run(() =>
