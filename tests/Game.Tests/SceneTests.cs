@@ -85,6 +85,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A_parabolic_move_from_its_own_target_just_drops_for_its_extra_time()
+        {
+            World.Run(() =>
+            {
+                var thrown = Fsm("{Name: 'start', Actions: [{'$type': 'ParabolicMove', targetPos: {Value: [0, 0, 0]}, finishEvent: {Name: 'done'}}], " + Done);
+                Seconds(0.5f);
+                Assert.Equal("end", thrown.State());
+                Assert.Equal(0f, thrown.transform.position.x);
+                Assert.InRange(thrown.transform.position.y, -0.55f, -0.45f);
+            });
+        }
+
+        [Fact]
         public void A_line_move_runs_speed_times_holdTime_and_stops_at_the_nav_edge()
         {
             World.Run(() =>

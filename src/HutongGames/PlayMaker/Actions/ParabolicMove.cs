@@ -40,8 +40,8 @@ namespace HutongGames.PlayMaker.Actions
             // take 1 s.
             time = Vector3.Distance(firstPos, endPos) / ShotSpeed;
             // Vertical speed is raised by -0.5·g·t so that gravity brings the owner back to the
-            // target height after t seconds.
-            speed = new Vector3((endPos.x - firstPos.x) / time, (endPos.y - firstPos.y) / time - 0.5f * g * time, (endPos.z - firstPos.z) / time);
+            // target height after t seconds. An owner already at the target gets no launch speed.
+            speed = time > 0 ? new Vector3((endPos.x - firstPos.x) / time, (endPos.y - firstPos.y) / time - 0.5f * g * time, (endPos.z - firstPos.z) / time) : Vector3.zero;
             
             time += addTime;
             curTime = 0;
