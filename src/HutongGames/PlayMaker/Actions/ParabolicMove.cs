@@ -52,16 +52,15 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnUpdate()
         {
 
-            // Steps by fixedDeltaTime rather than the frame time, so the arc's duration depends on
-            // how often OnUpdate runs.
-            Gravity.y = g * (dTime += Time.fixedDeltaTime);
-            go.transform.position += (speed + Gravity) * Time.fixedDeltaTime;
+            // Steps by the frame time, so the arc takes the same real time at any frame rate.
+            Gravity.y = g * (dTime += Time.deltaTime);
+            go.transform.position += (speed + Gravity) * Time.deltaTime;
             // Atan of vertical over horizontal speed gives the tilt in degrees; it lies within
             // ±90, so flight to the left is not mirrored.
             currentAngle.z = Mathf.Atan((speed.y + Gravity.y) / speed.x) * Mathf.Rad2Deg;
 
             go.transform.eulerAngles = currentAngle;
-            curTime += Time.fixedDeltaTime;
+            curTime += Time.deltaTime;
 
             // The extra addTime lets the owner keep falling past the target; finishEvent is sent
             // on every frame after that and the action is never finished here.
