@@ -92,8 +92,8 @@ public class TargetMove : FsmStateAction {
 				pointIsValue = nav2d.PointIsValid(newPos);
 			}
 			// When the step leaves the navmesh, the owner either slides to the nearest edge point
-			// or stays put; either way navEvent fires.
-			if(isPointIsValid.Value&&!pointIsValue) {
+			// or stays put (always, while no navmesh is current); either way navEvent fires.
+			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
                 newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
 			} else if(pointIsValue) {
@@ -107,7 +107,7 @@ public class TargetMove : FsmStateAction {
 
 		// Arrival is checked against the position actually reached, so a blocked nav move may
 		// never finish.
-		var magnitude = (go.transform.position - targetPos).magnitude;
+		var magnitude = ((Vector2)(go.transform.position - targetPos)).magnitude;
 		if(magnitude < 0.1f) {
 			Fsm.Event(finishEvent);
 		}

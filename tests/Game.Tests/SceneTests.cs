@@ -71,6 +71,7 @@ namespace Game.Tests
                     "jumpMoveValue: {Value: [1, 0]}, jumpMoveSpeed: {Value: 30}, moveScale: {Value: [1, 1]}, finishEvent: {Name: 'done'}}], " + Done);
                 var down = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Down', jumpHigh: {Value: 2}, jumpSpeed: {Value: 6}, " +
                     "finishEvent: {Name: 'done'}}], " + Done);
+                var high = Fsm("{Name: 'start', Actions: [{'$type': 'RoleJump', jumpType: 'Up', jumpHigh: {Value: 1}, jumpSpeed: {Value: 6}, finishEvent: {Name: 'done'}}], " + Done);
                 Frames(60);
                 Assert.Equal("end", up.State());
                 Assert.Equal(0.5f, up.transform.position.y, 4);
@@ -78,6 +79,21 @@ namespace Game.Tests
                 Assert.Equal("end", down.State());
                 Assert.Equal(-2f, down.transform.position.y, 4);
                 Assert.Equal(0f, down.transform.position.x);
+                Assert.Equal("end", high.State());
+                Assert.Equal(0.55f, high.transform.position.y, 2);
+            });
+        }
+
+        [Fact]
+        public void A_parabolic_move_from_its_own_target_just_drops_for_its_extra_time()
+        {
+            World.Run(() =>
+            {
+                var thrown = Fsm("{Name: 'start', Actions: [{'$type': 'ParabolicMove', targetPos: {Value: [0, 0, 0]}, finishEvent: {Name: 'done'}}], " + Done);
+                Seconds(0.5f);
+                Assert.Equal("end", thrown.State());
+                Assert.Equal(0f, thrown.transform.position.x);
+                Assert.InRange(thrown.transform.position.y, -0.55f, -0.45f);
             });
         }
 
@@ -134,6 +150,70 @@ namespace Game.Tests
                 lost.transform.position = new Vector3(2, 5);
                 Frames(2);
                 Assert.Equal(new Vector2(2, 3), (Vector2)lost.transform.position, new Near(0.02f));
+            });
+        }
+
+        [Fact]
+        public void With_no_nav_map_the_nav_moves_stay_put_and_send_their_nav_event()
+        {
+            World.Run(() =>
+            {
+                var moves = new[] { "LineMove', holdTime: {Value: 5}, NavEvent", "NormalizedMove', holdTime: {Value: 5}, normalizedV3: {Value: [1, 0, 0]}, NavEvent",
+                    "PosMove', singlePos: {Value: [3, 0, 0]}, NavEvent", "UpDownMove', targetObject: {Value: '#'}, navEvent" }.Select(m => Fsm("{Name: 'start', Actions: "
+                    + "[{'$type': '" + m + ": {Name: 'nav'}, speed: {Value: 2}, isNav: {Value: true}, isPointIsValid: {Value: true}}], " + Done)).ToArray();
+                Fsm("{Name: 'start', Actions: [{'$type': 'NavCorrection'}]}");
+                Assert.DoesNotContain("Exception", Shown.Output(() => Frames(2)));
+                Assert.All(moves, m => Assert.Equal(("edge", Vector3.zero), (m.State(), m.transform.position)));
+            });
+        }
+
+        [Fact]
+        public void A_path_move_walks_a_list_of_3D_points_and_a_fast_nav_move_stops_on_its_point()
+        {
+            World.Run(() =>
+            {
+                var listed = Fsm("{Name: 'start', Actions: [{'$type': 'PosMove', speed: {Value: 3}, posList: {Vector3Values: [[1, 0, 0], [1, 1, 0]]}, "
+                    + "finishEvent: {Name: 'done'}}], " + Done);
+                Nav(10, 6);
+                var fast = Fsm("{Name: 'start', Actions: [{'$type': 'PosMove', speed: {Value: 15}, singlePos: {Value: [2.38, 0, 0]}, isNav: {Value: true}, "
+                    + "finishEvent: {Name: 'done'}}], " + Done);
+                Seconds(1);
+                Assert.Equal(new[] { "end", "end" }, new[] { listed.State(), fast.State() });
+                Assert.Equal(new Vector2(1, 1), (Vector2)listed.transform.position, new Near(0.1f));
+                Assert.Equal(new Vector2(2.38f, 0), (Vector2)fast.transform.position, new Near(0.1f));
+            });
+        }
+
+        [Fact]
+        public void A_move_to_a_target_arrives_whatever_the_owner_depth()
+        {
+            World.Run(() =>
+            {
+                var goal = new GameObject("goal");
+                goal.transform.position = new Vector3(0, 1);
+                var moves = new[] { "UpDownMove'", "TargetMove'", "TargetYMove', holdX: {Value: 0}" }.Select(m => Fsm("{Name: 'start', Actions: [{'$type': '" + m
+                    + ", targetObject: {Name: 'goal'}, speed: {Value: 3}, finishEvent: {Name: 'done'}}], " + Done, "GameObjectVariables: [{Name: 'goal'}]")).ToArray();
+                foreach (var m in moves)
+                {
+                    m.Fsm.GetFsmGameObject("goal").Value = goal;
+                    m.transform.position = new Vector3(0, 0, 1);
+                }
+                Seconds(1);
+                Assert.All(moves, m => Assert.Equal("end", m.State()));
+            });
+        }
+
+        [Fact]
+        public void A_box_collider_move_marks_the_box_corners_once_however_often_it_is_entered()
+        {
+            World.Run(() =>
+            {
+                var fsm = Fsm("{Name: 'start', Actions: [{'$type': 'BoxColliderPos', BoxCollider2D: '#area'}]}", "", "",
+                    "{name: 'area', components: [{type: 'BoxCollider2D', size: [2, 1]}]}");
+                Frames(1);
+                fsm.SendEvent("again");
+                Frames(1);
+                Assert.Equal(new Vector2(1, 0.5f), (Vector2)PlayerLoop.Roots().Single(g => g.name == "test2").transform.position);
             });
         }
 

@@ -40,8 +40,8 @@ namespace HutongGames.PlayMaker.Actions
             // take 1 s.
             time = Vector3.Distance(firstPos, endPos) / ShotSpeed;
             // Vertical speed is raised by -0.5·g·t so that gravity brings the owner back to the
-            // target height after t seconds.
-            speed = new Vector3((endPos.x - firstPos.x) / time, (endPos.y - firstPos.y) / time - 0.5f * g * time, (endPos.z - firstPos.z) / time);
+            // target height after t seconds. An owner already at the target gets no launch speed.
+            speed = time > 0 ? new Vector3((endPos.x - firstPos.x) / time, (endPos.y - firstPos.y) / time - 0.5f * g * time, (endPos.z - firstPos.z) / time) : Vector3.zero;
             
             time += addTime;
             curTime = 0;
@@ -52,16 +52,15 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnUpdate()
         {
 
-            // Steps by fixedDeltaTime rather than the frame time, so the arc's duration depends on
-            // how often OnUpdate runs.
-            Gravity.y = g * (dTime += Time.fixedDeltaTime);
-            go.transform.position += (speed + Gravity) * Time.fixedDeltaTime;
+            // Steps by the frame time, so the arc takes the same real time at any frame rate.
+            Gravity.y = g * (dTime += Time.deltaTime);
+            go.transform.position += (speed + Gravity) * Time.deltaTime;
             // Atan of vertical over horizontal speed gives the tilt in degrees; it lies within
             // ±90, so flight to the left is not mirrored.
             currentAngle.z = Mathf.Atan((speed.y + Gravity.y) / speed.x) * Mathf.Rad2Deg;
 
             go.transform.eulerAngles = currentAngle;
-            curTime += Time.fixedDeltaTime;
+            curTime += Time.deltaTime;
 
             // The extra addTime lets the owner keep falling past the target; finishEvent is sent
             // on every frame after that and the action is never finished here.
