@@ -173,14 +173,8 @@ public class LevelScreen : UI
             // Faces the hero toward the next point before it walks there.
             player.Skeleton.FlipX = info.levelPoint.transform.position.x > current.transform.position.x;
             // speed is in map units per second, so the step lasts its path's length over speed.
-            float length = 0;
-            Vector3 from = player.transform.localPosition;
-            for (int i = 0; i < info.points.Length; i++)
-            {
-                length += Vector3.Distance(from, info.points[i]);
-                from = info.points[i];
-            }
-            player.transform.DOLocalPath(info.points, length / speed)
+            player.transform.DOLocalPath(info.points, speed)
+                            .SetSpeedBased()
                             .SetEase(Ease.Linear)
                             .OnComplete(DoPlayerMove);
             // current moves to the next point as soon as the step starts, not when it ends.

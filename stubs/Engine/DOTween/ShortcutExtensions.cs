@@ -101,13 +101,15 @@ namespace DG.Tweening
         // A straight-line path from the current local position through the points, at constant speed.
         public static Tweener DOLocalPath(this Transform target, Vector3[] path, float duration)
         {
-            return To(target, duration, () =>
+            Tweener tween = null;
+            return tween = To(target, duration, () =>
             {
                 var points = new Vector3[path.Length + 1];
                 points[0] = target.localPosition;
                 path.CopyTo(points, 1);
                 var at = new float[points.Length];
                 for (int i = 1; i < points.Length; i++) at[i] = at[i - 1] + Vector3.Distance(points[i - 1], points[i]);
+                if (tween.speedBased) tween.duration = at[at.Length - 1] / duration;
                 return p =>
                 {
                     float d = p * at[at.Length - 1];
