@@ -52,10 +52,10 @@ public class ContentScaleFitter : UIBehaviour
             return;
         }
 
-        Vector2 size_parent = parent.rect.size;
+        Vector2 parentSize = parent.rect.size;
         Vector2 size = m_RectTrans.rect.size;
-        float logWidth = Mathf.Lerp(size_parent.x / size.x, size_parent.y / size.y, m_MatchWidthOrHeight);
-        SetScaleFactor(logWidth);
+        float scaleFactor = Mathf.Lerp(parentSize.x / size.x, parentSize.y / size.y, m_MatchWidthOrHeight);
+        SetScaleFactor(scaleFactor);
     }
 
     protected void SetScaleFactor(float scaleFactor)
