@@ -53,7 +53,7 @@ public class ContentPlayer : MonoBehaviour
         }
         else
         {
-            t = Instantiate(temp) as Text;
+            t = Instantiate(temp);
             // Each line gets its own material copy so that colour tweens on one line leave the
             // others alone.
             t.material = new Material(t.material);
