@@ -67,10 +67,10 @@ public class BattleUIModule : UIModule<BattleUI>
         expCount = 0;
 
         ui.PauseBtn.AddListenerPlayAudio(OnClickPauseBtn);
-        (ui.pauseLayer.Find("BackBtn").GetComponent<Button>()).AddListenerPlayAudio(OnClickBackBtn);
-        (ui.pauseLayer.Find("GoOnBtn").GetComponent<Button>()).AddListenerPlayAudio(OnClickGoOnBtn);
-        (ui.pauseLayer.Find("RebootBtn").GetComponent<Button>()).AddListenerPlayAudio(OnClickRebootBtn);
-        (ui.pauseLayer.Find("SettingBtn").GetComponent<Button>()).AddListenerPlayAudio(OnClickSettingBtn);
+        ui.pauseLayer.Find("BackBtn").GetComponent<Button>().AddListenerPlayAudio(OnClickBackBtn);
+        ui.pauseLayer.Find("GoOnBtn").GetComponent<Button>().AddListenerPlayAudio(OnClickGoOnBtn);
+        ui.pauseLayer.Find("RebootBtn").GetComponent<Button>().AddListenerPlayAudio(OnClickRebootBtn);
+        ui.pauseLayer.Find("SettingBtn").GetComponent<Button>().AddListenerPlayAudio(OnClickSettingBtn);
 
         viewSize = Vector2.Scale(ui.transform.localScale, ui.GetComponent<RectTransform>().rect.size);
         EventBus.SubscribeEvent<Player>(EventType.OnPlayerInited, OnPlayerInited);
@@ -97,24 +97,24 @@ public class BattleUIModule : UIModule<BattleUI>
 
         GameMessageBroker.Receive<PickupInfo>(GameEventType.Pickuped).Subscribe(pickup =>
         {
-            Image go = new GameObject().AddComponent<Image>();
+            Image icon = new GameObject().AddComponent<Image>();
             AssetType assetType = (AssetType)(pickup.ie.Item.id - 1);
-            go.sprite = pickup.ie.Item.sprite;
-            go.SetNativeSize();
-            go.transform.SetParent(ui.transform);
-            go.transform.localScale = Vector3.one;
-            go.transform.position = Vector2.Scale(viewSize, pickup.position);
+            icon.sprite = pickup.ie.Item.sprite;
+            icon.SetNativeSize();
+            icon.transform.SetParent(ui.transform);
+            icon.transform.localScale = Vector3.one;
+            icon.transform.position = Vector2.Scale(viewSize, pickup.position);
             Transform target = (assetType == AssetType.COIN) ? ui.coin : ui.diamond;
-            float time = (Vector2.Distance(target.position, go.transform.position)) / ui.speed;
+            float time = Vector2.Distance(target.position, icon.transform.position) / ui.speed;
             DOTween.useSafeMode = true;
-            go.transform.DOMove(target.position, time).SetEase(Ease.Linear).OnComplete(delegate
+            icon.transform.DOMove(target.position, time).SetEase(Ease.Linear).OnComplete(delegate
             {
-                UnityEngine.Object.Destroy(go.gameObject);
+                UnityEngine.Object.Destroy(icon.gameObject);
                 pickup.ie.Count += pickup.count;
                 target.GetComponentInChildren<Text>().text = pickup.ie.Count.ToString();
                 collectAssets[(int)assetType] += pickup.count;
             });
-            go.transform.DORotate(new Vector3(0, time * CustomVars.Instance.COIN_ROTATE_SPEED, 0), time, RotateMode.FastBeyond360);
+            icon.transform.DORotate(new Vector3(0, time * CustomVars.Instance.COIN_ROTATE_SPEED, 0), time, RotateMode.FastBeyond360);
         }).AddTo(ui);
 
         bool usedItem = false;
@@ -137,7 +137,7 @@ public class BattleUIModule : UIModule<BattleUI>
             }
         }
         RefreshItem(default(UniRx.Unit));
-        Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(t=> 
+        Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(_ => 
         {
             completeTime++;
         }).AddTo(levelFinishedCom);
@@ -342,7 +342,7 @@ public class BattleUIModule : UIModule<BattleUI>
         SceneDataMgr.Clear();
         var loading = UIMgr.LoadUI<LoadingScreen>();
         loading.ShowTips();
-        Observable.TimerFrame(1).Subscribe(fram =>
+        Observable.TimerFrame(1).Subscribe(_ =>
         {
             SceneDataMgr.Init(SceneDataMgr.Current.id);
             UIMgr.UnloadUI<LoadingScreen>();
@@ -397,12 +397,12 @@ public class BattleUIModule : UIModule<BattleUI>
 
     void ShowCombo(int value)
     {
-        Animation clip = ui.comboIcon.GetComponent<Animation>();
-        if (clip.isPlaying)
+        Animation anim = ui.comboIcon.GetComponent<Animation>();
+        if (anim.isPlaying)
         {
-            clip.Stop();
+            anim.Stop();
         }
-        clip.Play("Combo");
+        anim.Play("Combo");
 
         ui.comboText.text = value.ToString();
     }
@@ -636,9 +636,8 @@ public class BattleUIModule : UIModule<BattleUI>
             return result;
         }
 
-        foreach (var mapBox in ui.MiniMapUi.mapBoxs)
+        foreach (MapBox box in ui.MiniMapUi.mapBoxs)
         {
-            MapBox box = mapBox;
             if (box != null && box.Status != MapBoxStatus.Unknown)
             {
                 result++;
