@@ -127,10 +127,10 @@ public class DetailsUI : UI
             var equip = GameManager.Instance.itemManager.GetBodyEquip((EquipType)i);
             if (equip != null)
             {
-                var btn = equipsView.GetChild((int)equip.Equip.type).GetChild(0).GetComponent<Image>();
-                btn.sprite = equip.Equip.sprite;
-                btn.SetNativeSize();
-                btn.GetComponent<Button>().onClick.AddListener(() =>
+                var icon = equipsView.GetChild((int)equip.Equip.type).GetChild(0).GetComponent<Image>();
+                icon.sprite = equip.Equip.sprite;
+                icon.SetNativeSize();
+                icon.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     UIMgr.LoadUI<EquipIntroUI>(transform.parent, equip.Equip);
                 }); 
@@ -172,9 +172,9 @@ public class DetailsUI : UI
             {
                 // Restores alpha and rotation after the fade and flip so the overlay starts fresh
                 // next time.
-                var c1 = page.GetComponent<Image>().color;
-                c1.a = 1;
-                page.GetComponent<Image>().color = c1;
+                var color = page.GetComponent<Image>().color;
+                color.a = 1;
+                page.GetComponent<Image>().color = color;
                 page.RotateY(0);
                 page.gameObject.SetActive(false);
                 foreach (Transform t in toggleGroup)
