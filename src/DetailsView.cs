@@ -18,7 +18,6 @@ public class DetailsView : UI
         // The pivot moves to the side nearest the screen centre, so the box grows toward the
         // middle and stays on screen.
         bg.pivot = new Vector2(pair.Item2.x > screenW2 ? 1 : 0, pair.Item2.y > screenH2 ? 1 : 0);
-        var pos = text.rectTransform.anchoredPosition;
         text.text = pair.Item1;
 
         // The background is resized every frame to the text size plus the border, so it keeps up
