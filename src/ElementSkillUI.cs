@@ -99,10 +99,10 @@ public class ElementSkillUI : UI
                     var skillItems = loadedGo.transform.GetComponentsInChildren<SkillItem>(true);
                     for (int j = 0; j < loadedGo.transform.childCount; j++)
                     {
-                        var itr = loadedGo.transform.GetChild(j);
-                        if (GameUtils.IsScreenPointRange(eData.position, itr as RectTransform))
+                        var slot = loadedGo.transform.GetChild(j);
+                        if (GameUtils.IsScreenPointRange(eData.position, slot as RectTransform))
                         {
-                            var skillItem = itr.GetChild(0).GetComponent<SkillItem>();
+                            var skillItem = slot.GetChild(0).GetComponent<SkillItem>();
                             // A skill may sit in only one slot: if it is already loaded elsewhere,
                             // that slot is cleared first, both on screen and in eleMgr.
                             for (int m = 0; m < skillItems.Length; m++)
@@ -159,8 +159,8 @@ public class ElementSkillUI : UI
             // empty.
             if (id != 0 && dict.TryGetValue(id, out curItem))
             {
-                var temp = trans.GetChild(0).GetComponent<SkillItem>();
-                Copy(temp, curItem);
+                var slotItem = trans.GetChild(0).GetComponent<SkillItem>();
+                Copy(slotItem, curItem);
             }
         }
 
@@ -170,39 +170,39 @@ public class ElementSkillUI : UI
 	}
 
     /// <summary>
-    /// Copies targetObj's icon and data into copyObj; a null target empties the slot and hides its
+    /// Copies source's icon and data into dest; a null source empties the slot and hides its
     /// icon.
     /// </summary>
-    void Copy(SkillItem copyObj, SkillItem targetObj)
+    void Copy(SkillItem dest, SkillItem source)
     {
-        if (targetObj == null)
+        if (source == null)
         {
-            copyObj.data = null;
-            copyObj.icon.gameObject.SetActive(false);
+            dest.data = null;
+            dest.icon.gameObject.SetActive(false);
             return;
         }
-        copyObj.icon.gameObject.SetActive(true);
-        copyObj.icon.sprite = targetObj.icon.sprite;
-        copyObj.data = targetObj.data;
+        dest.icon.gameObject.SetActive(true);
+        dest.icon.sprite = source.icon.sprite;
+        dest.data = source.data;
     }
 
     /// <summary>
     /// Makes a half-transparent copy of the dragged skill under this screen; any earlier ghost is
     /// removed first so only one exists.
     /// </summary>
-    void CreateDrag(PointerEventData pointerEventData, SkillItem go)
+    void CreateDrag(PointerEventData pointerEventData, SkillItem skillItem)
     {
         if (curDrag != null)
         {
             DestroyImmediate(curDrag.gameObject);
         }
-        curDrag = Instantiate<SkillItem>(go);
+        curDrag = Instantiate(skillItem);
         curDrag.gameObject.SetActive(true);
         curDrag.transform.SetParent(transform, false);
         // The ghost must not block raycasts, or the drop target under the pointer could not be
         // hit.
         curDrag.icon.raycastTarget = false;
-        Copy(curDrag,go);
+        Copy(curDrag,skillItem);
         MoveCurDrag(pointerEventData);
         ChangeColor(curDrag.gameObject);
     }
