@@ -42,18 +42,17 @@ public class EquipIntroUI : UI
 
     void SetPropsView(EquipData e)
     {
-        var suitEquips = GameManager.Instance.itemManager.GetBodyEquip(e.type);
-        var defaultRecTran = propsView.GetChild(0);
+        var rowTemplate = propsView.GetChild(0);
         for (int i = 0; i < e.props.Length; i++)
         {
-            var temp = Instantiate(defaultRecTran, propsView);
-            temp.gameObject.SetActive(true);
+            var row = Instantiate(rowTemplate, propsView);
+            row.gameObject.SetActive(true);
             var p = e.props[i];
             // The icon list is indexed by the property type's numeric value, so it must cover
             // every type.
-            temp.GetChild(0).GetComponent<Image>().sprite = propIcons.sprites[(int)p.type];
-            var name = temp.GetChild(1).GetComponent<Text>();
-            name.text = string.Format("<color=#81c0bd>{0}</color>: <color=white>{1}</color> ",
+            row.GetChild(0).GetComponent<Image>().sprite = propIcons.sprites[(int)p.type];
+            var text = row.GetChild(1).GetComponent<Text>();
+            text.text = string.Format("<color=#81c0bd>{0}</color>: <color=white>{1}</color> ",
                                        PropInfos.GetUIName(p.type),
                                        p.value);
         }
