@@ -20,11 +20,11 @@ public class EquipUI : UI
         var itemMgr = GameManager.Instance.itemManager;
         for (int i = 0; i < suits.Length; i++)
         {
-            var temp = Instantiate(equipItem, content);
+            var entry = Instantiate(equipItem, content);
             var suit = suits[i];
-            temp.Find("NameText").GetComponent<Text>().text = suits[i].name;
-            var num = 0;
-            var btns = temp.Find("Equips").GetComponentsInChildren<Button>();
+            entry.Find("NameText").GetComponent<Text>().text = suits[i].name;
+            var owned = 0;
+            var btns = entry.Find("Equips").GetComponentsInChildren<Button>();
             for (int j = 0; j < suit.equips.Length; j++)
             {
                 var id = suit.equips[j];
@@ -35,17 +35,17 @@ public class EquipUI : UI
                 btns[(int)eq.type].onClick.AddListener(()=> {
                     UIMgr.LoadUI<EquipIntroUI>(transform.parent, eq);
                 });
-                // num counts only equips the player owns, and is shown as owned/total.
+                // owned counts only equips the player owns, and is shown as owned/total.
                 var equip = itemMgr.GetItemEntity(suit.equips[j]) as EquipEntity;
                 if(equip != null)
                 {
-                    num++;
+                    owned++;
                 }
             }
-            temp.Find("IntroBtn").GetComponent<Button>().onClick.AddListener(() => {
+            entry.Find("IntroBtn").GetComponent<Button>().onClick.AddListener(() => {
                 UIMgr.LoadUI<SuitUI>(transform.parent).suitId.Value = suit.id;
             });
-            temp.Find("UnitText").GetComponent<Text>().text = string.Format("{0}/{1}", num, suit.equips.Length);
+            entry.Find("UnitText").GetComponent<Text>().text = string.Format("{0}/{1}", owned, suit.equips.Length);
         }
 
         // Height assumes every entry is as tall as the template, plus one spacing each; e.g. 4
