@@ -67,7 +67,7 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
 
     void ChangeColorAlpha(float val)
     {
-        var items = GetComponentsInChildren<UnityEngine.UI.Image>();
+        var items = GetComponentsInChildren<Image>();
         // Starts at 1, skipping the first Image found, so that one keeps its alpha.
         for (int i = 1; i < items.Length; i++)
         {
@@ -97,16 +97,16 @@ public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, I
         pos.x = Mathf.Max(radius, Mathf.Min(realSize.x - radius, pos.x));
         pos.y = Mathf.Max(radius, Mathf.Min(realSize.y - radius, pos.y));
         bg.position = pos;
-        UpdateJoysitck(data);
+        UpdateJoystick(data);
     }
 
     // 鼠标拖动处理
     public void OnDrag(PointerEventData data)
     {
-        UpdateJoysitck(data);
+        UpdateJoystick(data);
     }
 
-    void UpdateJoysitck(PointerEventData data)
+    void UpdateJoystick(PointerEventData data)
     {
         Vector3 pos = data.position;
         Vector3 dir = pos - bg.position;
