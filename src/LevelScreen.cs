@@ -121,7 +121,7 @@ public class LevelScreen : UI
         if(currentId == 0)
         {
             // Without a saved level, the hero starts at the first point found.
-            current = levels[0].GetComponent<UIObject.LevelPoint>();
+            current = levels[0];
         }
         else
         {
