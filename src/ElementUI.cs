@@ -100,16 +100,16 @@ public class ElementUI : Level1Window {
 			var layoutMap = new Dictionary<int, Transform>();
 			// One next-free-slot counter per displayLevel; displayLevel must be 1 to 4 and each
 			// row needs enough transes for its talents.
-			int[] writers = new int[4];
+			int[] nextSlots = new int[4];
 			for (int i = 0; i < talentInfos.Length; i++)
 			{
 				var talent = talentInfos[i];
-				int idx = talent.displayLevel - 1;
-				var trans = levels[idx].transes[writers[idx]];
+				int row = talent.displayLevel - 1;
+				var trans = levels[row].transes[nextSlots[row]];
 				// Duplicate talent ids throw here; the map is used below to find the node a line
 				// starts from.
 				layoutMap.Add(talent.id, trans);
-				writers[idx]++;
+				nextSlots[row]++;
 				var unlockTalent = eConfig.GetElementTalent(talent.unlockId);
 				// Captured by the click handler and both observers, so a click always sees the
 				// latest unlock state.
