@@ -79,7 +79,7 @@ public class DetailsUI : UI
     {
         // Entry 0 is max HP and is always shown as full. Entries 1..n fill the stat rows in order,
         // so props needs at least childCount + 1 entries.
-        int maxHp = props[0];
+        int maxHp = props[(int)PropType.HP];
         hpText.text = maxHp + "/" + maxHp;
         hpBar.fillAmount = 1;
 
