@@ -154,7 +154,7 @@ public class ElementUI : Level1Window {
 				// above 0 cannot change the result.
 				if (unlockTalent != null && unlockTalent.talentLevel == 0)
 				{
-					unlockTalent.ObserveEveryValueChanged(utt => utt.talentLevel)
+					unlockTalent.ObserveEveryValueChanged(t => t.talentLevel)
 					.Subscribe(l => {
 						unlocked = l > 0 && eleMgr.ElementConfig.elementLevel >= talent.unlockLevel;
 						if (unlocked)
@@ -168,7 +168,7 @@ public class ElementUI : Level1Window {
 				//文本
 				var text = trans.GetComponentInChildren<Text>();
 				text.text = string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1);
-				talent.ObserveEveryValueChanged(d => d.talentLevel).SubscribeToText(text, tt => string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1))
+				talent.ObserveEveryValueChanged(d => d.talentLevel).SubscribeToText(text, _ => string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1))
 				.AddTo(this.gameObject);
 			}
 
@@ -197,7 +197,7 @@ public class ElementUI : Level1Window {
 					else{
 						if (unlockTalent.talentLevel == 0)
 						{
-							unlockTalent.ObserveEveryValueChanged(d => d.talentLevel).Subscribe(dd => {
+							unlockTalent.ObserveEveryValueChanged(d => d.talentLevel).Subscribe(_ => {
 								if (eleMgr.ElementConfig.elementLevel >= talent.unlockLevel && unlockTalent.talentLevel > 0)
 								{
 									line.color = activeColor;
@@ -207,7 +207,7 @@ public class ElementUI : Level1Window {
 						}
 						if (eleMgr.ElementConfig.elementLevel < talent.unlockLevel)
 						{
-							eleMgr.ElementConfig.ObserveEveryValueChanged(ef => ef.elementLevel)
+							eleMgr.ElementConfig.ObserveEveryValueChanged(ec => ec.elementLevel)
 							.Subscribe(level => {
 								if (level >= talent.unlockLevel && unlockTalent.talentLevel > 0)
 								{
