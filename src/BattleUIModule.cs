@@ -593,11 +593,11 @@ public class BattleUIModule : UIModule<BattleUI>
     MapBox[] GetAroundMapBox(MapBox box)
     {
         ScenePos pos = box.pos;
-        ScenePos topos = new ScenePos() { y = pos.y - 1, x = pos.x };
+        ScenePos toppos = new ScenePos() { y = pos.y - 1, x = pos.x };
         ScenePos downpos = new ScenePos() { y = pos.y + 1, x = pos.x };
         ScenePos leftpos = new ScenePos() { y = pos.y, x = pos.x - 1 };
         ScenePos rightpos = new ScenePos() { y = pos.y, x = pos.x + 1 };
-        MapBox topBox = GetMiniMapBox(topos);
+        MapBox topBox = GetMiniMapBox(toppos);
         MapBox downBox = GetMiniMapBox(downpos);
         MapBox leftBox = GetMiniMapBox(leftpos);
         MapBox rightBox = GetMiniMapBox(rightpos);
