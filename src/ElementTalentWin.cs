@@ -81,7 +81,7 @@ public class ElementTalentWin : Level1Window {
 			if (talent.talentLevel < talent.talents.Length - 1)
 			{
 				var costs = talent.talents[talent.talentLevel].nextLevelCosts;
-				var level = talent.talentLevel;
+				var fromLevel = talent.talentLevel;
 				eleMgr.IncreaseElementTalent(talent.id, succ => {
 					if (succ)
 					{
@@ -89,7 +89,7 @@ public class ElementTalentWin : Level1Window {
 						{
 							GameManager.Instance.platformGateway.SendEvent("asset_changed"
 								, costs[i].type, -costs[i].value
-								, Stastics.UpgradeTalent, level);
+								, Stastics.UpgradeTalent, fromLevel);
 						}
 						Refresh(talent);
 					}
