@@ -48,7 +48,7 @@ public class ClearingUI : UI
         coinCount.text = "X" + info.coinCount;
         expCount.text = "<color=#ffeb0d>经验  </color>X" + info.expCount;
         exitBtn.onClick.AddListener(OnExit);
-        rechallengeBtn.onClick.AddListener(ReChallange);
+        rechallengeBtn.onClick.AddListener(OnRechallenge);
     }
 
     /// <summary>
@@ -63,12 +63,12 @@ public class ClearingUI : UI
         UIMgr.LoadUI<LevelScreen>(null, null);
     }
 
-    void ReChallange()
+    void OnRechallenge()
     {
         Time.timeScale = 1f;
         SceneDataMgr.Clear();
-        var bg = UIMgr.LoadUI<LoadingScreen>(null, null);
-        bg.ShowTips(null);
+        var loading = UIMgr.LoadUI<LoadingScreen>(null, null);
+        loading.ShowTips(null);
         // Waiting one frame lets the loading screen appear before bundle loading starts; both
         // subscriptions are tied to it so they end when it is unloaded.
         Observable.TimerFrame(1).Subscribe(_ =>
@@ -79,8 +79,8 @@ public class ClearingUI : UI
                 // are loaded.
                 SceneDataMgr.Init(SceneDataMgr.Current.id);
                 UIMgr.UnloadUI<LoadingScreen>();
-            }).AddTo(bg);
-        }).AddTo(bg);
+            }).AddTo(loading);
+        }).AddTo(loading);
         // Runs right away, before the delayed reload, so the battle UI is gone while loading.
         UIModuleMgr.DestroyUIModule<BattleUIModule>();
     }
