@@ -79,7 +79,7 @@ public class DetailsUI : UI
     {
         // Entry 0 is max HP and is always shown as full. Entries 1..n fill the stat rows in order,
         // so props needs at least childCount + 1 entries.
-        int maxHp = props[0];
+        int maxHp = props[(int)PropType.HP];
         hpText.text = maxHp + "/" + maxHp;
         hpBar.fillAmount = 1;
 
@@ -127,10 +127,10 @@ public class DetailsUI : UI
             var equip = GameManager.Instance.itemManager.GetBodyEquip((EquipType)i);
             if (equip != null)
             {
-                var btn = equipsView.GetChild((int)equip.Equip.type).GetChild(0).GetComponent<Image>();
-                btn.sprite = equip.Equip.sprite;
-                btn.SetNativeSize();
-                btn.GetComponent<Button>().onClick.AddListener(() =>
+                var icon = equipsView.GetChild((int)equip.Equip.type).GetChild(0).GetComponent<Image>();
+                icon.sprite = equip.Equip.sprite;
+                icon.SetNativeSize();
+                icon.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     UIMgr.LoadUI<EquipIntroUI>(transform.parent, equip.Equip);
                 }); 
@@ -172,9 +172,9 @@ public class DetailsUI : UI
             {
                 // Restores alpha and rotation after the fade and flip so the overlay starts fresh
                 // next time.
-                var c1 = page.GetComponent<Image>().color;
-                c1.a = 1;
-                page.GetComponent<Image>().color = c1;
+                var color = page.GetComponent<Image>().color;
+                color.a = 1;
+                page.GetComponent<Image>().color = color;
                 page.RotateY(0);
                 page.gameObject.SetActive(false);
                 foreach (Transform t in toggleGroup)

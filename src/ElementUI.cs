@@ -100,16 +100,16 @@ public class ElementUI : Level1Window {
 			var layoutMap = new Dictionary<int, Transform>();
 			// One next-free-slot counter per displayLevel; displayLevel must be 1 to 4 and each
 			// row needs enough transes for its talents.
-			int[] writers = new int[4];
+			int[] nextSlots = new int[4];
 			for (int i = 0; i < talentInfos.Length; i++)
 			{
 				var talent = talentInfos[i];
-				int idx = talent.displayLevel - 1;
-				var trans = levels[idx].transes[writers[idx]];
+				int row = talent.displayLevel - 1;
+				var trans = levels[row].transes[nextSlots[row]];
 				// Duplicate talent ids throw here; the map is used below to find the node a line
 				// starts from.
 				layoutMap.Add(talent.id, trans);
-				writers[idx]++;
+				nextSlots[row]++;
 				var unlockTalent = eConfig.GetElementTalent(talent.unlockId);
 				// Captured by the click handler and both observers, so a click always sees the
 				// latest unlock state.
@@ -154,7 +154,7 @@ public class ElementUI : Level1Window {
 				// above 0 cannot change the result.
 				if (unlockTalent != null && unlockTalent.talentLevel == 0)
 				{
-					unlockTalent.ObserveEveryValueChanged(utt => utt.talentLevel)
+					unlockTalent.ObserveEveryValueChanged(t => t.talentLevel)
 					.Subscribe(l => {
 						unlocked = l > 0 && eleMgr.ElementConfig.elementLevel >= talent.unlockLevel;
 						if (unlocked)
@@ -168,7 +168,7 @@ public class ElementUI : Level1Window {
 				//文本
 				var text = trans.GetComponentInChildren<Text>();
 				text.text = string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1);
-				talent.ObserveEveryValueChanged(d => d.talentLevel).SubscribeToText(text, tt => string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1))
+				talent.ObserveEveryValueChanged(d => d.talentLevel).SubscribeToText(text, _ => string.Format("{0}/{1}", talent.talentLevel, talent.talents.Length-1))
 				.AddTo(this.gameObject);
 			}
 
@@ -197,7 +197,7 @@ public class ElementUI : Level1Window {
 					else{
 						if (unlockTalent.talentLevel == 0)
 						{
-							unlockTalent.ObserveEveryValueChanged(d => d.talentLevel).Subscribe(dd => {
+							unlockTalent.ObserveEveryValueChanged(d => d.talentLevel).Subscribe(_ => {
 								if (eleMgr.ElementConfig.elementLevel >= talent.unlockLevel && unlockTalent.talentLevel > 0)
 								{
 									line.color = activeColor;
@@ -207,7 +207,7 @@ public class ElementUI : Level1Window {
 						}
 						if (eleMgr.ElementConfig.elementLevel < talent.unlockLevel)
 						{
-							eleMgr.ElementConfig.ObserveEveryValueChanged(ef => ef.elementLevel)
+							eleMgr.ElementConfig.ObserveEveryValueChanged(ec => ec.elementLevel)
 							.Subscribe(level => {
 								if (level >= talent.unlockLevel && unlockTalent.talentLevel > 0)
 								{
