@@ -104,11 +104,11 @@ public class PropsManager : GameModule
 	/// </summary>
 	public int[] GetElementProps()
 	{
-		int[] array = new int[GameUtils.GetEnumCount<PropType>()];
+		int[] elementProps = new int[GameUtils.GetEnumCount<PropType>()];
 		PropPair[] props = _elementConfig.elementIncreases[_elementConfig.elementLevel].props;
 		for (int i = 0; i < props.Length; i++)
 		{
-			array[(int)props[i].type] += props[i].value;
+			elementProps[(int)props[i].type] += props[i].value;
 		}
 		for (int j = 0; j < _elementConfig.elementTalents.Length; j++)
 		{
@@ -116,40 +116,40 @@ public class PropsManager : GameModule
 			ElementTalentData.TalentInfo talentInfo = elementTalentData.talents[elementTalentData.talentLevel];
 			for (int k = 0; k < talentInfo.props.Length; k++)
 			{
-				array[(int)talentInfo.props[k].type] += talentInfo.props[k].value;
+				elementProps[(int)talentInfo.props[k].type] += talentInfo.props[k].value;
 			}
 		}
-		return array;
+		return elementProps;
 	}
 
 	public void GetSkillAffectInfo(DynamicAttackSkill dSkill)
 	{
 		DynamicAttackSkill.AffectInfo affectInfo = new DynamicAttackSkill.AffectInfo();
-		List<AddBuffInfo> list = new List<AddBuffInfo>();
+		List<AddBuffInfo> buffs = new List<AddBuffInfo>();
 		for (int i = 0; i < _elementConfig.elementTalents.Length; i++)
 		{
 			ElementTalentData elementTalentData = _elementConfig.elementTalents[i];
 			ElementTalentData.TalentInfo talentInfo = elementTalentData.talents[elementTalentData.talentLevel];
 			// Only the first affect naming this skill per talent counts; several talents can stack
 			// onto the same skill.
-			int num = Array.FindIndex(talentInfo.affects, (AffectInfo af) => af.affectSkillId == dSkill.id);
-			if (num != -1)
+			int affectIndex = Array.FindIndex(talentInfo.affects, (AffectInfo af) => af.affectSkillId == dSkill.id);
+			if (affectIndex != -1)
 			{
-				AffectInfo affectInfo2 = talentInfo.affects[num];
-				affectInfo.moveSpeedScale += affectInfo2.moveSpeedScale;
-				affectInfo.damageAdd += affectInfo2.damageAdd;
-				affectInfo.damageRate += affectInfo2.damageRate;
-				affectInfo.force += affectInfo2.force;
-				if (affectInfo2.buffs.Length > 0)
+				AffectInfo talentAffect = talentInfo.affects[affectIndex];
+				affectInfo.moveSpeedScale += talentAffect.moveSpeedScale;
+				affectInfo.damageAdd += talentAffect.damageAdd;
+				affectInfo.damageRate += talentAffect.damageRate;
+				affectInfo.force += talentAffect.force;
+				if (talentAffect.buffs.Length > 0)
 				{
-					list.AddRange(affectInfo2.buffs);
+					buffs.AddRange(talentAffect.buffs);
 				}
 			}
 		}
 		// Talent buffs come first, then the skill's own buffs; damage fields add the skill's base
 		// after the talent sums.
-		list.AddRange(dSkill.buffs);
-		affectInfo.buffs = list.ToArray();
+		buffs.AddRange(dSkill.buffs);
+		affectInfo.buffs = buffs.ToArray();
 		affectInfo.damageRate += dSkill.damageRate;
 		affectInfo.damageAdd += dSkill.damageAdd;
 		dSkill.affectInfo = affectInfo;
@@ -279,13 +279,13 @@ public class PropsManager : GameModule
 	/// </summary>
 	public void AddProp(PropType type, int value)
 	{
-		int num = m_PlayerAddProps[(int)type] + value;
-		if (num + 1 > GameManager.Instance.config.heroProps.Length)
+		int points = m_PlayerAddProps[(int)type] + value;
+		if (points + 1 > GameManager.Instance.config.heroProps.Length)
 		{
 			return;
 		}
 		RestPropPoint -= value;
-		m_PlayerAddProps[(int)type] = num;
+		m_PlayerAddProps[(int)type] = points;
 		DataManager.SetKey("PlayerProps", JsonArrayHelper.arrayToJson(m_PlayerAddProps));
 		GameMessageBroker.Publish(GameEventType.PlayerPropsChanged, GetTotalProps());
 	}
@@ -319,72 +319,69 @@ public class PropsManager : GameModule
 
 	private void UpdateProps(PropData[] props, int level)
 	{
+		foreach (PropData propData in props)
 		{
-			foreach (PropData propData in props)
-			{
-				// Bonus grows linearly with upgrade level: value 10, increase 2, level 3 gives 16.
-				int num = level * propData.increase;
-				m_BodyEquipProps[(int)propData.type] += propData.value + num;
-			}
-			return;
+			// Bonus grows linearly with upgrade level: value 10, increase 2, level 3 gives 16.
+			int bonus = level * propData.increase;
+			m_BodyEquipProps[(int)propData.type] += propData.value + bonus;
 		}
 	}
 
 	/// <summary>
 	/// Carries overflow across several levels; an exp entry of 0 stops the climb and discards
-	/// leftover exp. Example: exp 5, need 10 then 20, gain 30 reaches the next level with 25.
+	/// leftover exp. Example: exp 5, need 10 then 20, gain 30 climbs two levels and keeps 5.
 	/// </summary>
 	public void AddPlayerExperience(int value)
 	{
 		GameConfig.HeroLevelData[] heroLevelDatas = GameManager.Instance.config.heroLevelDatas;
-		int num = PlayerLevel;
+		int level = PlayerLevel;
 		// Already at the last table level, gained experience is dropped.
-		if (num >= heroLevelDatas.Length)
+		if (level >= heroLevelDatas.Length)
 		{
 			return;
 		}
-		int num2 = heroLevelDatas[num - 1].exp;
+		int levelExp = heroLevelDatas[level - 1].exp;
 		int playerLevel = PlayerLevel;
-		int num3 = PlayerExperience;
-		num3 += value;
-		while (num3 >= num2)
+		int experience = PlayerExperience;
+		experience += value;
+		while (experience >= levelExp)
 		{
-			num++;
-			num3 -= num2;
-			num2 = heroLevelDatas[num - 1].exp;
-			if (num2 == 0)
+			level++;
+			experience -= levelExp;
+			levelExp = heroLevelDatas[level - 1].exp;
+			if (levelExp == 0)
 			{
 				break;
 			}
 		}
-		if (num2 == 0)
+		if (levelExp == 0)
 		{
-			num3 = 0;
+			experience = 0;
 		}
-		if (num > playerLevel)
+		if (level > playerLevel)
 		{
 			// Points are granted per level gained, not per call.
-			RestPropPoint += (num - playerLevel) * CustomVars.Instance.UP_POINT_PER_LEVEL;
+			RestPropPoint += (level - playerLevel) * CustomVars.Instance.UP_POINT_PER_LEVEL;
 		}
-		PlayerExperience = num3;
-		if (PlayerLevel != num)
+		PlayerExperience = experience;
+		if (PlayerLevel != level)
 		{
-			PlayerLevel = num;
+			PlayerLevel = level;
 		}
 	}
 
 	public int[] GetTotalProps()
 	{
 		GameConfig.PropsData[] heroProps = GameManager.Instance.config.heroProps;
-		int[] array = new int[GameUtils.GetEnumCount<PropType>()];
+		int[] totalProps = new int[GameUtils.GetEnumCount<PropType>()];
 		int[] elementProps = GetElementProps();
 		for (int i = 0; i < m_PlayerAddProps.Length; i++)
 		{
 			// Base stat comes from the heroProps row chosen by that prop's point count, plus
 			// equipment and element bonuses.
-			array[i] = heroProps[m_PlayerAddProps[i]].props[i] + m_BodyEquipProps[i] + elementProps[i];
+			totalProps[i] = heroProps[m_PlayerAddProps[i]].props[i] + m_BodyEquipProps[i] + elementProps[i];
 		}
-		return array;
+		return totalProps;
 	}
 
 	public void SetLevelGrade(int level, int grade)
@@ -434,8 +431,8 @@ public class PropsManager : GameModule
 		}
 		for (int k = 0; k < CustomVars.Instance.DEFAULT_SKILLS.Length; k++)
 		{
-			int id2 = CustomVars.Instance.DEFAULT_SKILLS[k];
-			LoadSkill(k, id2);
+			int skillId = CustomVars.Instance.DEFAULT_SKILLS[k];
+			LoadSkill(k, skillId);
 		}
 	}
 
