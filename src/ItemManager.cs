@@ -44,13 +44,13 @@ public class ItemManager : GameModule
 	/// </summary>
 	public ItemEntity GetItemEntity(AssetType type)
 	{
-		int item = (int)(type + 1);
-		if (m_Bag.TryGetValue(item, out var value))
+		int id = (int)(type + 1);
+		if (m_Bag.TryGetValue(id, out var value))
 		{
 			return value;
 		}
 		AddAsset(type, 0);
-		return m_Bag[item];
+		return m_Bag[id];
 	}
 
 	public int GetAsset(AssetType type)
@@ -156,14 +156,14 @@ public class ItemManager : GameModule
 
 	public string CurrentSuitId()
 	{
-		string[] array = (from be in m_BodyEquips
+		string[] suitIds = (from be in m_BodyEquips
 			where be != null
 			select be.Equip.suitId).ToArray();
 		// A suit counts only when every slot is filled and all share one suitId; otherwise empty
 		// string.
-		if (array.Length == m_BodyEquips.Length && array.GroupBy((string s) => s).Count() == 1)
+		if (suitIds.Length == m_BodyEquips.Length && suitIds.GroupBy((string s) => s).Count() == 1)
 		{
-			return array[0];
+			return suitIds[0];
 		}
 		return string.Empty;
 	}
@@ -244,23 +244,22 @@ public class ItemManager : GameModule
 
 	private void InitBagItems(bool addTobag, string[] items, Action<ItemEntity> call)
 	{
-		string[] array = items;
-		foreach (string text in array)
+		foreach (string id in items)
 		{
-			string item = itemPrev + text;
-			string key = DataManager.GetKey(item, string.Empty);
-			if (string.IsNullOrEmpty(key))
+			string key = itemPrev + id;
+			string json = DataManager.GetKey(key, string.Empty);
+			if (string.IsNullOrEmpty(json))
 			{
 				continue;
 			}
 			// An id with no config data is silently skipped; a non-numeric id makes int.Parse
 			// throw.
-			ItemData itemData = GameManager.Instance.config.GetItemData(int.Parse(text));
+			ItemData itemData = GameManager.Instance.config.GetItemData(int.Parse(id));
 			if (itemData == null)
 			{
 				continue;
 			}
-			ItemEntity itemEntity = itemData.FromJson(key);
+			ItemEntity itemEntity = itemData.FromJson(json);
 			if (addTobag)
 			{
 				m_Bag.Add(itemEntity.id, itemEntity);
@@ -276,8 +275,8 @@ public class ItemManager : GameModule
 	{
 		if (m_BattleItemList == null)
 		{
-			string key = DataManager.GetKey("BattleItemPrev", string.Empty);
-			if (string.IsNullOrEmpty(key))
+			string json = DataManager.GetKey(BattleItemPrev, string.Empty);
+			if (string.IsNullOrEmpty(json))
 			{
 				m_BattleItemList = new List<BattleItemEntity>();
 				for (int i = 0; i < CustomVars.Instance.DEFAULT_BATTLE_ITEMS.Length; i++)
@@ -291,7 +290,7 @@ public class ItemManager : GameModule
 			}
 			else
 			{
-				m_BattleItemList = JsonArrayHelper.getJsonArray<BattleItemEntity>(key).ToList();
+				m_BattleItemList = JsonArrayHelper.getJsonArray<BattleItemEntity>(json).ToList();
 			}
 		}
 		return m_BattleItemList;
@@ -327,9 +326,9 @@ public class ItemManager : GameModule
 			{
 				battleItemEntity.num += num;
 			}
-			if (battleItemEntity.num > 999)
+			if (battleItemEntity.num > BattleItemMaxNum)
 			{
-				battleItemEntity.num = 999;
+				battleItemEntity.num = BattleItemMaxNum;
 			}
 			SaveBattleItem();
 			GameMessageBroker.Publish(GameEventType.ChangeBattleItemNum, null);
@@ -341,7 +340,7 @@ public class ItemManager : GameModule
 		if (m_BattleItemList != null)
 		{
 			string value = JsonArrayHelper.arrayToJson(m_BattleItemList.ToArray());
-			DataManager.SetKey("BattleItemPrev", value);
+			DataManager.SetKey(BattleItemPrev, value);
 			PlayerPrefs.Save();
 		}
 	}
@@ -351,7 +350,7 @@ public class ItemManager : GameModule
 		if (m_CurUseBattle != null)
 		{
 			string value = JsonArrayHelper.arrayToJson(m_CurUseBattle.ToArray());
-			DataManager.SetKey("curUseBattleItem", value);
+			DataManager.SetKey(CurUseBattleItem, value);
 			PlayerPrefs.Save();
 		}
 	}
@@ -372,13 +371,13 @@ public class ItemManager : GameModule
 	{
 		if (m_CurUseBattle == null)
 		{
-			string key = DataManager.GetKey("curUseBattleItem", string.Empty);
-			if (string.IsNullOrEmpty(key))
+			string json = DataManager.GetKey(CurUseBattleItem, string.Empty);
+			if (string.IsNullOrEmpty(json))
 			{
 				m_CurUseBattle = new int[2];
 				return m_CurUseBattle;
 			}
-			return m_CurUseBattle = JsonArrayHelper.getJsonArray<int>(key);
+			return m_CurUseBattle = JsonArrayHelper.getJsonArray<int>(json);
 		}
 		return m_CurUseBattle;
 	}
