@@ -114,10 +114,10 @@ using UnityEngine;
         /// Turns a zero-based linear cell index into a zero-based column and row. With a width of
         /// 4, pos 6 gives x 2, y 1.
         /// </summary>
-        public static ScenePos GetIndex( SceneConfig scenenConfig, int pos )
+        public static ScenePos GetIndex( SceneConfig config, int pos )
         {
-            int x = pos % scenenConfig.boxPos.x;
-            int y = pos / scenenConfig.boxPos.x;
+            int x = pos % config.boxPos.x;
+            int y = pos / config.boxPos.x;
 
             return new ScenePos { x = x, y = y };
         }
@@ -184,8 +184,8 @@ using UnityEngine;
             }
 
             curPlayerMapPos = scenePos;
-            var obj = AssetBundleMgr.LoadAssetBundle( "huoyanshan", name );
-            var scene = obj.GetComponent<GameScene>();
+            var sceneObject = AssetBundleMgr.LoadAssetBundle( "huoyanshan", name );
+            var scene = sceneObject.GetComponent<GameScene>();
             // Entering from the left side places the player at the new room's right spawn, and so
             // on (see GetScenePlayerPos).
             SetGameScene( curPlayerMapPos, scene, GetScenePlayerPos( scene, direction ) );
@@ -240,8 +240,8 @@ using UnityEngine;
                     // A missing entry means the object has not been seen yet, so it starts as
                     // alive. A false entry means it was destroyed on an earlier visit and is
                     // hidden instead.
-                    var isConatin = data.destroyDic.TryGetValue( controller.id, out isActive );
-                    if( !isConatin )
+                    var isKnown = data.destroyDic.TryGetValue( controller.id, out isActive );
+                    if( !isKnown )
                     {
                         data.destroyDic.Add( controller.id, true );
                         isActive = true;
@@ -261,13 +261,13 @@ using UnityEngine;
                 }
                 else if( controller.controllerType == ControllerType.Status )
                 {
-                    object th = null;
-                    data.statusDic.TryGetValue( controller.id, out th );
+                    object status = null;
+                    data.statusDic.TryGetValue( controller.id, out status );
                     // A stored null is treated the same as no saved data, and the prefab's own
                     // state is kept.
-                    if( th != null )
+                    if( status != null )
                     {
-                        controller.SetData( th );
+                        controller.SetData( status );
                     }
                     else if( !data.statusDic.ContainsKey( controller.id ) )
                     {
