@@ -43,7 +43,7 @@ using UnityEngine;
         public static void Init( int id )
         {
 
-            AssetBundleMgr.LoadAssetBundlesAsync( "huoyanshan", "player", "audios" )
+            AssetBundleMgr.LoadAssetBundlesAsync( AssetBundleConst.HuoYanShan, AssetBundleConst.Player, AssetBundleConst.Audios )
                 .Subscribe( bundles =>
                 {
 
@@ -54,7 +54,7 @@ using UnityEngine;
                         return;
                     }
 
-                    Player = AssetBundleMgr.LoadAssetBundle( "player", "player" );
+                    Player = AssetBundleMgr.LoadAssetBundle( AssetBundleConst.Player, "player" );
                     // Cells with no SceneMap entry stay null; Switch refuses to enter such a cell.
                     sceneConfig.mapName = new string[ sceneConfig.boxPos.y, sceneConfig.boxPos.x ];
                     sceneDatas = new ScenenData[ sceneConfig.boxPos.y, sceneConfig.boxPos.x ];
@@ -184,7 +184,7 @@ using UnityEngine;
             }
 
             curPlayerMapPos = scenePos;
-            var sceneObject = AssetBundleMgr.LoadAssetBundle( "huoyanshan", name );
+            var sceneObject = AssetBundleMgr.LoadAssetBundle( AssetBundleConst.HuoYanShan, name );
             var scene = sceneObject.GetComponent<GameScene>();
             // Entering from the left side places the player at the new room's right spawn, and so
             // on (see GetScenePlayerPos).
@@ -203,7 +203,7 @@ using UnityEngine;
         public static void SetGameScene( GameScene scene, Vector3 playerPos )
         {
             GameScene = scene;
-            Player = AssetBundleMgr.LoadAssetBundle( "player", "player" );
+            Player = AssetBundleMgr.LoadAssetBundle( AssetBundleConst.Player, "player" );
             Player.transform.SetParent( GameScene.transform, false );
             Player.transform.position = playerPos;
         }
