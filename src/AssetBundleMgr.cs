@@ -23,13 +23,13 @@ public static class AssetBundleMgr
     /// <summary>
     /// 主索引
     /// </summary>
-    private readonly static AssetBundleManifest mainfest;
+    private readonly static AssetBundleManifest manifest;
 
     /// <summary>
     /// The manifest returns an all-zero hash for names it does not know, which IsExistsAssetBundle
     /// treats as absent.
     /// </summary>
-    private static readonly Hash128 DefaulHash = new Hash128(0, 0, 0, 0);
+    private static readonly Hash128 DefaultHash = new Hash128(0, 0, 0, 0);
 
     private static readonly string Suffix = ".u3d";
 
@@ -45,8 +45,8 @@ public static class AssetBundleMgr
         {
             throw new Exception("资源主索引加载失败！！！！！" + path);
         }
-        mainfest = assetbundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
-        if (mainfest == null)
+        manifest = assetbundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+        if (manifest == null)
         {
             Debug.LogError("找不到资源的配置文件");
             throw new Exception("资源主索引 AssetBundleManifest 加载失败");
@@ -114,9 +114,9 @@ public static class AssetBundleMgr
         if (!_ASSET_MAP.TryGetValue(assetBundleName, out bundle))
         {
             bundle = new GameAssetBundle(assetBundleName);
-            if (mainfest != null)
+            if (manifest != null)
             {
-                string[] dependencies = mainfest.GetAllDependencies(assetBundleName);
+                string[] dependencies = manifest.GetAllDependencies(assetBundleName);
                 for (int i = 0, count = dependencies.Length; i < count; i++)
                 {
                     var name = GetAssetBundleName(dependencies[i]);
@@ -192,9 +192,9 @@ public static class AssetBundleMgr
             throw new Exception("资源加载错误，资源不存在" + assetBundleName);
         }
 
-        var obj = LoadAssetBundle(assetBundleName).LoadAsset<GameObject>(assetName);
+        var prefab = LoadAssetBundle(assetBundleName).LoadAsset<GameObject>(assetName);
 
-        return UnityEngine.Object.Instantiate(obj);
+        return UnityEngine.Object.Instantiate(prefab);
     }
 
     /// <summary>
@@ -319,7 +319,7 @@ public static class AssetBundleMgr
                 {
                     // A failed load leaves no unloaded entry of this bundle or its dependencies:
                     // their waiters get the error and a later load tries again.
-                    foreach (var name in mainfest.GetAllDependencies(assetBundleName).Select(GetAssetBundleName).Concat(new[] { assetBundleName }))
+                    foreach (var name in manifest.GetAllDependencies(assetBundleName).Select(GetAssetBundleName).Concat(new[] { assetBundleName }))
                     {
                         GameAssetBundle failed = null;
                         if (_ASSET_MAP.TryGetValue(name, out failed) && !failed.loadEnd)
@@ -337,7 +337,7 @@ public static class AssetBundleMgr
 
         // Unlike the sync path, this assumes the manifest is non-null; the static constructor
         // already guarantees that.
-        string[] dependencies = mainfest.GetAllDependencies(assetBundleName);
+        string[] dependencies = manifest.GetAllDependencies(assetBundleName);
 
         var assetBundleTaskList = new List<IObservable<AssetBundleCreateRequest>>();
         var loadingList = new List<IObservable<GameAssetBundle>>();
@@ -393,7 +393,7 @@ public static class AssetBundleMgr
     /// </summary>
     public static bool IsExistsAssetBundle(string assetBundleName)
     {
-        if (mainfest != null && mainfest.GetAssetBundleHash(assetBundleName) != DefaulHash)
+        if (manifest != null && manifest.GetAssetBundleHash(assetBundleName) != DefaultHash)
         {
             return true;
         }
@@ -429,8 +429,7 @@ public static class AssetBundleMgr
         {
             LoadAssetBundles(uiModuleAttribute.relevanceAssetList);
         }
-        var result = LoadAssetBundle(uiModuleAttribute.assetBundleName, uiModuleAttribute.assetName);
-        return result;
+        return LoadAssetBundle(uiModuleAttribute.assetBundleName, uiModuleAttribute.assetName);
     }
 
 
