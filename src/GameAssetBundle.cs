@@ -16,9 +16,9 @@ public class GameAssetBundle
     public readonly string assetBundleName;
     private Subject<GameAssetBundle> subject;
 
-    public GameAssetBundle(string assetName)
+    public GameAssetBundle(string assetBundleName)
     {
-        this.assetBundleName = assetName;
+        this.assetBundleName = assetBundleName;
     }
 
     public bool loadEnd { get; private set; }
@@ -96,10 +96,10 @@ public class GameAssetBundle
     /// <summary>
     /// 设置AssetBundle
     /// </summary>
-    /// <param name="asset"></param>
-    public void SetAssetBundle(AssetBundle asset)
+    /// <param name="assetBundle"></param>
+    public void SetAssetBundle(AssetBundle assetBundle)
     {
-        this.AssetBundle = asset;
+        this.AssetBundle = assetBundle;
         loadEnd = true;
         // loadEnd is set before notifying so subscribers see a finished bundle.
         SubjectAssetBundle();
@@ -182,15 +182,11 @@ public class GameAssetBundle
 
     public IObservable<T> LoadAssetAsync<T>(string assetName, Progress<float> progress = null) where T : UnityEngine.Object
     {
-        AsyncSubject<T> subject = null;
         // Missing assets are reported as an error through the observable instead of thrown, so
         // async callers handle them in OnError.
         if (!Contains(assetName))
         {
-            if (subject == null)
-            {
-                subject = new AsyncSubject<T>();
-            }
+            var subject = new AsyncSubject<T>();
             subject.OnError(new Exception("资源不存在   AssetBundleName:     " + assetBundleName + "     assetName:     " + assetName + "     type:     " + typeof(T)));
             return subject;
         }
@@ -200,13 +196,9 @@ public class GameAssetBundle
 
     public IObservable<UnityEngine.Object> LoadAssetAsync(Type type, string assetName, Progress<float> progress = null)
     {
-        AsyncSubject<UnityEngine.Object> subject = null;
         if (!Contains(assetName))
         {
-            if (subject == null)
-            {
-                subject = new AsyncSubject<UnityEngine.Object>();
-            }
+            var subject = new AsyncSubject<UnityEngine.Object>();
             subject.OnError(new Exception("资源不存在   AssetBundleName:     " + assetBundleName + "     assetName:     " + assetName + "     type:     " + type));
             return subject;
         }
