@@ -69,7 +69,7 @@ public class HexGrid : MonoBehaviour
                 }
             }
         }
-        // RotateX is an extension not shown; called on every Refresh, so its effect may
+        // RotateX (UnityExtend) sets the angle, so calling it on every Refresh does not
         // accumulate.
         navObj.transform.RotateX(-transform.localEulerAngles.x);
 
@@ -251,11 +251,11 @@ public class HexGrid : MonoBehaviour
         cell.coordinates = HexCoordinates.FromVertOffsetCoordinates(x, z);
 
         var coor = x | (z << 16);
-        var grid = grids.FindIndex((go) => go.coor == coor);
-        if (grid != -1)
+        var idx = grids.FindIndex((g) => g.coor == coor);
+        if (idx != -1)
         {
-            var g = grids[grid];
-            cell.color = g.color;
+            var grid = grids[idx];
+            cell.color = grid.color;
         }
         else
         {
@@ -275,11 +275,11 @@ public class HexGrid : MonoBehaviour
 
         cell.color = defaultColor;
         var coor = x | (z << 16);
-        var grid = grids.FindIndex((go) => go.coor == coor);
-        if (grid != -1)
+        var idx = grids.FindIndex((g) => g.coor == coor);
+        if (idx != -1)
         {
-            var g = grids[grid];
-            cell.color = g.color;
+            var grid = grids[idx];
+            cell.color = grid.color;
         }
         else
         {
