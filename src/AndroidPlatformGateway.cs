@@ -188,10 +188,10 @@ public class AndroidPlatformGateway : PlatformGateway
         {
             case "leveluse":
                 var ce = (PlatformGateway.CommonEvent)evt;
-                string sta = (string)ce.args[1];
+                string state = (string)ce.args[1];
                 // The level name is stored only on "begin"; completed, failed and cancel all
                 // report whatever name the last begin set, or "1-1" if none came first.
-                switch (sta) {
+                switch (state) {
                     case "begin":
                         mLevelName = (string)ce.args[0];
                         onBegin(mLevelName);
@@ -238,25 +238,25 @@ public class AndroidPlatformGateway : PlatformGateway
 
             case "asset_changed":
                     var ev = (PlatformGateway.CommonEvent)evt;
-                    var i = (AssetType)ev.args[0];
+                    var asset = (AssetType)ev.args[0];
                     int number = (int)ev.args[1];
-                    Stastics sta1 = (Stastics)ev.args[2];
+                    Stastics reason = (Stastics)ev.args[2];
                    
 
-                    string para2 = "status";
+                    string status = "status";
 
                     // For LevelFinished the status is the current level name; otherwise a fourth
                     // int argument must be present, or the cast or index throws.
-                    if (sta1 == Stastics.LevelFinished)
+                    if (reason == Stastics.LevelFinished)
                     {
-                        para2 = mLevelName;
+                        status = mLevelName;
                     }
                     else
                     {
-                        para2 = ((int)ev.args[3]) + string.Empty;
+                        status = ((int)ev.args[3]) + string.Empty;
                     }
 
-                    OnAssetChargedEvent(AssetNames.Get(i), number, para2);
+                    OnAssetChargedEvent(AssetNames.Get(asset), number, status);
                 break;
 
         }
