@@ -18,8 +18,7 @@ public class GameScene : MonoBehaviour
     {
         get
         {
-            var cmBounds = PolyNav2D.current.GetComponent<BoxCollider2D>();
-            return cmBounds;
+            return PolyNav2D.current.GetComponent<BoxCollider2D>();
         }
         set
         {
@@ -42,8 +41,8 @@ public class GameScene : MonoBehaviour
         if (camAttachment != null)
         {
             // Named after the prefab so OnDestroy can find it again under the camera.
-            var cam = Instantiate(camAttachment, camGo.transform);
-            cam.name = camAttachment.name;
+            var attachment = Instantiate(camAttachment, camGo.transform);
+            attachment.name = camAttachment.name;
         }
         camFollow = camGo.GetComponent<CameraFollow>();
     }
