@@ -23,7 +23,7 @@ public struct PropPair
 	public int value;
 
 	/// <summary>
-	/// Carried alongside the flat value; none of the shown sums read it.
+	/// Carried alongside the flat value; buffs add it, the props sums read only value.
 	/// </summary>
 	public float percent;
 
