@@ -201,7 +201,7 @@ public class AndroidPlatformGateway : PlatformGateway
 
                         // Each collected asset count is re-sent through SendEvent as an
                         // "asset_changed" event tagged LevelFinished, so it reaches
-                        // OnAssetChargedEvent with the level name as status.
+                        // OnAssetChangedEvent with the level name as status.
                         BattleUIModule bat = UIModuleMgr.OpenUIModule<BattleUIModule>();
                         for (int j = 0; j < bat.collectAssets.Length; j++)
                         {
@@ -256,13 +256,13 @@ public class AndroidPlatformGateway : PlatformGateway
                         status = ((int)ev.args[3]) + string.Empty;
                     }
 
-                    OnAssetChargedEvent(AssetNames.Get(asset), number, status);
+                    OnAssetChangedEvent(AssetNames.Get(asset), number, status);
                 break;
 
         }
     }
 
-    public void OnAssetChargedEvent(string eventName, int number,string status)
+    public void OnAssetChangedEvent(string eventName, int number,string status)
     {
         // Zero counts as an addition. For example number -3 on a name "Coin" sends "CoinUse" with
         // number 3.
