@@ -191,32 +191,32 @@ public class ItemManager : GameModule
 			DataManager.DeleteKey("Bag");
 			return;
 		}
-		string text = string.Empty;
+		string ids = string.Empty;
 		foreach (KeyValuePair<int, ItemEntity> item in m_Bag)
 		{
-			text = text + item.Value.id + ",";
+			ids = ids + item.Value.id + ",";
 		}
-		text = text.Remove(text.Length - 1);
-		DataManager.SetKey("Bag", text);
+		ids = ids.Remove(ids.Length - 1);
+		DataManager.SetKey("Bag", ids);
 	}
 
 	private void SaveBodyEquip(bool showChange = true)
 	{
-		string text = string.Empty;
+		string ids = string.Empty;
 		for (int i = 0; i < m_BodyEquips.Length; i++)
 		{
 			if (m_BodyEquips[i] != null)
 			{
-				text = text + m_BodyEquips[i].id + ",";
+				ids = ids + m_BodyEquips[i].id + ",";
 			}
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(ids))
 		{
 			DataManager.DeleteKey("BodyEquip");
 			return;
 		}
-		text = text.Remove(text.Length - 1);
-		DataManager.SetKey("BodyEquip", text);
+		ids = ids.Remove(ids.Length - 1);
+		DataManager.SetKey("BodyEquip", ids);
 	}
 
 	/// <summary>
