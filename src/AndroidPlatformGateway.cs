@@ -19,22 +19,22 @@ public class AndroidPlatformGateway : PlatformGateway
         public void putIn(string key, object value)
         {
             IntPtr methodID = AndroidJNIHelper.GetMethodID(map.GetRawClass(), "put", "(Ljava/lang/Object;Ljava/lang/Object;)Ljava/lang/Object;");
-            object[] array = new object[2];
-            array[0] = new AndroidJavaObject("java.lang.String", key);
+            object[] args = new object[2];
+            args[0] = new AndroidJavaObject("java.lang.String", key);
 
             // Strings go across as java.lang.String; any other value is turned into text and
             // parsed as java.lang.Integer, so a non-integer value fails inside the Java
             // constructor.
             if (typeof(string).IsInstanceOfType(value))
             {
-                array[1] = new AndroidJavaObject("java.lang.String", value);
+                args[1] = new AndroidJavaObject("java.lang.String", value);
             }
             else
             {
-                array[1] = new AndroidJavaObject("java.lang.Integer", string.Empty + value);
+                args[1] = new AndroidJavaObject("java.lang.Integer", string.Empty + value);
             }
 
-            AndroidJNI.CallObjectMethod(map.GetRawObject(), methodID, AndroidJNIHelper.CreateJNIArgArray(array));
+            AndroidJNI.CallObjectMethod(map.GetRawObject(), methodID, AndroidJNIHelper.CreateJNIArgArray(args));
         }
     }
 
