@@ -19,22 +19,22 @@ public class AndroidPlatformGateway : PlatformGateway
         public void putIn(string key, object value)
         {
             IntPtr methodID = AndroidJNIHelper.GetMethodID(map.GetRawClass(), "put", "(Ljava/lang/Object;Ljava/lang/Object;)Ljava/lang/Object;");
-            object[] array = new object[2];
-            array[0] = new AndroidJavaObject("java.lang.String", key);
+            object[] args = new object[2];
+            args[0] = new AndroidJavaObject("java.lang.String", key);
 
             // Strings go across as java.lang.String; any other value is turned into text and
             // parsed as java.lang.Integer, so a non-integer value fails inside the Java
             // constructor.
             if (typeof(string).IsInstanceOfType(value))
             {
-                array[1] = new AndroidJavaObject("java.lang.String", value);
+                args[1] = new AndroidJavaObject("java.lang.String", value);
             }
             else
             {
-                array[1] = new AndroidJavaObject("java.lang.Integer", string.Empty + value);
+                args[1] = new AndroidJavaObject("java.lang.Integer", string.Empty + value);
             }
 
-            AndroidJNI.CallObjectMethod(map.GetRawObject(), methodID, AndroidJNIHelper.CreateJNIArgArray(array));
+            AndroidJNI.CallObjectMethod(map.GetRawObject(), methodID, AndroidJNIHelper.CreateJNIArgArray(args));
         }
     }
 
@@ -188,10 +188,10 @@ public class AndroidPlatformGateway : PlatformGateway
         {
             case "leveluse":
                 var ce = (PlatformGateway.CommonEvent)evt;
-                string sta = (string)ce.args[1];
+                string state = (string)ce.args[1];
                 // The level name is stored only on "begin"; completed, failed and cancel all
                 // report whatever name the last begin set, or "1-1" if none came first.
-                switch (sta) {
+                switch (state) {
                     case "begin":
                         mLevelName = (string)ce.args[0];
                         onBegin(mLevelName);
@@ -201,7 +201,7 @@ public class AndroidPlatformGateway : PlatformGateway
 
                         // Each collected asset count is re-sent through SendEvent as an
                         // "asset_changed" event tagged LevelFinished, so it reaches
-                        // OnAssetChargedEvent with the level name as status.
+                        // OnAssetChangedEvent with the level name as status.
                         BattleUIModule bat = UIModuleMgr.OpenUIModule<BattleUIModule>();
                         for (int j = 0; j < bat.collectAssets.Length; j++)
                         {
@@ -238,31 +238,31 @@ public class AndroidPlatformGateway : PlatformGateway
 
             case "asset_changed":
                     var ev = (PlatformGateway.CommonEvent)evt;
-                    var i = (AssetType)ev.args[0];
+                    var asset = (AssetType)ev.args[0];
                     int number = (int)ev.args[1];
-                    Stastics sta1 = (Stastics)ev.args[2];
+                    Stastics reason = (Stastics)ev.args[2];
                    
 
-                    string para2 = "status";
+                    string status = "status";
 
                     // For LevelFinished the status is the current level name; otherwise a fourth
                     // int argument must be present, or the cast or index throws.
-                    if (sta1 == Stastics.LevelFinished)
+                    if (reason == Stastics.LevelFinished)
                     {
-                        para2 = mLevelName;
+                        status = mLevelName;
                     }
                     else
                     {
-                        para2 = ((int)ev.args[3]) + string.Empty;
+                        status = ((int)ev.args[3]) + string.Empty;
                     }
 
-                    OnAssetChargedEvent(AssetNames.Get(i), number, para2);
+                    OnAssetChangedEvent(AssetNames.Get(asset), number, status);
                 break;
 
         }
     }
 
-    public void OnAssetChargedEvent(string eventName, int number,string status)
+    public void OnAssetChangedEvent(string eventName, int number,string status)
     {
         // Zero counts as an addition. For example number -3 on a name "Coin" sends "CoinUse" with
         // number 3.
