@@ -38,7 +38,7 @@ public class Avatar : MonoBehaviour
 
     Shader originShader;
 
-    CompositeDisposable com = new CompositeDisposable();
+    CompositeDisposable disposables = new CompositeDisposable();
 
     /// <summary>
     /// Setting a mount turns the render separator on, and clearing it turns the separator off.
@@ -170,10 +170,10 @@ public class Avatar : MonoBehaviour
                 if (tl.GetType() != typeof(AttachmentTimeline))
                     continue;
 
-                var tah = (AttachmentTimeline)tl;
-                if (tah.SlotIndex == slotIndex)
+                var attachmentTimeline = (AttachmentTimeline)tl;
+                if (attachmentTimeline.SlotIndex == slotIndex)
                 {
-                    timeline = tah;
+                    timeline = attachmentTimeline;
                     lastTime = 0;
                     break;
                 }
@@ -299,10 +299,10 @@ public class Avatar : MonoBehaviour
                 if (tl.GetType() != typeof(TranslateTimeline))
                     continue;
 
-                var tah = (TranslateTimeline)tl;
-                if (tah.BoneIndex == rootBoneIndex)
+                var translateTimeline = (TranslateTimeline)tl;
+                if (translateTimeline.BoneIndex == rootBoneIndex)
                 {
-                    transTimeline = tah;
+                    transTimeline = translateTimeline;
                     lastTime = 0;
                     lastLoopCount = 0;
                     lastPos = GetXYAtTime(transTimeline, 0);
@@ -408,7 +408,7 @@ public class Avatar : MonoBehaviour
                 return new Vector2(x, y);
             }
 
-            if (time >= frames[frames.Length - 3])
+            if (time >= frames[frames.Length - TranslateTimeline.ENTRIES])
             { // Last key.
                 x = frames[frames.Length + TranslateTimeline.PREV_X];
                 y = frames[frames.Length + TranslateTimeline.PREV_Y];
@@ -416,11 +416,11 @@ public class Avatar : MonoBehaviour
             }
 
             // Interpolate between the previous frame and the current frame.
-            int frameIndex = Avatar.BinarySearch(frames, time, 3);
+            int frameIndex = Avatar.BinarySearch(frames, time, TranslateTimeline.ENTRIES);
             float prevX = frames[frameIndex + TranslateTimeline.PREV_X];
             float prevY = frames[frameIndex + TranslateTimeline.PREV_Y];
             float frameTime = frames[frameIndex];
-            float percent = timeline.GetCurvePercent(frameIndex / 3 - 1, 1 - (time - frameTime) / (frames[frameIndex + TranslateTimeline.PREV_TIME] - frameTime));
+            float percent = timeline.GetCurvePercent(frameIndex / TranslateTimeline.ENTRIES - 1, 1 - (time - frameTime) / (frames[frameIndex + TranslateTimeline.PREV_TIME] - frameTime));
             x = prevX + (frames[frameIndex + TranslateTimeline.X] - prevX) * percent;
             y = prevY + (frames[frameIndex + TranslateTimeline.Y] - prevY) * percent;
 
@@ -491,32 +491,32 @@ public class Avatar : MonoBehaviour
     }
 
     /// <summary>
-    /// Swaps every material to shader s each frame, then restores the original shader once
+    /// Swaps every material to shader each frame, then restores the original shader once
     /// frameInterval ticks have passed, and removes its own subscription.
     /// </summary>
-    public void ChangeShader(int frameInterval, Shader s)
+    public void ChangeShader(int frameInterval, Shader shader)
     {
         MeshRenderer mesh = skel.GetComponent<MeshRenderer>();
-        IDisposable d = null;
-        d = Observable.IntervalFrame(1).Subscribe(l =>
+        IDisposable subscription = null;
+        subscription = Observable.IntervalFrame(1).Subscribe(frame =>
         {
-            if (l == frameInterval)
+            if (frame == frameInterval)
             {
                 foreach (var material in mesh.materials)
                 {
                     material.shader = originShader;
                 }
-                com.Remove(d);
+                disposables.Remove(subscription);
             }
             else
             {
                 // 更换Shader
                 foreach (var material in mesh.materials)
                 {
-                    material.shader = s;
+                    material.shader = shader;
                 }
             }
-        }).AddTo(com);
+        }).AddTo(disposables);
     }
 
     void OnDestroy()
@@ -526,7 +526,7 @@ public class Avatar : MonoBehaviour
         {
             material.shader = originShader;
         }
-        com.Dispose();
+        disposables.Dispose();
     }
 
     //去除没有被处理的event
@@ -536,9 +536,9 @@ public class Avatar : MonoBehaviour
 
         for (int i = 0, count = firedEvents.Count; i < count; ++i)
         {
-            var a = firedEvents[i];
-            if (a == null) continue;
-            if (a.layer == layer)
+            var firedEvent = firedEvents[i];
+            if (firedEvent == null) continue;
+            if (firedEvent.layer == layer)
                 firedEvents[i] = null;
         }
     }
@@ -555,13 +555,13 @@ public class Avatar : MonoBehaviour
         // call.
         for (int i = 0; i < firedEvents.Count; ++i)
         {
-            var a = firedEvents[i];
-            if (a == null) continue;
+            var firedEvent = firedEvents[i];
+            if (firedEvent == null) continue;
 
             if (onEvent != null)
-                onEvent(a);
+                onEvent(firedEvent);
 
-            if (a.layer == 0 && a.isCompleteEvent)
+            if (firedEvent.layer == 0 && firedEvent.isCompleteEvent)
             {
                 if (onComplete != null)
                     onComplete();
@@ -793,11 +793,11 @@ public class Avatar : MonoBehaviour
                 return bones[i].trans;
         }
 
-        GameObject obj = new GameObject(boneName);
-        obj.transform.parent = skel.transform;
+        GameObject follower = new GameObject(boneName);
+        follower.transform.parent = skel.transform;
 
-        bones.Add(new BoneFollow(bone, skel.skeleton, obj.transform));
-        return obj.transform;
+        bones.Add(new BoneFollow(bone, skel.skeleton, follower.transform));
+        return follower.transform;
     }
 
     /// <summary>
@@ -821,21 +821,21 @@ public class Avatar : MonoBehaviour
         }
 
 
-        GameObject obj = new GameObject(attachmentName);
+        GameObject box = new GameObject(attachmentName);
 
         var slot = skel.skeleton.Slots.Items[slotIndex];
         var trans = GetOrCreateBone(slot.Bone.Data.Name);
-        obj.transform.SetParent(trans, false);
-        var collider = SkeletonUtility.AddBoundingBoxAsComponent(attachment, obj, false);
+        box.transform.SetParent(trans, false);
+        var collider = SkeletonUtility.AddBoundingBoxAsComponent(attachment, box, false);
         collider.enabled = false;
         boundingBoxes.Add(new BoundingBoxFollow(attachment, slotIndex, slot, collider));
 
         return collider;
     }
 
-    public static bool AnimationExist(SkeletonAnimation s, string animationName)
+    public static bool AnimationExist(SkeletonAnimation skeletonAnimation, string animationName)
     {
-        return s.AnimationState.Data.SkeletonData.FindAnimation(animationName) != null;
+        return skeletonAnimation.AnimationState.Data.SkeletonData.FindAnimation(animationName) != null;
     }
 
     public bool AnimationExist(string animationName)
