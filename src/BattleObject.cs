@@ -37,9 +37,9 @@ public class BattleObject : MonoBehaviour
         BeatenEffect.RestoreHpEffect(changeHp, this);
     }
 
-    public bool HasSign(BuffSignType tag)
+    public bool HasSign(BuffSignType sign)
     {
-        return buff.BattleCheckSign(tag);
+        return buff.BattleCheckSign(sign);
     }
 
     int _curHp;
@@ -157,7 +157,7 @@ public class BattleObject : MonoBehaviour
 
         // Example: base 200 with +0.25 extra percent gives 250; the result is truncated toward
         // zero.
-        return (int)(Props[(int)type] * (1 + _extraPercents[(int)type]));
+        return (int)(Props[index] * (1 + _extraPercents[index]));
     }
 
     public void AddProp(PropType type, int value, float percent)
@@ -265,10 +265,10 @@ public class BattleObject : MonoBehaviour
 			hitObj.CurHp = 0;
 			// Kill heal is a per mille share of the attacker's boosted max HP; the CurHp clamp
 			// limits it to that max.
-			int heroKS = battleObj.GetProp(PropType.KILL_RETURN_HP);
-			if(heroKS > 0)
+			int killReturnHp = battleObj.GetProp(PropType.KILL_RETURN_HP);
+			if(killReturnHp > 0)
 			{
-				float percent = heroKS * 0.001f;
+				float percent = killReturnHp * 0.001f;
 				battleObj.CurHp += (int)(battleObj.GetProp(PropType.HP) * percent);
 			}
 		}
@@ -280,7 +280,7 @@ public class BattleObject : MonoBehaviour
 			new RoleDamegeEventArgs(
 				damage, 
 				Vector3.zero, 
-				(float)battleObj.CurHp / (float)battleObj.GetProp(PropType.HP))
+				(float)battleObj.CurHp / battleObj.GetProp(PropType.HP))
 			);
 
 		return damage;
