@@ -79,10 +79,10 @@ public class CameraFollow : MonoBehaviour
 
     private void Awake()
     {
-        var cameraSpr = GetComponent<Camera>();
-        Vector3 pScale = new Vector3(cameraSpr.aspect * cameraSpr.orthographicSize * 2, cameraSpr.orthographicSize * 2,
+        var cam = GetComponent<Camera>();
+        Vector3 flashScale = new Vector3(cam.aspect * cam.orthographicSize * 2, cam.orthographicSize * 2,
             1);
-        flashRen.transform.localScale = pScale;
+        flashRen.transform.localScale = flashScale;
     }
 
     public void Init(Transform target, Camera camera, Vector2 min, Vector2 max)
@@ -216,13 +216,13 @@ public class CameraFollow : MonoBehaviour
 
             var orgPos = m_target.transform.localPosition;
             var targetPos = (Vector3)new Vector2(orgPos.x, orgPos.y + verticalOffset);
-            var post = currPos + (AdjustPos(targetPos) - currPos)*moveSpeed;
-            m_Position = post;
+            var newPos = currPos + (AdjustPos(targetPos) - currPos)*moveSpeed;
+            m_Position = newPos;
 
             UpdateShake();
-            post.y += m_ShakeValueY;
-            post.x += m_ShakeValueX;
-            m_Trans.localPosition = post;
+            newPos.y += m_ShakeValueY;
+            newPos.x += m_ShakeValueX;
+            m_Trans.localPosition = newPos;
 
             UpdateRotate();
         }
