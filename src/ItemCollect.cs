@@ -27,15 +27,15 @@ public static class ItemCollect {
                 // Disposing com ends both pickup and timeout, so whichever comes first runs and
                 // the other never does.
                 CompositeDisposable com = new CompositeDisposable();
-                go.transform.OnTriggerEnter2DAsObservable().Subscribe(co => 
+                go.transform.OnTriggerEnter2DAsObservable().Subscribe(other => 
                 {
-                    if (co.tag == TagMgr.Player)
+                    if (other.tag == TagMgr.Player)
                     {
-                        go.transform.SetParent(co.transform);
+                        go.transform.SetParent(other.transform);
                         go.transform.localPosition = Vector3.zero;
                         DOTween.useSafeMode = true;
-                        var t = go.GetComponentInChildren<TMPro.TextMeshPro>();
-                        t.text = $"+{info.count}";
+                        var countText = go.GetComponentInChildren<TMPro.TextMeshPro>();
+                        countText.text = $"+{info.count}";
                         var shadow = go.transform.Find("shadow");
                         if (shadow != null)
                         {
@@ -46,8 +46,8 @@ public static class ItemCollect {
                             DOTween.useSafeMode = true;
                             // The text is moved up to the player so it outlives the coin and lasts
                             // the spin time.
-                            t.transform.SetParent(go.transform.parent);
-                            UnityEngine.Object.Destroy(t.gameObject, CustomVars.Instance.COIN_ROTATE_TIME);
+                            countText.transform.SetParent(go.transform.parent);
+                            UnityEngine.Object.Destroy(countText.gameObject, CustomVars.Instance.COIN_ROTATE_TIME);
                             go.transform.DORotate(
                                 new Vector3(0, CustomVars.Instance.COIN_ROTATE_SPEED * CustomVars.Instance.COIN_ROTATE_TIME, 0),
                                 CustomVars.Instance.COIN_ROTATE_TIME, RotateMode.FastBeyond360).OnComplete(() =>
@@ -86,12 +86,12 @@ public static class ItemCollect {
                 }
                 DoDropAni(go, pos, () =>
                 {
-                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(co =>
+                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(other =>
                     {
-                        if (co.tag == TagMgr.Player)
+                        if (other.tag == TagMgr.Player)
                         {
                             // Applied to the BattleObject on the touching collider or its parents.
-                            co.GetComponentInParent<BattleObject>().AddBuff(item.Item.buffId);
+                            other.GetComponentInParent<BattleObject>().AddBuff(item.Item.buffId);
                             UnityEngine.Object.Destroy(go);
                         }
                     }).AddTo(go);
@@ -113,9 +113,9 @@ public static class ItemCollect {
                 DoDropAni(go, pos, () =>
                 {
                     CompositeDisposable com = new CompositeDisposable();
-                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(co =>
+                    go.transform.OnTriggerEnter2DAsObservable().Subscribe(other =>
                     {
-                        if (co.tag == TagMgr.Player)
+                        if (other.tag == TagMgr.Player)
                         {         
                             //处理装备
                             var itemdata = GameManager.Instance.config.GetItemData(info.dropId);
@@ -136,9 +136,9 @@ public static class ItemCollect {
                         }
                     }).AddTo(com).AddTo(go);
                     //退出碰撞范围
-                    go.transform.OnTriggerExit2DAsObservable().Subscribe(co =>
+                    go.transform.OnTriggerExit2DAsObservable().Subscribe(other =>
                     {
-                        if (co.tag == TagMgr.Player)
+                        if (other.tag == TagMgr.Player)
                         {
                             //装备
                             UIMgr.UnloadUI<EquipShowUI>();
@@ -153,8 +153,8 @@ public static class ItemCollect {
     {
         Camera cam = Camera.main;
         // The position is sent in viewport coordinates (0..1), so the UI can fly it to a counter.
-        var p = cam.WorldToViewportPoint(pos);
-        GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(item, count, p));
+        var viewportPos = cam.WorldToViewportPoint(pos);
+        GameMessageBroker.Publish(GameEventType.Pickuped, new PickupInfo(item, count, viewportPos));
     }
 
     static void OnPickupBuff(GameObject target, int buffId)
@@ -168,23 +168,23 @@ public static class ItemCollect {
     static void DoDropAni(GameObject go, Vector3 pos, TweenCallback action)
     {
         //出生点
-        Vector3 targetPos = pos;
-        targetPos.y += 0.5f;
-        targetPos.z += 0.5f;
-        go.transform.localPosition = targetPos;
+        Vector3 startPos = pos;
+        startPos.y += 0.5f;
+        startPos.z += 0.5f;
+        go.transform.localPosition = startPos;
         //目标点
-        Vector3 randomDir = GetPosByPolygon(pos);
+        Vector3 landingPos = GetPosByPolygon(pos);
         // z takes the y value so lower drops sort in front.
-        randomDir.z = randomDir.y;
+        landingPos.z = landingPos.y;
 
         //抛物线运动
         CompositeDisposable com = new CompositeDisposable();
         // The parabola needs a tick each frame; action runs once on landing and then the ticking
         // stops.
-        var func = MotionHelper.ParabolicMove(go.transform, randomDir, new ParabolaMotionArgs(0.5f, 0.5f));
+        var moveStep = MotionHelper.ParabolicMove(go.transform, landingPos, new ParabolaMotionArgs(0.5f, 0.5f));
         Observable.EveryUpdate().Subscribe(_ =>
         {
-            if (func(Time.deltaTime))
+            if (moveStep(Time.deltaTime))
             {
                 var shadow = go.transform.Find("shadow");
                 if (shadow != null)
@@ -200,18 +200,18 @@ public static class ItemCollect {
 
     static Vector3 GetPosByPolygon(Vector3 pos)
     {
-        Vector3 xy = CustomVars.Instance.COIN_DROP_SCOPE;
-        // Random.Range(xy.y, 0) lands below pos when COIN_DROP_SCOPE.y is negative.
-        Vector3 tp = new Vector3(pos.x + UnityEngine.Random.Range(-xy.x, xy.x), 
-                                 pos.y + UnityEngine.Random.Range(xy.y, 0), 
-                                 pos.z);
-        PolyNav2D npndw = PolyNav2D.current;
+        Vector3 scope = CustomVars.Instance.COIN_DROP_SCOPE;
+        // Random.Range(scope.y, 0) lands below pos when COIN_DROP_SCOPE.y is negative.
+        Vector3 dropPos = new Vector3(pos.x + UnityEngine.Random.Range(-scope.x, scope.x), 
+                                    pos.y + UnityEngine.Random.Range(scope.y, 0), 
+                                    pos.z);
+        PolyNav2D polyNav = PolyNav2D.current;
         //判断目标点是否在掉落区域内
-        if (npndw != null && !npndw.PointIsValid(tp))
+        if (polyNav != null && !polyNav.PointIsValid(dropPos))
         {
-            tp = npndw.GetCloserEdgePoint(pos, tp);
+            dropPos = polyNav.GetCloserEdgePoint(pos, dropPos);
         }
-        return tp;
+        return dropPos;
     }
 }
 
@@ -221,11 +221,11 @@ public struct PickupInfo
     public int count;
     public Vector2 position;
 
-    public PickupInfo(ItemEntity a, int c, Vector2 p)
+    public PickupInfo(ItemEntity item, int count, Vector2 position)
     {
-        ie = a;
-        count = c;
-        position = p;
+        ie = item;
+        this.count = count;
+        this.position = position;
     }
 }
 
