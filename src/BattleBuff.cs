@@ -78,12 +78,12 @@ public class BattleBuff : MonoBehaviour
     /// </summary>
     bool CheckAndProcessBuffSign(BaseBuffData buff)
     {
-        var flag = true;
-        var bSign = role.GetComponent<BattleObject>().immueSign;
-        Debug.Log(bSign + " " + buff.buffSign  );
-        if ((bSign & buff.buffSign) != 0)
+        var accepted = true;
+        var roleImmueSign = role.GetComponent<BattleObject>().immueSign;
+        Debug.Log(roleImmueSign + " " + buff.buffSign  );
+        if ((roleImmueSign & buff.buffSign) != 0)
         {
-            flag = false;
+            accepted = false;
         }
         else
         {
@@ -93,33 +93,33 @@ public class BattleBuff : MonoBehaviour
                 if ((b.GetBuffData().immueSign & buff.buffSign) != 0 || 
                     ((b.GetBuffData().buffSign & BuffSignType.YourDaddy) != 0 && !buff.isIncrease))
                 {
-                    flag = false;
+                    accepted = false;
                     break;
                 }
             }
         }
 
-        if (flag)
+        if (accepted)
         {
             // Collected first so the list is not changed while it is being iterated.
-            var l = new List<IBuffLogic>();
+            var toRemove = new List<IBuffLogic>();
             for (int i = 0; i < buffs.Count; i++)
             {
                 var b = buffs[i];
                 if ((buff.immueSign & b.GetBuffData().buffSign) != 0 ||
                     ((buff.buffSign & BuffSignType.YourDaddy) != 0 && !b.GetBuffData().isIncrease))
                 {
-                    l.Add(b);
+                    toRemove.Add(b);
                 }
             }
 
-            int count = l.Count;
+            int count = toRemove.Count;
             for (int i = 0; i < count; i++)
             {
-                RemoveBuff(l[i]);
+                RemoveBuff(toRemove[i]);
             }
         }
-        return flag;
+        return accepted;
     }
 
     /// <summary>
@@ -154,19 +154,19 @@ public class BattleBuff : MonoBehaviour
     /// </summary>
     public TBuffLogic AddBuff<TBuffLogic>(BaseBuffData buff) where TBuffLogic : IBuffLogic
     {
-        var temp = buffs.Find(info => info.GetBuffData().id == buff.id);
-        if (temp != null)
+        var buffLogic = buffs.Find(info => info.GetBuffData().id == buff.id);
+        if (buffLogic != null)
         {
-            temp.Replace(Time.time, buff);
+            buffLogic.Replace(Time.time, buff);
         }
         else
         {
-            var t = Activator.CreateInstance<TBuffLogic>();
-            buffs.Add(t);
-            t.Init(buff, role);
-            temp = t;
+            var created = Activator.CreateInstance<TBuffLogic>();
+            buffs.Add(created);
+            created.Init(buff, role);
+            buffLogic = created;
         }
-        return (TBuffLogic)temp;
+        return (TBuffLogic)buffLogic;
     }
 
     /// <summary>
@@ -206,7 +206,7 @@ public class BattleBuff : MonoBehaviour
 
     public void RemoveBuff(int id)
     {
-        var temp = buffs.Find(info => info.GetBuffData().id == id);
-        RemoveBuff(temp);
+        var buffLogic = buffs.Find(info => info.GetBuffData().id == id);
+        RemoveBuff(buffLogic);
     }
 }
