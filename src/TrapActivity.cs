@@ -61,10 +61,10 @@ using UniRx.Triggers;
                 {
                     if( collider2D.gameObject.tag == TagMgr.Player )
                     {
-                        Role r = collider2D.GetComponentInParent<Role>();
+                        Role role = collider2D.GetComponentInParent<Role>();
                         // Only a player Role within this trap's depth band consumes the pickup.
                         // keepOnTrigger hides the object instead of destroying it.
-                        if( r == null || !CheckDepth( r.transform ) ) return;
+                        if( role == null || !CheckDepth( role.transform ) ) return;
                         if( keepOnTrigger )
                         {
                             gameObject.SetActive( false );
@@ -104,7 +104,7 @@ using UniRx.Triggers;
             }
         }
 
-        protected virtual void OnDamage( DamageArgs obj )
+        protected virtual void OnDamage( DamageArgs args )
         {
             curHitNum++;
             AddHitNum();

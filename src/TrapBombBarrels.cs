@@ -43,8 +43,8 @@ using UnityEngine;
                 skeletonAnimation.state.Complete += OnplayComplete;
 
                 var results = new Collider2D[ 16 ];
-                int num = boxCollider2D.OverlapCollider( LayersMgr.TrapContactFilter2D, results );
-                for( int i = 0; i < num; i++ )
+                int count = boxCollider2D.OverlapCollider( LayersMgr.TrapContactFilter2D, results );
+                for( int i = 0; i < count; i++ )
                 {
                     if( !CheckJumpLayer( results[ i ].gameObject ) ) continue;
                     Role role = results[ i ].GetComponentInParent<Role>();

@@ -18,32 +18,32 @@ public class TrapGroupTrigger : MonoBehaviour
     {
         var trigger = gameObject.AddComponent<ObservableTrigger2DTrigger>();
         trigger.OnTriggerEnter2DAsObservable()
-            .Subscribe( d =>
+            .Subscribe( other =>
             {
                 for (int i = 0; i < traps.Length; i++)
                 {
-                    GameObject goTmp = traps[ i ];
+                    GameObject trapRoot = traps[ i ];
 
                 // An empty or destroyed entry is skipped; the entries after it still go.
-                if( goTmp == null )
+                if( trapRoot == null )
                 {
                     continue;
                 }
-                var colliders = goTmp.GetComponentsInChildren<TrapBase>();
-                if( colliders == null )
+                var groupTraps = trapRoot.GetComponentsInChildren<TrapBase>();
+                if( groupTraps == null )
                 {
                     return;
                 }
-                for( int j = 0; j < colliders.Length; j++ )
+                for( int j = 0; j < groupTraps.Length; j++ )
                 {
-                    TrapBase item = colliders[ j ];
+                    TrapBase trap = groupTraps[ j ];
                     if( trapTriggerType == TrapTriggerType.Triger )
                     {
-                        item.Trigger();
+                        trap.Trigger();
                     }
                     else if( trapTriggerType == TrapTriggerType.Destroy )
                     {
-                        item.Destroy();
+                        trap.Destroy();
                     }
                 }
             }

@@ -118,23 +118,23 @@ using UniRx.Triggers;
                     // over 5 seconds at a constant rate, negative when facing LEFT.
                     float dis = moveSpeed * holdTime;
                     float distance = faceDirection == FaceDirection.LEFT ? -dis : dis;
-                    Tweener t = null;
+                    Tweener tween = null;
                     if(MoveType == StoneMoveType.Horizontal)
                     {
                         distance += transform.position.x;
-                        t = transform.DOMoveX( distance, holdTime, false ).SetEase( Ease.Linear );
+                        tween = transform.DOMoveX( distance, holdTime, false ).SetEase( Ease.Linear );
                     }
                     else
                     {
                         distance += transform.position.y;
-                        t = transform.DOMoveY( distance, holdTime, false ).SetEase( Ease.Linear );
+                        tween = transform.DOMoveY( distance, holdTime, false ).SetEase( Ease.Linear );
                     }
 
                     if( TrapType == TrapType.Loop )
                     {
                         // A looping tween restarts from the start point every holdTime seconds.
                         // Each restart re-punches the sprite and applies any deferred destroy.
-                        t.SetLoops( -1 ).OnStepComplete( () =>
+                        tween.SetLoops( -1 ).OnStepComplete( () =>
                         {
                             rotateTarget.DOPunchPosition( new Vector3( 0.04f, 0.04f, 0f ), holdTime + 2f, 1000, 1 );
                             if( isDelayDestroy )
@@ -145,7 +145,7 @@ using UniRx.Triggers;
                     }
                     else
                     {
-                        t.OnComplete( () =>
+                        tween.OnComplete( () =>
                         {
                             GameObject.Destroy( gameObject );
                         } );
