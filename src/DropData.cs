@@ -21,14 +21,14 @@ public class DropData
         public void TryDrop(Vector3 pos)
         {
             DropData data = GameManager.Instance.config.dropData;
-            float p = Random.Range(0, 1f);
+            float roll = Random.Range(0, 1f);
 
-            float t = 0;
+            float total = 0;
             for (int i = 0; i < packages.Length; i++)
             {
                 int id = packages[i];
-                t += props[i];
-                if (t > p)
+                total += props[i];
+                if (total > roll)
                 {
                     // The id must exist in data.packages. A miss yields a default package whose
                     // drops array is null.
@@ -68,14 +68,13 @@ public class DropData
 
         public void TryDrop(Vector3 pos)
         {
-            DropData data = GameManager.Instance.config.dropData;
-            float p = Random.Range(0, 1f);
+            float roll = Random.Range(0, 1f);
 
-            if (prop > p)
+            if (prop > roll)
             {
                 // Unity's int Random.Range excludes max, so the count runs from min to max-1.
-                int c = Random.Range(min, max);
-                ItemCollect.DoDrop(new DropInfo(dropId, c), pos);
+                int count = Random.Range(min, max);
+                ItemCollect.DoDrop(new DropInfo(dropId, count), pos);
             }
         }
     }
