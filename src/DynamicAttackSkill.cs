@@ -31,10 +31,10 @@ public class DynamicAttackSkill : AttackSkill
     {
         get
         {
-            ItemEntity a = GameManager.Instance.itemManager.GetItemEntity<ItemEntity>(unlockCost.itemId);
+            ItemEntity item = GameManager.Instance.itemManager.GetItemEntity<ItemEntity>(unlockCost.itemId);
             // An itemId of 0 means there is no unlock cost. Otherwise the player needs at least
             // count of that item, and a missing item entity counts as locked.
-            return unlockCost.itemId == 0 || a != null &&!( a.Count < unlockCost.count);
+            return unlockCost.itemId == 0 || item != null &&!( item.Count < unlockCost.count);
         }
 
     }

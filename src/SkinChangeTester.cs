@@ -20,7 +20,7 @@ public class SkinChangeTester : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        SkeletonAnimation c = GetComponent<SkeletonAnimation>();
-        SpineExtend.ChangeSlotAttachment( c.Skeleton, reverse, slotNames, targetSkin );
+        SkeletonAnimation skeletonAnimation = GetComponent<SkeletonAnimation>();
+        SpineExtend.ChangeSlotAttachment( skeletonAnimation.Skeleton, reverse, slotNames, targetSkin );
     }
 }
