@@ -31,13 +31,13 @@ public class ItemDropper : MonoBehaviour
 				if (rand < dropInfo[i].prop)
 				{
 					var info = dropInfo[i];
-					AssetBundleMgr.LoadAssetBundleAsync("battleitem", AssetNames.Get(info.asset)).Subscribe(o =>
+					AssetBundleMgr.LoadAssetBundleAsync("battleitem", AssetNames.Get(info.asset)).Subscribe(go =>
 					{
-						var sp = o.GetComponent<SpriteRenderer>().sprite;
+						var sp = go.GetComponent<SpriteRenderer>().sprite;
 						// false keeps the local transform of the loaded object instead of its
 						// world position.
-						o.transform.SetParent(parent, false);
-						o.AddComponent<DropedItem>().DoDrop(sp, info, pos);
+						go.transform.SetParent(parent, false);
+						go.AddComponent<DropedItem>().DoDrop(sp, info, pos);
 					}).AddTo(gameObject);
 				}
 			}
@@ -47,23 +47,23 @@ public class ItemDropper : MonoBehaviour
     private void DoDropAni(GameObject go, Vector3 pos, TweenCallback action)
     {
         //出生点
-        Vector3 targetPos = pos;
-        targetPos.y += 0.5f;
-        targetPos.z += 0.5f;
-        go.transform.localPosition = targetPos;
+        Vector3 startPos = pos;
+        startPos.y += 0.5f;
+        startPos.z += 0.5f;
+        go.transform.localPosition = startPos;
         //目标点
-        Vector3 xy = CustomVars.Instance.COIN_DROP_SCOPE;
-        Vector3 randomDir = new Vector3(pos.x + UnityEngine.Random.Range(-xy.x, xy.x),
-                                                          pos.y + UnityEngine.Random.Range(xy.y, 0),
+        Vector3 scope = CustomVars.Instance.COIN_DROP_SCOPE;
+        Vector3 landingPos = new Vector3(pos.x + UnityEngine.Random.Range(-scope.x, scope.x),
+                                                          pos.y + UnityEngine.Random.Range(scope.y, 0),
                                                           pos.z);
-        randomDir.z = randomDir.y;
+        landingPos.z = landingPos.y;
 
         //抛物线运动
-        var func = MotionHelper.ParabolicMove(go.transform, randomDir, new ParabolaMotionArgs(0.5f, 0.5f));
+        var moveStep = MotionHelper.ParabolicMove(go.transform, landingPos, new ParabolaMotionArgs(0.5f, 0.5f));
         // This ticking stays tied to the dropper, not the item, so it keeps running after landing.
         Observable.EveryUpdate().Subscribe(_ =>
         {
-            if (func(Time.deltaTime))
+            if (moveStep(Time.deltaTime))
             {
                 var shadow = go.transform.Find("shadow");
                 if (shadow != null)
