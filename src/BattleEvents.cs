@@ -12,7 +12,7 @@ public class DamageArgs : Object
 	public readonly int force;
 	public readonly  Vector3 attackerPoint;
 	public readonly Vector3 point;
-    public readonly FaceDirection dorcedDirection;
+    public readonly FaceDirection forcedDirection;
     public readonly BeatenAnimation beatenAnimation;
     public readonly BeatenTpye beatenTpye;
 
@@ -20,13 +20,13 @@ public class DamageArgs : Object
     /// Optional arguments default to a leftward, ordinary, skill-type hit; buff damage overrides
     /// the type.
     /// </summary>
-    public DamageArgs(int damage, int force, Vector3 attackerPoint, Vector3 point, FaceDirection dorcedDirection = FaceDirection.LEFT, BeatenAnimation beatenAnimation = BeatenAnimation.Ordinary,BeatenTpye beatenTpye = BeatenTpye.Skill)
+    public DamageArgs(int damage, int force, Vector3 attackerPoint, Vector3 point, FaceDirection forcedDirection = FaceDirection.LEFT, BeatenAnimation beatenAnimation = BeatenAnimation.Ordinary,BeatenTpye beatenTpye = BeatenTpye.Skill)
     {
         this.damage = damage;
         this.force = force;
         this.attackerPoint = attackerPoint;
         this.point = point;
-        this.dorcedDirection = dorcedDirection;
+        this.forcedDirection = forcedDirection;
         this.beatenAnimation = beatenAnimation;
         this.beatenTpye = beatenTpye;
     }

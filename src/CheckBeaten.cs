@@ -43,7 +43,7 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 			if ((BeatenStatus)curBeatenStatus.Value == BeatenStatus.KnockDown) {
 				if (decrDevNum > 50) {
 					curBeatenStatus.Value = BeatenStatus.BeatenFly;
-					Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
+					Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.forcedDirection;
 					Fsm.Event (beatenFlyEvent);
 				} else {
 					Fsm.Event (NoBeatenEvent);
@@ -60,18 +60,18 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 				} else {
 					if (decrDevNum > 50) {
 						curBeatenStatus.Value = BeatenStatus.BeatenFly;
-						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
+						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.forcedDirection;
 						Fsm.Event (beatenFlyEvent);	
 					} else if (decrDevNum > 30) {
 						curBeatenStatus.Value = BeatenStatus.KnockDown;
-						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
+						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.forcedDirection;
 						Fsm.Event (knockDownEvent);	
 					} else if (decrDevNum > 10) {
 						curBeatenStatus.Value = BeatenStatus.BeatenMove;
 						// Both push-back and plain hits set a move target 2 units along the hit
 						// direction, with z flattened to 0.
 						var pos = new Vector3 (Owner.transform.position.x, Owner.transform.position.y, 0);
-						if (damageArgs.dorcedDirection == FaceDirection.LEFT) {
+						if (damageArgs.forcedDirection == FaceDirection.LEFT) {
 							pos.x += -2;
 						} else {
 							pos.x += 2;
@@ -81,7 +81,7 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 					} else if (decrDevNum >= 0) {
 						curBeatenStatus.Value = BeatenStatus.Beaten;
 						var pos = new Vector3 (Owner.transform.position.x, Owner.transform.position.y, 0);
-						if (damageArgs.dorcedDirection == FaceDirection.LEFT) {
+						if (damageArgs.forcedDirection == FaceDirection.LEFT) {
 							pos.x += -2;
 						} else {
 							pos.x += 2;
