@@ -38,47 +38,47 @@ public class SceneTrigger : MonoBehaviour
         {
 
             TriggerInfo trigger = triggers[ i ];
-            Object obj = ( trigger.target != null ? trigger.target : gameObject );
-            GameObject tempObject = obj as GameObject;
+            Object target = ( trigger.target != null ? trigger.target : gameObject );
+            GameObject targetObject = target as GameObject;
 
             if( trigger.action == Mode.Activate )
             {
-                if( tempObject != null )
+                if( targetObject != null )
                 {
-                    tempObject.SetActive( true );
+                    targetObject.SetActive( true );
                     // After activation, every ITriggerAble script on the target is notified with
                     // the current scene.
-                    var scripts = tempObject.GetComponents<MonoBehaviour>();
+                    var scripts = targetObject.GetComponents<MonoBehaviour>();
                     for( int j = 0; j < scripts.Length; j++ )
                     {
-                        ITriggerAble tri = scripts[ j ] as ITriggerAble;
-                        if( tri != null )
+                        ITriggerAble triggerAble = scripts[ j ] as ITriggerAble;
+                        if( triggerAble != null )
                         {
-                            tri.OnTrigger( GameManager.Instance.GameSceneManager.current );
+                            triggerAble.OnTrigger( GameManager.Instance.GameSceneManager.current );
                         }
                     }
                 }
             }
             else if( trigger.action == Mode.Animate )
             {
-                if( tempObject != null )
+                if( targetObject != null )
                 {
                     // Throws if the target has no Animation component.
-                    tempObject.GetComponent<Animation>().Play();
+                    targetObject.GetComponent<Animation>().Play();
                 }
             }
             else if( trigger.action == Mode.Deactivate )
             {
-                if( tempObject != null )
+                if( targetObject != null )
                 {
-                    tempObject.SetActive( false );
+                    targetObject.SetActive( false );
                 }
             }
             else if( trigger.action == Mode.Destroy )
             {
-                if( tempObject != null )
+                if( targetObject != null )
                 {
-                    Destroy( tempObject );
+                    Destroy( targetObject );
                 }
 
             }
