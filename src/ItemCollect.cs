@@ -24,9 +24,9 @@ public static class ItemCollect {
             go.transform.position = pos;
             DoDropAni(go, pos, () => 
             {
-                // Disposing com ends both pickup and timeout, so whichever comes first runs and
+                // Disposing these ends both pickup and timeout, so whichever comes first runs and
                 // the other never does.
-                CompositeDisposable com = new CompositeDisposable();
+                CompositeDisposable disposables = new CompositeDisposable();
                 go.transform.OnTriggerEnter2DAsObservable().Subscribe(other => 
                 {
                     if (other.tag == TagMgr.Player)
@@ -56,17 +56,17 @@ public static class ItemCollect {
                                 UnityEngine.Object.Destroy(go);
                             });
                         });
-                        com.Dispose();
+                        disposables.Dispose();
                     }
-                }).AddTo(com).AddTo(go);
+                }).AddTo(disposables).AddTo(go);
 
                 // Coins not touched in time are collected automatically at their spot.
                 Observable.Timer(TimeSpan.FromSeconds(CustomVars.Instance.COIN_STAY_TIME)).Subscribe(l =>
                 {
                     OnPickUpAsset(item, info.count, go.transform.position);
                     UnityEngine.Object.Destroy(go);    
-                    com.Dispose();            
-                }).AddTo(com).AddTo(go);
+                    disposables.Dispose();            
+                }).AddTo(disposables).AddTo(go);
 
             });
         }
@@ -112,7 +112,7 @@ public static class ItemCollect {
                 }
                 DoDropAni(go, pos, () =>
                 {
-                    CompositeDisposable com = new CompositeDisposable();
+                    CompositeDisposable disposables = new CompositeDisposable();
                     go.transform.OnTriggerEnter2DAsObservable().Subscribe(other =>
                     {
                         if (other.tag == TagMgr.Player)
@@ -131,10 +131,10 @@ public static class ItemCollect {
                             {
                                 GameManager.Instance.itemManager.AddItem(info.dropId, 1);
                                 UnityEngine.Object.Destroy(go);
-                                com.Dispose();
+                                disposables.Dispose();
                             }
                         }
-                    }).AddTo(com).AddTo(go);
+                    }).AddTo(disposables).AddTo(go);
                     //退出碰撞范围
                     go.transform.OnTriggerExit2DAsObservable().Subscribe(other =>
                     {
@@ -178,7 +178,7 @@ public static class ItemCollect {
         landingPos.z = landingPos.y;
 
         //抛物线运动
-        CompositeDisposable com = new CompositeDisposable();
+        CompositeDisposable disposables = new CompositeDisposable();
         // The parabola needs a tick each frame; action runs once on landing and then the ticking
         // stops.
         var moveStep = MotionHelper.ParabolicMove(go.transform, landingPos, new ParabolaMotionArgs(0.5f, 0.5f));
@@ -193,9 +193,9 @@ public static class ItemCollect {
                 }
 
                 action();
-                com.Dispose();
+                disposables.Dispose();
             }
-        }).AddTo(com).AddTo(go);
+        }).AddTo(disposables).AddTo(go);
     }
 
     static Vector3 GetPosByPolygon(Vector3 pos)
