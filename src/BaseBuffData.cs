@@ -76,8 +76,8 @@ public class BaseBuffData
             return;
         for (int i = 0; i < propChanges.Length; i++)
         {
-            var p = propChanges[i];
-            bObj.AddProp(p.type, p.value, p.percent);
+            var change = propChanges[i];
+            bObj.AddProp(change.type, change.value, change.percent);
         }
     }
 
@@ -107,8 +107,8 @@ public class BaseBuffData
             return;
         for (int i = 0; i < propChanges.Length; i++)
         {
-            var p = propChanges[i];
-            bObj.AddProp(p.type, -p.value * pileRate, -p.percent * pileRate);
+            var change = propChanges[i];
+            bObj.AddProp(change.type, -change.value * pileRate, -change.percent * pileRate);
         }
     }
 }

@@ -89,9 +89,9 @@ public class BattleBuff : MonoBehaviour
         {
             for (int i = 0; i < buffs.Count; i++)
             {
-                var b = buffs[i];
-                if ((b.GetBuffData().immueSign & buff.buffSign) != 0 || 
-                    ((b.GetBuffData().buffSign & BuffSignType.YourDaddy) != 0 && !buff.isIncrease))
+                var existing = buffs[i];
+                if ((existing.GetBuffData().immueSign & buff.buffSign) != 0 || 
+                    ((existing.GetBuffData().buffSign & BuffSignType.YourDaddy) != 0 && !buff.isIncrease))
                 {
                     accepted = false;
                     break;
@@ -105,11 +105,11 @@ public class BattleBuff : MonoBehaviour
             var toRemove = new List<IBuffLogic>();
             for (int i = 0; i < buffs.Count; i++)
             {
-                var b = buffs[i];
-                if ((buff.immueSign & b.GetBuffData().buffSign) != 0 ||
-                    ((buff.buffSign & BuffSignType.YourDaddy) != 0 && !b.GetBuffData().isIncrease))
+                var existing = buffs[i];
+                if ((buff.immueSign & existing.GetBuffData().buffSign) != 0 ||
+                    ((buff.buffSign & BuffSignType.YourDaddy) != 0 && !existing.GetBuffData().isIncrease))
                 {
-                    toRemove.Add(b);
+                    toRemove.Add(existing);
                 }
             }
 
@@ -176,9 +176,9 @@ public class BattleBuff : MonoBehaviour
     {
         for (int i = 0; i < buffs.Count; i++)
         {
-            var b = buffs[i].GetBuffData();
-            if (b != null)
-                b.ReAdd(bobj);
+            var data = buffs[i].GetBuffData();
+            if (data != null)
+                data.ReAdd(bobj);
         }
     }
 
