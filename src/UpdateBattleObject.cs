@@ -10,7 +10,7 @@ public class UpdateBattleObject : FsmStateAction
     /// The index into this array is cast back to PropType, so enum values must match declaration
     /// order 0, 1, 2 and so on.
     /// </summary>
-    static string[] naems = Enum.GetNames(typeof(PropType));
+    static string[] propNames = Enum.GetNames(typeof(PropType));
 
     [RequiredField]
     public FsmOwnerDefault gameObject;
@@ -23,13 +23,13 @@ public class UpdateBattleObject : FsmStateAction
     public override void Awake()
     {
 
-        GameObject obj = Fsm.GetOwnerDefaultTarget(gameObject);
-        if (obj != null)
+        GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
+        if (go != null)
         {
-            battleObject = obj.GetComponent<BattleObject>();
+            battleObject = go.GetComponent<BattleObject>();
 
         }
-        if (obj==null|| battleObject==null)
+        if (go==null|| battleObject==null)
         {
             Finish();
         }
@@ -42,16 +42,16 @@ public class UpdateBattleObject : FsmStateAction
             Finish();
             return;
         }
-        int prorIndex = System.Array.IndexOf(naems, propertyType);
+        int propIndex = System.Array.IndexOf(propNames, propertyType);
       
         // An unknown or empty name falls back to current HP.
-        if(prorIndex==-1)
+        if(propIndex==-1)
         {
             saveValue.Value = battleObject.CurHp;
         }
         else
         {
-            saveValue.Value = battleObject.GetProp( (PropType) prorIndex);
+            saveValue.Value = battleObject.GetProp( (PropType) propIndex);
         }
         Finish();
     }

@@ -14,12 +14,12 @@ public class UpdateBattleStatus : FsmStateAction
     public override void Awake()
     {
 
-        GameObject obj = Fsm.GetOwnerDefaultTarget(gameObject);
-        if (obj != null)
+        GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
+        if (go != null)
         {
-            battleObject = obj.GetComponent<BattleObject>();
+            battleObject = go.GetComponent<BattleObject>();
         }
-        if (obj == null || battleObject == null)
+        if (go == null || battleObject == null)
         {
             Finish();
         }
