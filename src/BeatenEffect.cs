@@ -25,8 +25,7 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 
 		public override void OnEnter ()
 		{
-			FsmObject dargs = Fsm.GetFsmObject ("damageArgs");
-			var damageArgs = (DamageArgs)dargs.Value;
+			var damageArgs = (DamageArgs)Fsm.GetFsmObject ("damageArgs").Value;
 
 			// The hit effect is placed from the owner's position, while the damage point decides
 			// which way text and bubble face.

@@ -32,16 +32,15 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 			}
 			var weight = battleObject.GetProp (PropType.WEIGHT);
 
-			FsmObject dargs = Fsm.GetFsmObject ("damageArgs");
-			var damageArgs = (DamageArgs)dargs.Value;
+			var damageArgs = (DamageArgs)Fsm.GetFsmObject ("damageArgs").Value;
 			// Knockback is decided by attack force minus weight. With weight 20, force 75 gives 55
 			// (fly), 55 gives 35 (knock down), 35 gives 15 (pushed back), 25 gives 5 (ordinary or
 			// strong hit).
-			var decrDevNum = damageArgs.force - weight;
+			var excessForce = damageArgs.force - weight;
 			// A target already knocked down can only be launched by an excess above 50; anything
 			// weaker only costs health.
 			if ((BeatenStatus)curBeatenStatus.Value == BeatenStatus.KnockDown) {
-				if (decrDevNum > 50) {
+				if (excessForce > 50) {
 					curBeatenStatus.Value = BeatenStatus.BeatenFly;
 					Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
 					Fsm.Event (beatenFlyEvent);
@@ -58,15 +57,15 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 					//击打力小于怪物自带抗
 					Fsm.Event (NoBeatenEvent);	
 				} else {
-					if (decrDevNum > 50) {
+					if (excessForce > 50) {
 						curBeatenStatus.Value = BeatenStatus.BeatenFly;
 						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
 						Fsm.Event (beatenFlyEvent);	
-					} else if (decrDevNum > 30) {
+					} else if (excessForce > 30) {
 						curBeatenStatus.Value = BeatenStatus.KnockDown;
 						Fsm.GetFsmEnum ("beatenDirection").Value = damageArgs.dorcedDirection;
 						Fsm.Event (knockDownEvent);	
-					} else if (decrDevNum > 10) {
+					} else if (excessForce > 10) {
 						curBeatenStatus.Value = BeatenStatus.BeatenMove;
 						// Both push-back and plain hits set a move target 2 units along the hit
 						// direction, with z flattened to 0.
@@ -78,7 +77,7 @@ using Tooltip = HutongGames.PlayMaker.TooltipAttribute;
 						}
 						Fsm.GetFsmVector3 ("moveTarget").Value = pos;
 						Fsm.Event (beatenMoveEvent);	
-					} else if (decrDevNum >= 0) {
+					} else if (excessForce >= 0) {
 						curBeatenStatus.Value = BeatenStatus.Beaten;
 						var pos = new Vector3 (Owner.transform.position.x, Owner.transform.position.y, 0);
 						if (damageArgs.dorcedDirection == FaceDirection.LEFT) {

@@ -42,13 +42,13 @@ using HutongGames.PlayMaker;
 				}
 			}
 			else{
-				var v3 = Owner.transform.position-target.Value.transform.position;
-				v3.x = Math.Abs(v3.x);
-				v3.y = Math.Abs(v3.y);
+				var offset = Owner.transform.position-target.Value.transform.position;
+				offset.x = Math.Abs(offset.x);
+				offset.y = Math.Abs(offset.y);
 				
 				// Box test: x is inclusive, y is strict, so a target exactly at the y limit counts
 				// as out of range.
-				if (this.distance.Value.x >= v3.x && this.distance.Value.y > v3.y) 
+				if (this.distance.Value.x >= offset.x && this.distance.Value.y > offset.y) 
 				{
 					storeResult.Value=true;
 					Fsm.Event (finishEvent);

@@ -15,10 +15,10 @@ namespace HutongGames.PlayMaker.Actions
             // finishes.
             if (cameraFollow.Value != null && target.Value != null)
             {
-                var csm = cameraFollow.Value.GetComponent<CameraFollow>();
-                if (csm != null)
+                var follow = cameraFollow.Value.GetComponent<CameraFollow>();
+                if (follow != null)
                 {
-                    csm.AdjustCamera(target.Value);
+                    follow.AdjustCamera(target.Value);
                 }
             }
             Finish();

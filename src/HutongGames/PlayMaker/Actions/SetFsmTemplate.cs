@@ -22,9 +22,9 @@ namespace HutongGames.PlayMaker.Actions
             }
             // Each entry adds another component, so re-entering the state stacks more FSMs on the
             // object.
-            PlayMakerFSM pmf = go.AddComponent<PlayMakerFSM>();
-            pmf.FsmName = tempName.Value;
-            pmf.SetFsmTemplate(template);
+            PlayMakerFSM fsm = go.AddComponent<PlayMakerFSM>();
+            fsm.FsmName = tempName.Value;
+            fsm.SetFsmTemplate(template);
         }
     }
 }
