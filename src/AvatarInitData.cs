@@ -18,15 +18,15 @@ public class AvatarInitData : FsmStateAction
     {
         for (var i = 0; i < avatars.Length; i++)
         {
-            var avatar = avatars.Get(i) as GameObject;
-            if (avatar != null)
+            var go = avatars.Get(i) as GameObject;
+            if (go != null)
             {
                 // Passing true also reaches Avatars on inactive children, so the ones enabled
                 // later get initialised too.
-                var avatarArr = (avatar as GameObject).GetComponentsInChildren<Avatar>(true);
-                for (var j = 0; j < avatarArr.Length; j++)
+                var childAvatars = go.GetComponentsInChildren<Avatar>(true);
+                for (var j = 0; j < childAvatars.Length; j++)
                 {
-                    avatarArr[j].Initialize();
+                    childAvatars[j].Initialize();
                 }
             }
         }

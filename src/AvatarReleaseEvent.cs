@@ -44,26 +44,26 @@ public class AvatarReleaseEvent : FsmStateAction
     {
         if (evt.name == "release")
         {
-            var obj = UnityEngine.Object.Instantiate(gameObject) as GameObject;
-            var fsmArr = obj.GetComponents<PlayMakerFSM>();
+            var clone = UnityEngine.Object.Instantiate(gameObject);
+            var fsms = clone.GetComponents<PlayMakerFSM>();
             // If no FSM name matches, the clone still exists but gets no data.
-            var fsm = Array.Find(fsmArr, makerFsm => makerFsm.FsmName == fsmName.Value);
+            var fsm = Array.Find(fsms, makerFsm => makerFsm.FsmName == fsmName.Value);
 
             if (fsm != null)
             {
-                Vector3 offect0 = new Vector3();
+                Vector3 offset = new Vector3();
                 // The offset is authored for facing right, so facing LEFT mirrors x. For example,
                 // (2,1,0) becomes (-2,1,0).
                 if ((FaceDirection)direction.Value == FaceDirection.LEFT)
                 {
-                    offect0 = new Vector3(-offectPos.Value.x, offectPos.Value.y, offectPos.Value.z);
+                    offset = new Vector3(-offectPos.Value.x, offectPos.Value.y, offectPos.Value.z);
                 }
                 else
                 {
-                    offect0 = offectPos.Value;
+                    offset = offectPos.Value;
                 }
 
-                var pos = Owner.transform.position + offect0;
+                var pos = Owner.transform.position + offset;
                 fsm.Fsm.GetFsmObject("battleObj").Value = avatar.GetComponent<BattleObject>();
                 fsm.Fsm.GetFsmVector3("initPos").Value = pos;
                 fsm.Fsm.GetFsmEnum("direction").Value = direction.Value;

@@ -23,22 +23,22 @@ public class CreateReleaseEvent : FsmStateAction
 
     public override void OnEnter()
     {
-        var obj = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+        var clone = UnityEngine.Object.Instantiate(gameObject);
         // false keeps the prefab's local values, so the position set next is relative to the
         // owner.
-        obj.transform.SetParent(Owner.transform, false);
+        clone.transform.SetParent(Owner.transform, false);
         if ((FaceDirection)direction.Value == FaceDirection.LEFT)
         {
-            obj.transform.localPosition = leftPos;
+            clone.transform.localPosition = leftPos;
         }
         else
         {
             // Rotating (180,0,180) turns the object to face the other side when it isn't facing
             // LEFT.
-            obj.transform.eulerAngles = new Vector3(180, 0, 180);
-            obj.transform.localPosition = rightPos;
+            clone.transform.eulerAngles = new Vector3(180, 0, 180);
+            clone.transform.localPosition = rightPos;
         }
 
-        saveObj.Value = obj;
+        saveObj.Value = clone;
     }
 }
