@@ -38,14 +38,14 @@ using HutongGames.PlayMaker;
 		/// and the owner's BattleObject before sending "Down", so those values are set before the
 		/// drop starts.
 		/// </summary>
-		void GetRelease(Vector3 v3)
+		void GetRelease(Vector3 landingPos)
 		{
-			var obj = GameObject.Instantiate (this.rocket.Value);
-			obj.transform.SetParent (SceneDataMgr.GameScene.transform, false);
-			var fsm = PlayMakerFSM.FindFsmOnGameObject (obj, "main");
+			var projectile = GameObject.Instantiate (this.rocket.Value);
+			projectile.transform.SetParent (SceneDataMgr.GameScene.transform, false);
+			var fsm = PlayMakerFSM.FindFsmOnGameObject (projectile, "main");
 			//初始化位置
 			if (fsm != null) {
-				fsm.Fsm.GetFsmVector3 ("initPos").Value = v3;
+				fsm.Fsm.GetFsmVector3 ("initPos").Value = landingPos;
 				BattleObject battleObject = base.Owner.GetComponent<BattleObject> ();
 				fsm.Fsm.GetFsmObject ("battleObj").Value = battleObject;
 				fsm.Fsm.Event ("Down");
@@ -55,16 +55,16 @@ using HutongGames.PlayMaker;
 		{
 			// Line positions are centred on the target with 1.5 units between them; with Maxnum 8
 			// the first point sits 5.25 left of the target and the last 5.25 right.
-			Func<Vector3[]> func_Line = () => {
+			Func<Vector3[]> linePositions = () => {
 				Vector3[] positionArray = new Vector3[this.Maxnum.Value];
-				float orignX = ((this.Maxnum.Value-1) / 2f)* 1.5f;
-				Vector3 orignPointA = new Vector3(this.target.Value.transform.position.x  - orignX, this.target.Value.transform.position.y, 0);
+				float halfWidth = ((this.Maxnum.Value-1) / 2f)* 1.5f;
+				Vector3 firstPoint = new Vector3(this.target.Value.transform.position.x  - halfWidth, this.target.Value.transform.position.y, 0);
 				for (int i = 0; i < positionArray.Length; i++) {
-					positionArray[i] = new Vector3(orignPointA.x + i* 1.5f, orignPointA.y, 0);
+					positionArray[i] = new Vector3(firstPoint.x + i* 1.5f, firstPoint.y, 0);
 				}
 				return positionArray;
 			};
-			Func<Vector3[]> func_Sphere = () => {
+			Func<Vector3[]> spherePositions = () => {
 				//画圆点坐标
 				Vector3[] positionArray = new Vector3[this.Maxnum.Value];
 				// Integer division, so Maxnum 8 gives 45 degrees per point but Maxnum 7 gives 51,
@@ -73,16 +73,16 @@ using HutongGames.PlayMaker;
 				var degree = 0;  //从哪个度数开始
 				Vector3 positionOfCenter = target.Value.transform.position;  //圆心位置为目标位置
 				for (int i = 0; i < this.Maxnum.Value; i++) {
-					float x = degree / 180f * 3.1415927f;  //角度转弧度
-					float pointX = positionOfCenter.x + 1.5f * Mathf.Cos(x);
-					float pointY = positionOfCenter.y + 1.5f * Mathf.Sin(x);
+					float radian = degree / 180f * Mathf.PI;  //角度转弧度
+					float pointX = positionOfCenter.x + 1.5f * Mathf.Cos(radian);
+					float pointY = positionOfCenter.y + 1.5f * Mathf.Sin(radian);
 					positionArray[i] = new Vector3(pointX,pointY, 0);
 					degree = degree + between;
 				}
 				return positionArray;
 			};
 			IDisposable disposable=null;
-			Vector3[] v3s = null;
+			Vector3[] positions = null;
 			int curNum=0;
 			// Fires once every intervalTime, first after one interval, and stops itself after
 			// Maxnum shots; AddTo ties the timer to the owner so it also stops when the owner is
@@ -96,11 +96,11 @@ using HutongGames.PlayMaker;
 					// Positions are computed on the first tick from the target's position at that
 					// moment and reused for the remaining shots, while Single mode follows the
 					// target on every tick.
-					if(v3s==null)v3s = func_Line();
-					pos=v3s[curNum-1];
+					if(positions==null)positions = linePositions();
+					pos=positions[curNum-1];
 				}else if((ExcavatorReleaseType)type.Value ==ExcavatorReleaseType.Sphere){
-					if(v3s==null)v3s = func_Sphere();
-					pos=v3s[curNum-1];
+					if(positions==null)positions = spherePositions();
+					pos=positions[curNum-1];
 				}
 				GetRelease(pos);
 				if( curNum >= this.Maxnum.Value){
