@@ -77,16 +77,16 @@ namespace HutongGames.PlayMaker.Actions
 			if (index >= skill.attacks.Length) {
 				index = 0;
 			}
-            int selectSkill = 0;
+            int attackIndex = 0;
             if (skillIndex != -1)
             {
-                selectSkill = skillIndex;
+                attackIndex = skillIndex;
             }
             else
             {
-                selectSkill = index;
+                attackIndex = index;
             }
-			AttackArgs attackArgs = skill.attacks [selectSkill];
+			AttackArgs attackArgs = skill.attacks [attackIndex];
 
 			BattleObject attacker = go.GetComponentInParent<BattleObject>();
 			for (int i = 0; i < overlapCollider.num; i++) {
@@ -112,7 +112,7 @@ namespace HutongGames.PlayMaker.Actions
 					}
 				}
 
-				BattleObject beatenAttacker = findFSM.gameObject.GetComponentInParent<BattleObject>();
+				BattleObject target = findFSM.gameObject.GetComponentInParent<BattleObject>();
 				// A set battleObj overrides the attacker found in the parents.
 				if (!battleObj.IsNone&&battleObj.Value!=null) {
 					attacker = (BattleObject)battleObj.Value;
@@ -120,9 +120,9 @@ namespace HutongGames.PlayMaker.Actions
                 int damage = attackArgs.damage;
                 // A fixed damage of zero or less means damage is worked out from the attacker and
                 // target stats; if either of them is missing, the raw value is used.
-                if (attackArgs.damage <= 0 && attacker != null && beatenAttacker != null)
+                if (attackArgs.damage <= 0 && attacker != null && target != null)
                 {
-                    damage = BattleObject.GetDamage(attackArgs.buffIndex, skill.id, attackArgs.damageCoef, attacker, beatenAttacker, skill);
+                    damage = BattleObject.GetDamage(attackArgs.buffIndex, skill.id, attackArgs.damageCoef, attacker, target, skill);
                 }
 
 				Func<Bounds, GameObject,Vector3> hit = (Bounds bounds, GameObject go) => {

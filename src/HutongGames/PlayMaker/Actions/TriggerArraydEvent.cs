@@ -68,15 +68,15 @@ namespace HutongGames.PlayMaker.Actions
                 // The subscription outlives OnEnter and is disposed in OnExit, so callbacks stop
                 // only when the state is left.
                 var triggers = go.GetOrAddComponent<UniRx.Triggers.ObservableTrigger2DTrigger>();
-                if ((Trigger2DType)this.trigger == Trigger2DType.OnTriggerEnter2D)
+                if (this.trigger == Trigger2DType.OnTriggerEnter2D)
                 {
                     this.disposable = triggers.OnTriggerEnter2DAsObservable().Subscribe<Collider2D>(this.TryDoAttack);
                 }
-                else if ((Trigger2DType)this.trigger == Trigger2DType.OnTriggerStay2D)
+                else if (this.trigger == Trigger2DType.OnTriggerStay2D)
                 {
                     this.disposable = triggers.OnTriggerStay2DAsObservable().Subscribe<Collider2D>(this.TryDoAttack);
                 }
-                else if ((Trigger2DType)this.trigger == Trigger2DType.OnTriggerExit2D)
+                else if (this.trigger == Trigger2DType.OnTriggerExit2D)
                 {
                     this.disposable = triggers.OnTriggerExit2DAsObservable().Subscribe<Collider2D>(this.TryDoAttack);
                 }
@@ -143,11 +143,11 @@ namespace HutongGames.PlayMaker.Actions
                 // Recorded before the depth check, so a target out of depth on first contact is
                 // not retried during this entry but still receives ExitEvent.
                 playMakerFsms.Add(mainFsm);
-                var attacks = skill.attacks[skillIndex];
+                var attack = skill.attacks[skillIndex];
                 
                 //是否满足深度条件
-                bool isDepthChack = this.Owner.transform.CheckDepth(mainFsm.transform, attacks.depthUp, attacks.depthDown);
-                if (isDepthChack)
+                bool inDepth = this.Owner.transform.CheckDepth(mainFsm.transform, attack.depthUp, attack.depthDown);
+                if (inDepth)
                 {
                     // The target FSM must declare a GameObject variable "extrarParameter" and an
                     // Object variable "damageArgs". Both are set before the event so its handler
@@ -158,31 +158,31 @@ namespace HutongGames.PlayMaker.Actions
                     {
                         // Example: bounds x -1..1 and y 0..2, attacker at (5,1) gives (1,2). The
                         // hit point sits at the top edge nearest the attacker.
-                        Vector3 tPisition = bounds.ClosestPoint(go.transform.position);
-                        tPisition.y = Mathf.Max(bounds.min.y, bounds.max.y);
-                        return tPisition;
+                        Vector3 hitPoint = bounds.ClosestPoint(go.transform.position);
+                        hitPoint.y = Mathf.Max(bounds.min.y, bounds.max.y);
+                        return hitPoint;
                     };
                     //计算伤害
-                    BattleObject battleObject = mainFsm.GetComponentInParent<BattleObject>();
+                    BattleObject target = mainFsm.GetComponentInParent<BattleObject>();
                     BattleObject owner = go.GetComponentInParent<BattleObject>();
 
                     // A positive damage value is used as is. Zero or below is computed from both
                     // fighters' stats, but only when both have a BattleObject. Otherwise the raw
                     // value passes through.
-                    int damage = attacks.damage;
+                    int damage = attack.damage;
                     //-1 代表需要在里边计算伤害
-                    if (attacks.damage <= 0 && owner != null && battleObject != null)
+                    if (attack.damage <= 0 && owner != null && target != null)
                     {
                         //技能伤害修正
-                        damage = BattleObject.GetDamage(attacks.buffIndex, skill.id, attacks.damageCoef, owner,
-                            battleObject, null);
+                        damage = BattleObject.GetDamage(attack.buffIndex, skill.id, attack.damageCoef, owner,
+                            target, null);
                     }
 
                     DamageArgs damageArgs = new DamageArgs(damage,
-                        attacks.force,
+                        attack.force,
                         mainFsm.transform.position,
                         compute(collider2D.bounds, this.go),
-                        (FaceDirection) (object)this.faceDirection.Value,
+                        (FaceDirection)this.faceDirection.Value,
                         BeatenAnimation.Ordinary,
                         BeatenTpye.Skill);
                     mainFsm.Fsm.GetFsmObject("damageArgs").Value = damageArgs;
