@@ -87,19 +87,19 @@ public class TargetMove : FsmStateAction {
 		var newPos = pos + direction;
 		if(isNav.Value) {
 			var nav2d = PolyNav2D.current;
-			bool pointIsValue = false;
+			bool pointIsValid = false;
 			if(nav2d != null) {
-				pointIsValue = nav2d.PointIsValid(newPos);
+				pointIsValid = nav2d.PointIsValid(newPos);
 			}
 			// When the step leaves the navmesh, the owner either slides to the nearest edge point
 			// or stays put (always, while no navmesh is current); either way navEvent fires.
-			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
-                newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
+			if(isPointIsValid.Value&&!pointIsValid&&nav2d != null) {
+                newPos = nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
-			} else if(pointIsValue) {
+			} else if(pointIsValid) {
 				go.transform.position = newPos;
 			}
-			if(!pointIsValue)
+			if(!pointIsValid)
 				Fsm.Event(navEvent);
 		} else {
 			go.transform.position = newPos;

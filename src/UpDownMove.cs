@@ -58,19 +58,19 @@ public class UpDownMove : FsmStateAction {
 		var newPos = pos + direction;
 		if(isNav.Value) {
 			var nav2d = PolyNav2D.current;
-			bool pointIsValue = false;
+			bool pointIsValid = false;
 			if(nav2d != null) {
-				pointIsValue = nav2d.PointIsValid(newPos);
+				pointIsValid = nav2d.PointIsValid(newPos);
 			}
 			// Blocked steps snap to the navmesh edge only when isPointIsValid is set and a navmesh
 			// is current; navEvent fires whenever the new point is off the mesh or there is none.
-			if(isPointIsValid.Value&&!pointIsValue&&nav2d != null) {
-                newPos = (Vector3)nav2d.GetCloserEdgePoint(pos, newPos);
+			if(isPointIsValid.Value&&!pointIsValid&&nav2d != null) {
+                newPos = nav2d.GetCloserEdgePoint(pos, newPos);
 				go.transform.position = newPos;
-			} else if(pointIsValue) {
+			} else if(pointIsValid) {
 				go.transform.position = newPos;
 			}
-			if(!pointIsValue)
+			if(!pointIsValid)
 				Fsm.Event(navEvent);
 		} else {
 			go.transform.position = newPos;
