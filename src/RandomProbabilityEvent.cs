@@ -49,19 +49,19 @@ public class RandomProbabilityEvent : FsmStateAction {
 
 	FsmEvent GetRandomEvent() {
 		do {
-			float prob = 0;
+			float cumulative = 0;
 			// Integer Range(1,101) returns 1 to 100, so the weights are meant to add up to 100;
 			// weights 30 and 70 map 1 to 30 onto the first transition.
-			float num = Random.Range(1, 101);
+			float roll = Random.Range(1, 101);
 			for(int i=0;i< probabilitys.Length;++i)
             {
-				float p = probabilitys[i];
-				// If no weight covers num, the previous index stays in use.
-				if(num <= prob + p) {
+				float weight = probabilitys[i];
+				// If no weight covers roll, the previous index stays in use.
+				if(roll <= cumulative + weight) {
 					randomEventIndex= i;
 					break;
 				}
-				prob += p;
+				cumulative += weight;
 			}
 		}while(noRepeat.Value && State.Transitions.Length>1&&randomEventIndex == lastEventIndex);
 

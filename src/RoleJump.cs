@@ -19,7 +19,7 @@ public class RoleJump : FsmStateAction
    float curHigh;
    GameObject go;
    public FsmBool isNav;
-   float curJumpSpeed;
+   float jumpLerp;
    public FsmFloat speedUpValue = 0.1f;
    public FsmFloat speedDownValue = 0.1f;
    [Tooltip("播放完成后的事件")]
@@ -41,7 +41,7 @@ public class RoleJump : FsmStateAction
          Finish();
          Fsm.Event(finishEvent);
       }
-      curJumpSpeed = 0;
+      jumpLerp = 0;
    }
    public override void OnUpdate()
    {
@@ -51,15 +51,15 @@ public class RoleJump : FsmStateAction
       // falling body.
       if (jumpType == JumpType.Up)
       {
-         // curJumpSpeed is the Lerp factor and grows per frame, not per second; with 0.1 the speed
+         // jumpLerp is the Lerp factor and grows per frame, not per second; with 0.1 the speed
          // reaches its end value after ten frames and Lerp clamps past that.
-         speed = Mathf.Lerp(jumpSpeed.Value, 0, curJumpSpeed);
-         curJumpSpeed += speedUpValue.Value;
+         speed = Mathf.Lerp(jumpSpeed.Value, 0, jumpLerp);
+         jumpLerp += speedUpValue.Value;
       }
       else
       {
-         speed = Mathf.Lerp(0, jumpSpeed.Value, curJumpSpeed);
-         curJumpSpeed += speedDownValue.Value;
+         speed = Mathf.Lerp(0, jumpSpeed.Value, jumpLerp);
+         jumpLerp += speedDownValue.Value;
       }
       float curMove = Time.deltaTime * speed;
       // Clamps the last step so the total travel equals jumpHigh exactly, e.g. 1.9 covered, 0.3

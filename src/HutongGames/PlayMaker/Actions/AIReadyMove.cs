@@ -23,15 +23,15 @@ namespace HutongGames.PlayMaker.Actions {
             // Weights are checked from smallest to largest and summed as they go. With 10, 20, 30
             // and 40, a roll of 25 lands in the second band (11 to 30). If the weights total less
             // than the roll, no event is sent.
-            List<KeyValuePair<MovetheWay, float>> temp = DictionarySort(dic);
-            float tempProbability = 0;
-            for (int i = 0; i < temp.Count; i++) {
-                KeyValuePair<MovetheWay, float> kv = temp[i];
-                if (randomValue <= tempProbability + kv.Value) {
+            List<KeyValuePair<MovetheWay, float>> sorted = DictionarySort(dic);
+            float cumulative = 0;
+            for (int i = 0; i < sorted.Count; i++) {
+                KeyValuePair<MovetheWay, float> kv = sorted[i];
+                if (randomValue <= cumulative + kv.Value) {
                     DoMove(kv.Key);
                     break;
                 } else {
-                    tempProbability += kv.Value;
+                    cumulative += kv.Value;
                 }
             }
         }

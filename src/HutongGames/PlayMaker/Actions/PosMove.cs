@@ -55,7 +55,7 @@ namespace HutongGames.PlayMaker.Actions
 				for(int i = 0;i < posList.Length;i++) {
 					// The path writers here store Vector2 values; a list filled in as declared
 					// holds Vector3 values, of which x and y are taken.
-					object pos = ((object[])posList.Values)[i];
+					object pos = posList.Values[i];
 					paths.Add(pos is Vector3 ? (Vector2)(Vector3)pos : (Vector2)pos);
 				}
 			} else if(!singlePos.IsNone) {
