@@ -26,29 +26,28 @@ namespace HutongGames.PlayMaker.Actions {
                 return;
             }
             Vector2 aim = (Vector2)target.Value.transform.position;
-            Vector2 tempPos = (Vector2)Owner.transform.position;
-            float offsetY = aim.y - tempPos.y;
-            float offsetX = aim.x - tempPos.x;
-            Vector2 vector = Vector2.zero;
+            Vector2 ownerPos = (Vector2)Owner.transform.position;
+            float offsetX = aim.x - ownerPos.x;
+            Vector2 point = Vector2.zero;
             if (offsetX > 0)
-                vector.x = Owner.transform.position.x - 3;
+                point.x = Owner.transform.position.x - 3;
             else
-                vector.x = Owner.transform.position.x + 3;
+                point.x = Owner.transform.position.x + 3;
             // Int Range(-1,1) returns -1 or 0, and Mathf.Sign of 0 is 1, so the shift goes down or
             // up with even odds.
             this.offsetY = UnityEngine.Random.Range(minY.Value, maxY.Value) * Mathf.Sign(UnityEngine.Random.Range(-1, 1));
-            vector.y = Owner.transform.position.y + this.offsetY;
-            SetPath(new Vector2[] { vector });
+            point.y = Owner.transform.position.y + this.offsetY;
+            SetPath(new Vector2[] { point });
         }
 
         private void SetPath(Vector2[] vector2) {
-            object[] ojList = new object[vector2.Length];
+            object[] container = new object[vector2.Length];
             for (int i = 0; i < vector2.Length; i++)
-                ojList[i] = vector2[i];
+                container[i] = vector2[i];
             // posList is created when unbound, before the path is written.
             if (posList == null)
                 posList = new FsmArray();
-            posList.Values = ojList;
+            posList.Values = container;
             Fsm.Event(finishEvent);
         }
     }

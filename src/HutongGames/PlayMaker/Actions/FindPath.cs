@@ -24,25 +24,25 @@ namespace HutongGames.PlayMaker.Actions {
                 Finish();
                 return;
             }
-            Vector2 v2 = Vector2.zero;
+            Vector2 destination = Vector2.zero;
             if (target.Value != null) {
-                v2 = (Vector2)(!targetPosition.IsNone ? target.Value.transform.TransformPoint(targetPosition.Value) : target.Value.transform.position);
+                destination = (Vector2)(!targetPosition.IsNone ? target.Value.transform.TransformPoint(targetPosition.Value) : target.Value.transform.position);
             } else {
-                v2 = (Vector2)targetPosition.Value;
+                destination = (Vector2)targetPosition.Value;
             }
             base.OnEnter();
 
-            List<Vector2> vector2 = new List<Vector2>();
-            Vector2 tempPos = (Vector2)Owner.transform.position;
-            float offsetY = v2.y - tempPos.y;
-            float offsetX = v2.x - tempPos.x;
-            float distance = (v2 - tempPos).magnitude;
+            List<Vector2> path = new List<Vector2>();
+            Vector2 ownerPos = (Vector2)Owner.transform.position;
+            float offsetY = destination.y - ownerPos.y;
+            float offsetX = destination.x - ownerPos.x;
+            float distance = (destination - ownerPos).magnitude;
 
             // Within 1.5 units, or when isLine is set, the path is the destination alone.
             if (distance <= 1.5f || isLine.Value) {
-                vector2.Add(v2);
-                SetDistanceOffset(vector2, offsetX, offsetY);
-                SetPath(vector2.ToArray());
+                path.Add(destination);
+                SetDistanceOffset(path, offsetX, offsetY);
+                SetPath(path.ToArray());
                 return;
             }
             // k is 1 or 2, and the gap on each axis is split into k equal steps.
@@ -50,39 +50,39 @@ namespace HutongGames.PlayMaker.Actions {
             float stepY = System.Math.Abs(offsetY) / k;
             float stepX = System.Math.Abs(offsetX) / k;
 
-            Vector2 temp = tempPos;
+            Vector2 point = ownerPos;
             int type = UnityEngine.Random.Range(0, 2);
             // type is fixed to 1, so each pair of steps moves vertically first and then
             // horizontally. An axis whose gap is under 0.1 is skipped. A gap of (4,2) with k of 2
             // gives (0,1), (2,1), (2,2), (4,2) relative to the owner.
             type = 1;
             for (int j = 0; j < k * 2; j++) {
-                float tempX, tempY;
+                float nextX, nextY;
                 if (j % 2 == type) {
                     if (Mathf.Abs(offsetX) < 0.1f)
                         continue;
                     if (offsetX > 0) {
-                        tempX = temp.x + stepX;
+                        nextX = point.x + stepX;
                     } else {
-                        tempX = temp.x - stepX;
+                        nextX = point.x - stepX;
                     }
-                    tempY = temp.y;
+                    nextY = point.y;
                 } else {
                     if (Mathf.Abs(offsetY) < 0.1f) {
                         continue;
                     }
                     if (offsetY > 0) {
-                        tempY = temp.y + stepY;
+                        nextY = point.y + stepY;
                     } else {
-                        tempY = temp.y - stepY;
+                        nextY = point.y - stepY;
                     }
-                    tempX = temp.x;
+                    nextX = point.x;
                 }
-                temp = new Vector2(tempX, tempY);
-                vector2.Add(temp);
+                point = new Vector2(nextX, nextY);
+                path.Add(point);
             }
-            SetDistanceOffset(vector2, offsetX, offsetY);
-            SetPath(vector2.ToArray());
+            SetDistanceOffset(path, offsetX, offsetY);
+            SetPath(path.ToArray());
         }
 
         /// <summary>
@@ -111,12 +111,12 @@ namespace HutongGames.PlayMaker.Actions {
         }
 
         private void SetPath(Vector2[] vector2) {
-            object[] ojList = new object[vector2.Length];
+            object[] container = new object[vector2.Length];
             for (int i = 0; i < vector2.Length; i++)
-                ojList[i] = vector2[i];
+                container[i] = vector2[i];
             if (posList == null)
                 posList = new FsmArray();
-            posList.Values = ojList;
+            posList.Values = container;
             Fsm.Event(finishEvent);
         }
     }
