@@ -36,33 +36,33 @@ namespace HutongGames.PlayMaker.Actions
 		
 		void UpdatePos() {
 			var enemyPos = targetObject.Value.transform.position;
-			var tempPos = new System.Collections.Generic.List<Vector2>();
+			var candidates = new List<Vector2>();
 			// OffextY sets how far above and below the target the alternative spots lie.
 			Vector2 topPos = new Vector2(enemyPos.x, enemyPos.y + OffextY);
 			Vector2 bottomPos = new Vector2(enemyPos.x, enemyPos.y - OffextY);
-			tempPos.Add(topPos);
-			tempPos.Add(enemyPos);
-			tempPos.Add(bottomPos);
+			candidates.Add(topPos);
+			candidates.Add(enemyPos);
+			candidates.Add(bottomPos);
 			// Candidates are tried in random order and dropped when outside the walkable area; if
 			// none is valid, the target's own position is used.
 			while(true) {
-				if(tempPos.Count == 0) {
+				if(candidates.Count == 0) {
 					targetPos = enemyPos;
 					break;
 				}
-				int random = UnityEngine.Random.Range(0, tempPos.Count);
-				Vector2 posXX = tempPos[random];
-				bool pointValid = PolyNav2D.current.PointIsValid(posXX);
+				int index = UnityEngine.Random.Range(0, candidates.Count);
+				Vector2 candidate = candidates[index];
+				bool pointValid = PolyNav2D.current.PointIsValid(candidate);
 				if(pointValid) {
-					targetPos = posXX;
+					targetPos = candidate;
 					break;
 				} else {
-					tempPos.RemoveAt(random);
+					candidates.RemoveAt(index);
 				}
 			}
 			// The path is built from the owner's current position to the chosen spot.
-			Vector2[] enemyF = moveToTargetThreeWay(targetPos, go.transform.position);
-			SetPath(enemyF);
+			Vector2[] path = moveToTargetThreeWay(targetPos, go.transform.position);
+			SetPath(path);
         }
 
         void SetPath(Vector2[] vector2)
@@ -90,108 +90,108 @@ namespace HutongGames.PlayMaker.Actions
             int type = UnityEngine.Random.Range(0, 100);
             // The random roll is overwritten, so only the first shape below is ever built.
             type = 70;
-            float w = target.x - own.x;
-            float b = target.y - own.y;
+            float dx = target.x - own.x;
+            float dy = target.y - own.y;
 
             for (int i = 1; i < 6; i++)
             {
 
-                Vector2 w2;
-                w2 = new Vector2();
+                Vector2 offset;
+                offset = new Vector2();
                 if (type < 80)
                 {
                     float direct = 1;// 方向
                     // direct is 1 when the target lies left or level and -1 when right, pulling
-                    // the last X one unit short on the owner's side; w = 4 gives X offsets 0.6,
+                    // the last X one unit short on the owner's side; dx = 4 gives X offsets 0.6,
                     // 1.2, 1.8, 2.4, 3.
-                    if (w > 0)
+                    if (dx > 0)
                     {
                         direct = -1;
                     }
-                    w2.x = ((float)(w + direct) * i / 5);
+                    offset.x = (dx + direct) * i / 5;
                     if (i <= 4)
                     {
-                        // Y follows a quarter sine that reaches the full height b at i = 4, so the
-                        // path climbs fast early and levels off; b = 2 gives about 0.77, 1.41,
+                        // Y follows a quarter sine that reaches the full height dy at i = 4, so the
+                        // path climbs fast early and levels off; dy = 2 gives about 0.77, 1.41,
                         // 1.85, 2, 2.
-                        w2.y = (float)(b * Mathf.Sin(Mathf.PI / 2 * ((float)i / 4)));
+                        offset.y = dy * Mathf.Sin(Mathf.PI / 2 * ((float)i / 4));
                     }
                     else
                     {
-                        w2.y = b;
+                        offset.y = dy;
                     }
                 }
                 else if (type < 90)
                 {
                     float direct = 3;// 方向
-                    if (w < 0)
+                    if (dx < 0)
                     {
                         direct *= -1;
                     }
                     if (i <= 3)
                     {
-                        w2.x = ((float)(w + direct) * i / 3);
+                        offset.x = (dx + direct) * i / 3;
                     }
                     else
                     {
                         // (i - 3) / 2 is integer division, so it is 0 at i = 4 and 1 at i = 5.
-                        w2.x = ((float)(w + direct - direct * (i - 3) / 2 * 0.67f));
+                        offset.x = dx + direct - direct * (i - 3) / 2 * 0.67f;
                     }
                     direct = 1;// 方向
-                    if (b > 0)
+                    if (dy > 0)
                     {
                         direct *= -1;
                     }
                     if (i <= 2)
                     {
-                        w2.y = (float)(b + direct);
+                        offset.y = dy + direct;
                     }
                     else
                     {
-                        w2.y = b;
+                        offset.y = dy;
                     }
                 }
                 else
                 {
 
                     float direct = 3;// 方向
-                    if (w < 0)
+                    if (dx < 0)
                     {
                         direct *= -1;
                     }
                     if (i <= 4)
                     {
-                        w2.x = ((float)(w + direct) * i / 4);
+                        offset.x = (dx + direct) * i / 4;
                     }
                     else
                     {
-                        w2.x = ((float)(w + 1 * direct / Mathf.Abs(direct)));
+                        offset.x = dx + 1 * direct / Mathf.Abs(direct);
                     }
                     direct = 1;// 方向
-                    if (b < 0)
+                    if (dy < 0)
                     {
                         direct *= -1;
                     }
                     if (i <= 2)
                     {
-                        w2.y = (float)((float)(b + direct));
+                        offset.y = dy + direct;
                     }
                     else
                     {
                         if (i <= 4)
                         {
                             // (i - 2) / 2 is integer division: 0 at i = 3, 1 at i = 4.
-                            w2.y = (float)((float)(b + direct - direct * (i - 2) / 2));
+                            offset.y = dy + direct - direct * (i - 2) / 2;
                         }
                         else
                         {
-                            w2.y = b;
+                            offset.y = dy;
                         }
                     }
 
                 }
                 // Offsets are turned into absolute points by adding the owner's position.
-                result[i - 1] = (w2 + own);
+                result[i - 1] = (offset + own);
             }
 
             return result;
@@ -205,99 +205,99 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			Vector3[] result = new Vector3[5];
 			int type = UnityEngine.Random.Range(0,100);
-            float w = target.localPosition.x - own.localPosition.x;
-            float b = target.localPosition.y - own.localPosition.y;
+            float dx = target.localPosition.x - own.localPosition.x;
+            float dy = target.localPosition.y - own.localPosition.y;
 
 			for(int i = 1;i <6;i++)
 			{
 				
-				Vector3 w2;
-				w2 = new Vector3();
+				Vector3 offset;
+				offset = new Vector3();
 				if(type<50)
 				{
 					// The end spot is offset from the target by distance at 0.2 rad; distance 2
 					// gives about 1.96 across and 0.40 up or down.
-					float w1 = Mathf.Cos (0.2f) * distance;
-					float b1 = Mathf.Sin(0.2f) * distance;
-                    if (w > 0) 
+					float endX = Mathf.Cos (0.2f) * distance;
+					float endY = Mathf.Sin(0.2f) * distance;
+                    if (dx > 0) 
                     {
                         // The X offset is placed on the owner's side of the target, so the path
                         // stops short of it.
-                        w1 =( target.localPosition.x -w1 - own.localPosition.x);
+                        endX =( target.localPosition.x -endX - own.localPosition.x);
                     }else
                     {
-                        w1 =( target.localPosition.x + w1 - own.localPosition.x);
+                        endX =( target.localPosition.x + endX - own.localPosition.x);
                     }
-                     w2.x =(float)( w1 * i / 5);
-                    if (b > 0)
+                     offset.x = endX * i / 5;
+                    if (dy > 0)
                     {
                         // The first shape ends beyond the target vertically; the second, below,
                         // ends short of it.
-                        b1 =( target.localPosition.y + b1 - own.localPosition.y);
+                        endY =( target.localPosition.y + endY - own.localPosition.y);
                     }else
                     {
-                        b1 =( target.localPosition.y - b1 - own.localPosition.y);
+                        endY =( target.localPosition.y - endY - own.localPosition.y);
                     }  
-					w2.y =(float)( b1 * i / 5);
+					offset.y = endY * i / 5;
 				}
 				else if(type < 80)
 				{ 
-					float w1 = Mathf.Cos (0.2f) * distance;
-					float b1 = Mathf.Sin(0.2f) * distance;
-                    if (w > 0)
+					float endX = Mathf.Cos (0.2f) * distance;
+					float endY = Mathf.Sin(0.2f) * distance;
+                    if (dx > 0)
                     {
-                        w1 =( target.localPosition.x -w1 - own.localPosition.x);
+                        endX =( target.localPosition.x -endX - own.localPosition.x);
                     }else
                     {
-                        w1 =( target.localPosition.x + w1 - own.localPosition.x);
+                        endX =( target.localPosition.x + endX - own.localPosition.x);
                     }
-                     w2.x =(float)( w1 * i / 5);
-                    if (b > 0)
+                     offset.x = endX * i / 5;
+                    if (dy > 0)
                     {
-                        b1 =( target.localPosition.y - b1 - own.localPosition.y);
+                        endY =( target.localPosition.y - endY - own.localPosition.y);
                     }else
                     {
-                        b1 =( target.localPosition.y + b1 - own.localPosition.y);
+                        endY =( target.localPosition.y + endY - own.localPosition.y);
                     }  
-					w2.y =(float)( b1 * i / 5);
+					offset.y = endY * i / 5;
 				}
 				else 
 				{
                     // The last shape ends 0.8·distance beyond the target, on the far side from the
                     // owner.
-                    float w1 = (target.localPosition.x-distance*0.8f-own.localPosition.x);
+                    float endX = (target.localPosition.x-distance*0.8f-own.localPosition.x);
                     
-				    if (w > 0)
+				    if (dx > 0)
                     {
-                        w1 =( target.localPosition.x + distance * 0.8f - own.localPosition.x);
+                        endX =( target.localPosition.x + distance * 0.8f - own.localPosition.x);
                     }
-				    w2.x =(float)( w1 * i / 5);
+				    offset.x = endX * i / 5;
 					
-                    float b1=0;
+                    float nudgeY=0;
                     // When the height gap is under 1, the first three points step 1 unit away from
                     // the target vertically; otherwise they stay level with the owner.
-                    if (Mathf.Abs(b)<1)
+                    if (Mathf.Abs(dy)<1)
                     {
-                        b1 = 1;
+                        nudgeY = 1;
                     }
-                    if (b > 0)
+                    if (dy > 0)
                     {
-                        b1 *= -1;
+                        nudgeY *= -1;
                     }
 					if(i<=3)
 					{
-                        w2.y =b1;
+                        offset.y =nudgeY;
 					}else
 					{
-                        // From i = 4 Y closes in on b: half the gap at i = 4 and all of it at i =
+                        // From i = 4 Y closes in on dy: half the gap at i = 4 and all of it at i =
                         // 5.
-                        w2.y =(float)( b*(i-3) / 2);
+                        offset.y = dy*(i-3) / 2;
 					}
 
 
 
 				}
-				result[i-1]=(w2 + own.localPosition);
+				result[i-1]=(offset + own.localPosition);
 			}
 
             return result;
