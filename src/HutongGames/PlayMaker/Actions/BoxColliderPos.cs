@@ -39,18 +39,18 @@ namespace HutongGames.PlayMaker.Actions {
             Vector2 aim = (Vector2)target.Value.transform.position;
             Vector2 cur = (Vector2)Owner.transform.position;
             // Absolute angle from the owner to the target, in degrees from 0 to 180.
-            float y = GetAngle(cur, aim);
-            y = Mathf.Abs(y);
+            float angle = GetAngle(cur, aim);
+            angle = Mathf.Abs(angle);
             Collidedirection collidedirection = Collidedirection.Note;
             if (cur.x > aim.x)
                 collidedirection = Collidedirection.L;
             else
                 collidedirection = Collidedirection.R;
-            bool dir = false;
+            bool sideFlipped = false;
             // If the target is on the same side as last time, the side is flipped and the direct
             // moves below are skipped.
             if (collidedirection == (Collidedirection)curCollidedirection.Value) {
-                dir = true;
+                sideFlipped = true;
                 if (collidedirection == Collidedirection.L) {
                     collidedirection = Collidedirection.R;
                 } else {
@@ -60,9 +60,9 @@ namespace HutongGames.PlayMaker.Actions {
             // A target within 25 degrees of horizontal gets a straight move. Otherwise the owner
             // heads to a corner picked by side and by whether it is above or below the target.
             // Equal y leaves the previous direction unchanged.
-            if (!dir && y <= 25) {
+            if (!sideFlipped && angle <= 25) {
                 moveV3 = (aim - cur).normalized;
-            } else if (!dir && y >= 165f) {
+            } else if (!sideFlipped && angle >= 165f) {
                 moveV3 = (aim - cur).normalized;
             } else if (cur.y > aim.y) {
                 if (collidedirection == Collidedirection.L)

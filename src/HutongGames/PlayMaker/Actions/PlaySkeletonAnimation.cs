@@ -31,13 +31,13 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
             // SetAnimation replaces whatever track 0 was playing.
-            TrackEntry te = skeletonAnimation.state.SetAnimation(0, animName.Value, loop.Value);
+            TrackEntry trackEntry = skeletonAnimation.state.SetAnimation(0, animName.Value, loop.Value);
             skeletonAnimation.state.TimeScale = timeScale.Value;
             if (isGoToEnd)
             {
                 // Jumping to EndTime shows the last pose at once; Complete then fires on the next
                 // state update.
-                te.Time = te.EndTime;
+                trackEntry.Time = trackEntry.EndTime;
             }
             if (finishEvent != null)
             {
