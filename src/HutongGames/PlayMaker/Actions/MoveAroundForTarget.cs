@@ -14,31 +14,31 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			Vector2 startPos = Vector2.zero;
+			Vector2 center = Vector2.zero;
 			if(!pos.IsNone) {
-				startPos = pos.Value;
+				center = pos.Value;
 			}
 			
 			if(target.Value != null) {
-				startPos = target.Value.transform.position;
+				center = target.Value.transform.position;
 			}
 			
-			float rand = 0.17f;
-			float dis = 3f;
-			Vector2 targets = Vector2.zero;
+			float angleRange = 0.17f;
+			float maxDistance = 3f;
+			Vector2 point = Vector2.zero;
 			// The angle stays within about ±0.53 rad (0.17·π) of the horizontal and the distance
 			// is between 1.5 and 3, so the point lies in front of or behind the target.
-			float angle = Mathf.PI * UnityEngine.Random.Range(-rand,rand);
-            float randomDis = UnityEngine.Random.Range(dis / 2, dis);
-			targets.x = Mathf.Cos(angle) * randomDis;
-            targets.y = Mathf.Sin(angle) * randomDis;
+			float angle = Mathf.PI * UnityEngine.Random.Range(-angleRange,angleRange);
+            float distance = UnityEngine.Random.Range(maxDistance / 2, maxDistance);
+			point.x = Mathf.Cos(angle) * distance;
+            point.y = Mathf.Sin(angle) * distance;
             // Range(0,2) on ints returns 0 or 1, so each side of the target is picked half the
             // time.
             int side = UnityEngine.Random.Range(0,2);
-            if (side == 0) targets.x *= -1;
-            targets.x += startPos.x;
-            targets.y += startPos.y;
-			SetPath(new Vector2[]{targets});
+            if (side == 0) point.x *= -1;
+            point.x += center.x;
+            point.y += center.y;
+			SetPath(new Vector2[]{point});
 		}
 		
 		void SetPath(Vector2[] vector2) {
