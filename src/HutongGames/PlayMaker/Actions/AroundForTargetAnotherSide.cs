@@ -52,10 +52,10 @@ namespace HutongGames.PlayMaker.Actions {
             SetPath(waypoints);
         }
 
-        private void SetPath(Vector2[] vector2) {
-            object[] container = new object[vector2.Length];
-            for (int i = 0; i < vector2.Length; i++)
-                container[i] = vector2[i];
+        private void SetPath(Vector2[] path) {
+            object[] container = new object[path.Length];
+            for (int i = 0; i < path.Length; i++)
+                container[i] = path[i];
             posList.Values = container;
             Fsm.Event(finishEvent);
         }

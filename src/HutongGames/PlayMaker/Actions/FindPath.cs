@@ -110,10 +110,10 @@ namespace HutongGames.PlayMaker.Actions {
             }
         }
 
-        private void SetPath(Vector2[] vector2) {
-            object[] container = new object[vector2.Length];
-            for (int i = 0; i < vector2.Length; i++)
-                container[i] = vector2[i];
+        private void SetPath(Vector2[] path) {
+            object[] container = new object[path.Length];
+            for (int i = 0; i < path.Length; i++)
+                container[i] = path[i];
             if (posList == null)
                 posList = new FsmArray();
             posList.Values = container;

@@ -41,10 +41,10 @@ namespace HutongGames.PlayMaker.Actions
 			SetPath(new Vector2[]{point});
 		}
 		
-		void SetPath(Vector2[] vector2) {
-			var container = new object[vector2.Length];
-			for(int i = 0;i < vector2.Length;i++) {
-				container[i] = vector2[i];
+		void SetPath(Vector2[] path) {
+			var container = new object[path.Length];
+			for(int i = 0;i < path.Length;i++) {
+				container[i] = path[i];
 			}
 			Fsm.GetFsmArray("posList").Values = container;
 			Fsm.Event(finishEvent);

@@ -29,10 +29,10 @@ namespace HutongGames.PlayMaker.Actions
 			findPathDisposable = observable.Subscribe(SetPath);
 		}
 
-		void SetPath(Vector2[] vector2) {
-			var container = new object[vector2.Length];
-			for(int i = 0;i < vector2.Length;i++) {
-				container[i] = vector2[i];
+		void SetPath(Vector2[] path) {
+			var container = new object[path.Length];
+			for(int i = 0;i < path.Length;i++) {
+				container[i] = path[i];
 			}
 			if(posList == null) {
 				posList = new HutongGames.PlayMaker.FsmArray();

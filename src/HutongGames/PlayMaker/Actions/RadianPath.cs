@@ -65,12 +65,12 @@ namespace HutongGames.PlayMaker.Actions
 			SetPath(path);
         }
 
-        void SetPath(Vector2[] vector2)
+        void SetPath(Vector2[] path)
         {
-            var container = new object[vector2.Length];
-            for (int i = 0; i < vector2.Length; i++)
+            var container = new object[path.Length];
+            for (int i = 0; i < path.Length; i++)
             {
-                container[i] = vector2[i];
+                container[i] = path[i];
             }
             if (posList == null)
             {
@@ -134,7 +134,7 @@ namespace HutongGames.PlayMaker.Actions
                     }
                     else
                     {
-                        // (i - 3) / 2 is integer division, so it is 0 at i = 4 and 1 at i = 5.
+                        // direct * (i - 3) / 2 is float arithmetic: half of direct at i = 4, all at i = 5, times 0.67.
                         offset.x = dx + direct - direct * (i - 3) / 2 * 0.67f;
                     }
                     direct = 1;// 方向
@@ -180,7 +180,7 @@ namespace HutongGames.PlayMaker.Actions
                     {
                         if (i <= 4)
                         {
-                            // (i - 2) / 2 is integer division: 0 at i = 3, 1 at i = 4.
+                            // direct * (i - 2) / 2 is float arithmetic: half of direct at i = 3, all of it at i = 4.
                             offset.y = dy + direct - direct * (i - 2) / 2;
                         }
                         else
