@@ -8,7 +8,7 @@ using static Game.Tests.SceneKit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 4: the game's custom PlayMaker actions, one family at a time, as an FSM built in the prefab format runs them.
+    /// The game's custom PlayMaker actions, one family at a time, as an FSM built in the prefab format runs them.
     /// The flow, movement and story families are in SceneTests; the room, camera, hit, skill and monster actions in
     /// BattleTests and CombatTests, as their levels run them.
     /// </summary>

@@ -12,7 +12,7 @@ using static Game.Tests.Shown;
 namespace Game.Tests
 {
     /// <summary>
-    /// The battle screen and the level flow (issue 10): HUD, rooms and mini-map, pause, level end, relive, camera.
+    /// The battle screen and the level flow: HUD, rooms and mini-map, pause, level end, relive, camera.
     /// The shipped level 1 is two blank rooms, room1 and room2; the other tests play small levels made by Levels.
     /// </summary>
     public class BattleTests

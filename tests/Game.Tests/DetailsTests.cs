@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The hero's details screen from the map: numbers, stat points and their reset, equipment and suit cards,
-    /// and the saved progress behind them (issue 8). First start: level 1, 5 points, 500 coins, the Huoyan suit worn.
+    /// and the saved progress behind them. First start: level 1, 5 points, 500 coins, the Huoyan suit worn.
     /// </summary>
     public class DetailsTests
     {

@@ -11,7 +11,7 @@ using static Game.Tests.Shown;
 namespace Game.Tests
 {
     /// <summary>
-    /// Drops and pickups (issue 12): a slain monster's loot by its drop table, coins and diamonds flying into the HUD's
+    /// Drops and pickups: a slain monster's loot by its drop table, coins and diamonds flying into the HUD's
     /// counters and the saved assets, potions giving their buff, equipment through its compare card, bag items.
     /// Level 1 is one room (Levels) with a monster of the config; on event "dead" its FSM runs DropItem, then DestroySelf.
     /// </summary>

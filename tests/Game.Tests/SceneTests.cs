@@ -6,7 +6,7 @@ using static Game.Tests.SceneKit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Issue 13: traps, room items, story scenes, and the movement and flow actions, as a room or an FSM runs them.
+    /// Traps, room items, story scenes, and the movement and flow actions, as a room or an FSM runs them.
     /// </summary>
     public class SceneTests
     {
